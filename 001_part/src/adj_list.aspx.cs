@@ -1,0 +1,127 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using DevExpress.Web;
+
+
+public partial class userControls_adj_list : mohaseb.ControlBase
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        reset_sessions_info();
+        VerifyPermission(7);
+
+
+        if (!IsPostBack)
+        {
+
+            reset_sessions_info();
+
+
+            VerifyPermission(7);
+
+            (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
+
+            (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
+
+            (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = pageDelete;
+
+
+            Session["tr_type"] = 4;
+            
+            ASPxGridView1.DataBind();
+        }
+
+
+    
+    }
+    
+    protected void Grid_ToolbarItemClick(object source, ASPxGridToolbarItemClickEventArgs e)
+    {
+        switch (e.Item.Name)
+        {
+            case "ExportToPDF":
+                
+                DB.fun m = new DB.fun();
+                m.export_pdf(this,Exporter,"تسوية مخزنية");
+
+                break;
+            case "ExportToXLS":
+                
+                Exporter.WriteXlsToResponse("تسوية مخزنية");
+                break;
+            case "ExportToXLSX":
+
+                Exporter.WriteXlsxToResponse("تسوية مخزنية");
+                break;
+            case "New":
+
+                Session["adj_tr_id"] = "";
+                Session["tr_type"] = 4;
+                Response.Redirect("add_adj.aspx");
+
+                break;
+            case "Edit":
+
+                Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                Session["tr_type"] = 4;
+                Response.Redirect("add_adj.aspx");
+                break;
+            case "Print":
+
+                Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+
+
+                ASPxGridView1.JSProperties["cp_redirect"] = true;
+                ASPxGridView1.JSProperties["cp_redirect_url"] = "print_adj.aspx";
+
+                break;
+
+
+
+        }
+    }
+    protected void ASPxGridView1_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)
+    {
+        if (e.Parameters.Length > 0 && e.Parameters == "1")
+        {
+            Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            Session["tr_type"] = 4;
+            ASPxWebControl.RedirectOnCallback("add_adj.aspx");
+        }
+
+
+    }
+    protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
+    {
+
+        DB.fun db = define_db();
+
+ 
+        string[] quries = new string[] {
+            string.Format(@"delete from bill_transactions 
+where bill_id={0}
+", e.Keys["id"]),
+            string.Format(@"delete from bills 
+where id={0} and comp_id='{1}'  and tr_type={2} and check_user(r_user_id,{3})
+", e.Keys["id"], Session["comp_id"], 4, Session["user_id"])
+        };
+        int res = db.ExecuteTransaction(quries);
+
+        if (res > 0)
+            e.Cancel = true;
+
+    }
+
+
+    protected void ASPxGridView1_CustomColumnDisplayText(object sender,DevExpress.Web.ASPxGridViewColumnDisplayTextEventArgs e)
+    {
+        if (e.Column.FieldName == "amount")
+            e.DisplayText = format_number(e.Value);
+    }
+  
+}

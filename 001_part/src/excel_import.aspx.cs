@@ -1,0 +1,19 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+
+public partial class pages_excel_import : PageBase
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            VerifyPermission(2); // criteria of the page is pages/excel_import
+            if (!pageView)
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+        }
+    }
+
+}

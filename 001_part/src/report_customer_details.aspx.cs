@@ -1,0 +1,33 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// Summary description for report_customer_details
+/// </summary>
+public partial class pages_report_customer_details : PageBase
+{
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            VerifyPermission(1); // criteria of the page is  pages/report_customer_details
+            if (!pageView)
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+        }
+
+
+    }
+
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        Session["mobile"] = null;
+        if (Request.Browser.IsMobileDevice)
+        {
+            this.MasterPageFile = "~/Main2.Master";
+            Session["mobile"] = "1";
+        }
+    }
+}

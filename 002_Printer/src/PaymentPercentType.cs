@@ -1,0 +1,9 @@
+[System.Serializable]
+[System.Xml.Serialization.XmlType(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2")]
+[System.CodeDom.Compiler.GeneratedCode("xsd", "4.7.3081.0")]
+[System.Xml.Serialization.XmlRoot("PaymentPercent", Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2", IsNullable = false)]
+[System.Diagnostics.DebuggerStepThrough]
+[System.ComponentModel.DesignerCategory("code")]
+public class PaymentPercentType : PercentType
+{
+}
