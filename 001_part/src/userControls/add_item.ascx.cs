@@ -6,7 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
 
-    public partial class userControls_add_item : dortenor.ControlBase
+    public partial class userControls_add_item : mohaseb.ControlBase
     {
         String comp_id = "0";
 

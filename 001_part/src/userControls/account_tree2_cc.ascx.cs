@@ -10,7 +10,7 @@ using System.Web.UI.WebControls;
 using DevExpress.Web;
 using DevExpress.Web.Data;
 
-public partial class userControls_account_tree2_cc : dortenor.ControlBase {
+public partial class userControls_account_tree2_cc : mohaseb.ControlBase {
 
         String comp_id = "0";
 

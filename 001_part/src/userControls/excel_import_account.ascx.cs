@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 
-public partial class userControls_excel_import_account : dortenor.ControlBase {
+public partial class userControls_excel_import_account : mohaseb.ControlBase {
     private const String UploadDirectory = "~/UploadFiles/";
     protected void Page_Load(object sender, EventArgs e) {
         this.reset_sessions_info();
