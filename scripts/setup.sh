@@ -29,6 +29,13 @@ psql_admin() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtAX "$@"; }
 if [ -z "$(psql_admin -c "select 1 from pg_roles where rolname='$DB_USER'")" ]; then
   psql_admin -c "create role $DB_USER login password '$DB_PASS'"
 fi
+# The database is made anew when the schema files changed since it was loaded (their hash is its comment).
+HASH=$(cat "$DB_DIR"/*.sql 2>/dev/null | md5sum | cut -c1-32)
+if [ -n "$(psql_admin -c "select 1 from pg_database where datname='$DB'")" ] \
+   && [ "$(psql_admin -c "select shobj_description(oid,'pg_database') from pg_database where datname='$DB'")" != "$HASH" ]; then
+  echo "setup: the schema changed; making database $DB anew"
+  psql_admin -c "drop database $DB with (force)"
+fi
 if [ -z "$(psql_admin -c "select 1 from pg_database where datname='$DB'")" ]; then
   psql_admin -c "create database $DB owner $DB_USER encoding 'UTF8' locale 'C.UTF-8' template template0"
   shopt -s nullglob
@@ -41,6 +48,7 @@ if [ -z "$(psql_admin -c "select 1 from pg_database where datname='$DB'")" ]; th
       exit 1
     fi
   done
+  psql_admin -c "comment on database $DB is '$HASH'"
 fi
 
 # 3. ODBC DSN
