@@ -17,3 +17,14 @@ update sys_conf set value_ = '' where id in (8, 12);
 update sys_conf set value_ = 'receipt' where id = 9;
 update sys_conf set value_ = '1' where id = 17;
 update sys_conf set value_ = '-20' where id = 24;
+
+-- The chart of accounts the code relies on (123 customers, 221 suppliers, 1 assets, 2 liabilities) and the fixed accounts.
+insert into account_tree (id, name, parent_id, admin) values
+ (1, 'الأصول', 0, 1), (11, 'الأصول الثابتة', 1, 1), (12, 'الأصول المتداولة', 1, 1), (121, 'النقدية', 12, 1), (122, 'البنوك', 12, 1), (123, 'العملاء', 12, 1),
+ (2, 'الخصوم وحقوق الملكية', 0, 1), (21, 'حقوق الملكية', 2, 1), (211, 'رأس المال', 21, 1), (22, 'الخصوم المتداولة', 2, 1), (221, 'الموردون', 22, 1),
+ (3, 'المصروفات', 0, 1), (31, 'المصروفات العمومية', 3, 1), (4, 'الإيرادات', 0, 1), (41, 'المبيعات', 4, 1);
+insert into customers (id, comp_id, name, acc_p_id, acc_no) values (-3, 1, 'الصندوق', 121, 1211), (-20, 1, 'البنك', 122, 1221), (-14, 1, 'الأرباح المرحلة', 211, 2111);
+insert into currency (id, name, code_name) values (0, 'ريال', 'SAR');
+insert into tran_type (id, name) values (-3, 'سند'), (-2, 'قيد يومية'), (-1, 'قيد افتتاحي'), (0, 'رصيد أول المدة'), (1, 'مبيعات'), (2, 'مشتريات'),
+ (3, 'تحويل مخزني'), (4, 'تسوية مخزنية'), (5, 'سند قبض'), (6, 'سند صرف'), (7, 'جرد'), (8, 'عرض سعر');
+insert into bill_type (id, name) values (0, 'مخزني'), (1, 'نقدي'), (2, 'آجل');
