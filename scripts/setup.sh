@@ -1,11 +1,11 @@
 #!/bin/bash
 # Installs what is missing and prepares PostgreSQL, the ODBC DSN and a CUPS queue.
-# Idempotent; run as root. Env: PRINTER_NAME (default receipt).
+# Idempotent; run as root. Env: PRINTER_NAME (default receipt), DB_NAME (default mohaseb).
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 export DEBIAN_FRONTEND=noninteractive LANG=C.UTF-8 LC_ALL=C.UTF-8
 PRINTER_NAME="${PRINTER_NAME:-receipt}"
-DB=mohaseb DB_USER=mohaseb DB_PASS=mohaseb
+DB="${DB_NAME:-mohaseb}" DB_USER=mohaseb DB_PASS=mohaseb
 DB_DIR="${DB_DIR:-$ROOT/001_part/db}"   # *.sql loaded once, when the database is created
 
 # 1. Debian packages
@@ -56,9 +56,9 @@ grep -q '^\[PostgreSQL Unicode\]' /etc/odbcinst.ini 2>/dev/null \
   || odbcinst -i -d -f /usr/share/psqlodbc/odbcinst.ini.template
 sed -i 's/^CommLog=1/CommLog=0/' /etc/odbcinst.ini   # else psqlodbc writes /tmp/psqlodbc_*.log
 touch /etc/odbc.ini
-awk 'BEGIN{s=0} /^\[/{s=($0=="[mohaseb]")} !s' /etc/odbc.ini > /etc/odbc.ini.tmp
+awk 'BEGIN{s=0} /^\[/{s=($0=="['"$DB"']")} !s' /etc/odbc.ini > /etc/odbc.ini.tmp
 cat >> /etc/odbc.ini.tmp <<INI
-[mohaseb]
+[$DB]
 Description=mohaseb PostgreSQL database
 Driver=PostgreSQL Unicode
 Servername=127.0.0.1

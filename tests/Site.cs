@@ -65,7 +65,7 @@ public class Site
     // What the database holds, where no page shows it.
     public static string Sql(string sql)
     {
-        var p = Process.Start(new ProcessStartInfo("psql", new[] { "-h", "127.0.0.1", "-U", "mohaseb", "-d", "mohaseb", "-tAc", sql })
+        var p = Process.Start(new ProcessStartInfo("psql", new[] { "-h", "127.0.0.1", "-U", "mohaseb", "-d", Environment.GetEnvironmentVariable("DB_NAME") ?? "mohaseb", "-tAc", sql })
         { RedirectStandardOutput = true, RedirectStandardError = true, Environment = { ["PGPASSWORD"] = "mohaseb" } });
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();

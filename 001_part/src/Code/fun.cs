@@ -9,7 +9,7 @@ using System.Text;
 namespace DB
 {
     // The data layer: every screen reaches PostgreSQL through these members, over ODBC.
-    public class fun
+    public partial class fun
     {
         public static string imei;
 
