@@ -9,7 +9,7 @@ DB="${DB_NAME:-mohaseb}" DB_USER=mohaseb DB_PASS=mohaseb
 DB_DIR="${DB_DIR:-$ROOT/001_part/db}"   # *.sql loaded once, when the database is created
 
 # 1. Debian packages
-PKGS="mono-complete mono-fastcgi-server4 nginx postgresql-15 unixodbc odbc-postgresql cups printer-driver-cups-pdf curl"
+PKGS="mono-complete mono-fastcgi-server4 nginx postgresql-15 unixodbc odbc-postgresql cups printer-driver-cups-pdf curl fonts-dejavu-core"
 MISSING=""
 for p in $PKGS; do
   dpkg -s "$p" 2>/dev/null | grep -q '^Status: install ok installed' || MISSING="$MISSING $p"
@@ -19,6 +19,10 @@ if [ -n "$MISSING" ]; then
   apt-get -o DPkg::Lock::Timeout=900 update -q
   apt-get -o DPkg::Lock::Timeout=900 install -y -q $MISSING </dev/null
 fi
+
+# The Arabic font the barcode sheet loads from ~/Content/times.ttf (DejaVu Sans has the Arabic presentation forms).
+mkdir -p "$ROOT/001_part/src/Content"
+cp -u /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf "$ROOT/001_part/src/Content/times.ttf"
 
 # 2. PostgreSQL 15
 pg_lsclusters -h | grep -q '^15 *main ' || pg_createcluster 15 main

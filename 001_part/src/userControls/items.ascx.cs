@@ -16,6 +16,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Drawing.Drawing2D;
+using MenuItem = DevExpress.Web.MenuItem;
 
 
 
@@ -324,8 +325,7 @@ public partial class userControls_items : mohaseb.ControlBase
         thumbNailGraph.Clear(Color.White);
 
 
-        Bitmap bmpBarcode = new Bitmap(barcode39.CreateDrawingImage(Color.Black, Color.White));
-        iTextSharp.text.Image barcode = iTextSharp.text.Image.GetInstance(bmpBarcode, ImageFormat.Png);
+        Bitmap bmpBarcode = barcode_bitmap.create(barcode39, Color.Black, Color.White);
         thumbNailGraph.DrawImage(bmpBarcode, 0, 0,  w, (int)(h*0.4));
 
         System.Drawing.Rectangle thumbDestRect = new System.Drawing.Rectangle(0, (int)(h * 0.4), (int)w, (int)(h*0.6)); 
@@ -342,7 +342,7 @@ public partial class userControls_items : mohaseb.ControlBase
             
         if (printer_b.Length > 0)
         {
-            if (base.get_sys_conf("18") == "0" || Session["barcode"]==null)
+            if (Session["barcode"]==null)
                 Session["barcode"] = "0";
            
             Printer.ReceiptPrint prn_print= new Printer.ReceiptPrint();

@@ -1,0 +1,4 @@
+public partial class userControls_excel_import
+{
+    protected global::DevExpress.Web.ASPxGridView ASPxGridView1;
+}
