@@ -245,14 +245,14 @@ public partial class userControls_items : mohaseb.ControlBase
         barcode39.Extended = true;//You need to use Extended=true for the Full Ascii mode.
         barcode39.Font = null;//Use this to avoid writing the text with the barcode font.
         float cell_padding = float.Parse(ConfigurationManager.AppSettings["a4_cell_padding"]);
-        iTextSharp.text.Image img = barcode39.CreateImageWithBarcode(cb, iTextSharp.text.BaseColor.BLACK, iTextSharp.text.BaseColor.BLACK);
+        iTextSharp.text.Image img = barcode39.CreateImageWithBarcode(cb, iTextSharp.text.BaseColor.Black, iTextSharp.text.BaseColor.Black);
         img.ScaleToFit(PageSize.A4.Width / cnt_per_row-cell_padding, PageSize.A4.Height / (2 * (cnt_all / cnt_per_row))-(cell_padding*2));
         string text=dt_items.Rows[0]["barcode"].ToString() + "\n" + dt_items.Rows[0]["name"].ToString() + "\n" + item_price + " " + dt_items.Rows[0]["curr_code"].ToString()  ;
         string data = dt_items.Rows[0]["name"].ToString();
         string file_font = Server.MapPath("~/Content/times.ttf");
        
         BaseFont bf_ar = BaseFont.CreateFont(file_font, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
-        iTextSharp.text.Font myfont1 = new iTextSharp.text.Font(bf_ar, float.Parse(ConfigurationManager.AppSettings["a4_font_size"]), iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+        iTextSharp.text.Font myfont1 = new iTextSharp.text.Font(bf_ar, float.Parse(ConfigurationManager.AppSettings["a4_font_size"]), iTextSharp.text.Font.NORMAL, BaseColor.Black);
 
         PdfPTable tbl = new PdfPTable(4);
         tbl.RunDirection = PdfWriter.RUN_DIRECTION_RTL;
