@@ -1,7 +1,8 @@
-// Stand-in for the DevExpress ASP.NET controls: ASPxButton.
+// Stand-in for the DevExpress ASP.NET controls: buttons and links (ASPxButton, ASPxHyperLink).
 using System;
 using System.ComponentModel;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 
 namespace DevExpress.Web
 {
@@ -14,6 +15,7 @@ namespace DevExpress.Web
     public class ASPxButton : ASPxWebControl, IPostBackEventHandler
     {
         private static readonly object EventClick = new object();
+        private static readonly object EventCommand = new object();
 
         public ASPxButton() : base(HtmlTextWriterTag.Input) { }
 
@@ -43,6 +45,27 @@ namespace DevExpress.Web
             if (h != null) h(this, e);
         }
 
+        [DefaultValue("")]
+        public string CommandName
+        {
+            get { return (string)ViewState["CommandName"] ?? ""; }
+            set { ViewState["CommandName"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string CommandArgument
+        {
+            get { return (string)ViewState["CommandArgument"] ?? ""; }
+            set { ViewState["CommandArgument"] = value; }
+        }
+
+        /// <summary>Raised after Click with CommandName / CommandArgument.</summary>
+        public event CommandEventHandler Command
+        {
+            add { Events.AddHandler(EventCommand, value); }
+            remove { Events.RemoveHandler(EventCommand, value); }
+        }
+
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
             RaisePostBackEvent(eventArgument);
@@ -51,6 +74,8 @@ namespace DevExpress.Web
         protected virtual void RaisePostBackEvent(string eventArgument)
         {
             OnClick(EventArgs.Empty);
+            var h = (CommandEventHandler)Events[EventCommand];
+            if (h != null) h(this, new CommandEventArgs(CommandName, CommandArgument));
         }
 
         protected override string ClientTypeName { get { return "button"; } }
@@ -82,6 +107,50 @@ namespace DevExpress.Web
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag();
             ClientScriptRegistrar.RegisterClientObject(this, BuildClientOptions());
+        }
+    }
+
+    /// <summary>
+    /// Hyperlink: &lt;a href="NavigateUrl"&gt;Text&lt;/a&gt;. Markup: &lt;dx:ASPxHyperLink ID="fund_name" runat="server" Text="..." NavigateUrl="~/pages/x.aspx" /&gt;.
+    /// Client: GetText/SetText, SetNavigateUrl.
+    /// </summary>
+    public class ASPxHyperLink : ASPxWebControl
+    {
+        public ASPxHyperLink() : base(HtmlTextWriterTag.A) { }
+
+        [DefaultValue(""), Localizable(true)]
+        public string Text
+        {
+            get { return (string)ViewState["Text"] ?? ""; }
+            set { ViewState["Text"] = value; }
+        }
+
+        [DefaultValue(""), UrlProperty]
+        public string NavigateUrl
+        {
+            get { return (string)ViewState["NavigateUrl"] ?? ""; }
+            set { ViewState["NavigateUrl"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string Target
+        {
+            get { return (string)ViewState["Target"] ?? ""; }
+            set { ViewState["Target"] = value; }
+        }
+
+        protected override string ClientTypeName { get { return "hyperlink"; } }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            if (NavigateUrl.Length > 0 && Enabled) writer.AddAttribute(HtmlTextWriterAttribute.Href, ResolveClientUrl(NavigateUrl));
+            if (Target.Length > 0) writer.AddAttribute(HtmlTextWriterAttribute.Target, Target);
+            base.AddAttributesToRender(writer);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.WriteEncodedText(Text);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the DevExpress ASP.NET controls: ASPxCallbackPanel and the panel content classes.
+// Stand-in for the DevExpress ASP.NET controls: ASPxCallbackPanel, ASPxPanel and the panel content classes.
 //
 // Callback format (used by the client script and by tests):
 //   __EVENTTARGET   = the panel's UniqueID
@@ -41,14 +41,14 @@ namespace DevExpress.Web
     {
     }
 
-    /// <summary>The &lt;PanelCollection&gt; of a panel: each PanelContent added here becomes a child control of the panel.</summary>
-    public class PanelCollection : Collection<PanelContent>
+    /// <summary>A markup collection of content controls: each item added here becomes a child control of the owner.</summary>
+    public class ContentControlCollection<T> : Collection<T> where T : Control
     {
         private readonly Control owner;
 
-        public PanelCollection(Control owner) { this.owner = owner; }
+        public ContentControlCollection(Control owner) { this.owner = owner; }
 
-        protected override void InsertItem(int index, PanelContent item)
+        protected override void InsertItem(int index, T item)
         {
             if (item == null) throw new ArgumentNullException("item");
             base.InsertItem(index, item);
@@ -63,16 +63,22 @@ namespace DevExpress.Web
 
         protected override void ClearItems()
         {
-            foreach (PanelContent c in this) owner.Controls.Remove(c);
+            foreach (T c in this) owner.Controls.Remove(c);
             base.ClearItems();
         }
 
-        protected override void SetItem(int index, PanelContent item)
+        protected override void SetItem(int index, T item)
         {
             owner.Controls.Remove(this[index]);
             base.SetItem(index, item);
             owner.Controls.Add(item);
         }
+    }
+
+    /// <summary>The &lt;PanelCollection&gt; of a panel: each PanelContent added here becomes a child control of the panel.</summary>
+    public class PanelCollection : ContentControlCollection<PanelContent>
+    {
+        public PanelCollection(Control owner) : base(owner) { }
     }
 
     /// <summary>Base of panel-like containers: a &lt;div&gt; with the PanelCollection's content inside.</summary>
@@ -125,5 +131,14 @@ namespace DevExpress.Web
         }
 
         protected override string ClientTypeName { get { return "callbackpanel"; } }
+    }
+
+    /// <summary>
+    /// Panel: a &lt;div&gt; with the PanelCollection's content; not a naming container, so its controls are fields of the
+    /// page or user control. Markup: &lt;dx:ASPxPanel ID="ASPxPanel1" runat="server"&gt;&lt;PanelCollection&gt;&lt;dx:PanelContent&gt;...
+    /// </summary>
+    public class ASPxPanel : ASPxPanelContainerBase
+    {
+        protected override string ClientTypeName { get { return "panel"; } }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the DevExpress ASP.NET controls: ASPxGridView (read-only list with paging, sorting, a focused row and CustomCallback).
+// Stand-in for the DevExpress ASP.NET controls: ASPxGridView (data, paging, sorting, focused row, toolbars, callbacks;
+// editing in GridViewEditing.cs, detail rows and templates in GridViewTemplates.cs, HTML in GridViewRendering.cs).
 //
 // ---------------------------------------------------------------------------------------------------------------
 // Postback formats. Every grid action is an ordinary full postback with
@@ -7,25 +8,36 @@
 // Row keys below are the row's KeyFieldName value as Convert.ToString(value, InvariantCulture); for a composite
 // KeyFieldName "a;b;c" the values are joined with ';' in that order.
 //
-// Implemented now:
 //   page|N            show page N (0-based); raises PageIndexChanged. A focused row not on page N moves to its first row.
 //   sort|FieldName    sort by that field's column, ascending; the same field again flips to descending.
 //   focus|N           focus visible row N (index over all rows, not the page); shows its page; raises FocusedRowChanged.
+//                     (a row click posts it when SettingsBehavior.ProcessFocusedRowChangedOnServer is true)
 //   custom|parameter  raises CustomCallback with e.Parameters = parameter (client: grid.PerformCallback(parameter)).
 //   refresh           selects the data again (client: grid.Refresh()).
-// Posted field:
-//   <grid UniqueID>   the focused row's visible index (hidden input written by the grid, kept by the client script);
-//                     read on every postback before the event, so a click on a row needs no postback of its own.
-//
-// Planned (add them to RaiseGridCommand in the same style):
-//   toolbar|ItemName  a toolbar item was clicked; raises ToolbarItemClick with e.Item.Name = ItemName.
-//   startedit|key     open the edit form for the row with that key (IsEditing = true).
-//   update|key        save the edit form of that row; edited values come as posted fields
-//                     named "<grid UniqueID>$<FieldName>" (one per edited column); raises RowUpdating.
-//   insert            save the new-row form; values as for update; raises RowInserting.
-//   delete|key        delete the row with that key; raises RowDeleting.
-//   detail|key        expand (toggle) the detail row of the row with that key.
-//   canceledit        close the edit form without saving.
+//   toolbar|ItemName  a toolbar item was clicked: raises ToolbarItemClick (e.Item.Name = ItemName), then runs the
+//                     item's Command if it has one (New = addnew, Edit = startedit of the focused row, Delete = delete
+//                     of the focused row, Refresh, Update = the form's save, Cancel = canceledit).
+//   addnew            open the new-row form: raises InitNewRow (its NewValues are the form's first values).
+//   startedit|key     open the edit form of the row with that key: raises StartRowEditing (e.Cancel keeps it closed).
+//   update|key        save the edit form of that row: RowValidating, then RowUpdating (Keys, OldValues, NewValues);
+//                     unless e.Cancel, the data source's Update runs with those values, RowUpdated follows and the
+//                     form closes. A cancelled or invalid row stays in edit mode (CancelEdit() closes it).
+//   insert            save the new-row form the same way: RowValidating, RowInserting, data source Insert, RowInserted.
+//   canceledit        close the form without saving.
+//   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
+//   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
+//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
+//   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
+// Posted fields:
+//   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
+//                                 script); read on every postback before the event.
+//   <grid UniqueID>$<FieldName>   the edited row's value of that field (the editors of the edit form / inline row;
+//                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
+//   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
+//                                 when checked, "1": the last value counts).
+// Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
+// SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
+// UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.
 // ---------------------------------------------------------------------------------------------------------------
 using System;
 using System.Collections;
@@ -34,7 +46,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
-using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -44,18 +55,18 @@ namespace DevExpress.Web
     /// Grid bound to DataSource (DataTable, DataView, DataSet, IEnumerable or a data source control) or DataSourceID.
     /// The data is selected when first needed in a request (GetRowValues, VisibleRowCount, rendering) and again at
     /// PreRender when it came from a data source control and DataBind() was not called, so the page shows fresh rows.
-    /// Nothing of the data is kept in view state; page index, sort and focused row are.
+    /// Nothing of the data is kept in view state; page index, sort, focused row, edit state and expanded rows are.
     /// </summary>
     [ParseChildren(true), PersistChildren(false)]
-    public class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler, INamingContainer
+    public partial class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler, INamingContainer
     {
-        private static readonly object EventCustomCallback = new object();
-        private static readonly object EventPageIndexChanged = new object();
-        private static readonly object EventFocusedRowChanged = new object();
-
         private GridViewColumnCollection columns;
+        private GridViewToolbarCollection toolbars;
         private ASPxGridViewPagerSettings settingsPager;
         private ASPxGridViewBehaviorSettings settingsBehavior;
+        private ASPxGridViewEditingSettings settingsEditing;
+        private ASPxGridViewDetailSettings settingsDetail;
+        private ASPxGridViewDataSecuritySettings settingsDataSecurity;
         private object dataSource;
         private DataView rows;
         private bool dataLoaded;
@@ -80,6 +91,21 @@ namespace DevExpress.Web
             }
         }
 
+        /// <summary>The toolbars above the grid (markup: &lt;Toolbars&gt;&lt;dx:GridViewToolbar Name="toolbar"&gt;&lt;Items&gt;...; see GridViewToolbar.cs).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public GridViewToolbarCollection Toolbars
+        {
+            get
+            {
+                if (toolbars == null)
+                {
+                    toolbars = new GridViewToolbarCollection();
+                    if (IsTrackingViewState) ((IStateManager)toolbars).TrackViewState();
+                }
+                return toolbars;
+            }
+        }
+
         [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
         public ASPxGridViewPagerSettings SettingsPager
         {
@@ -90,6 +116,24 @@ namespace DevExpress.Web
         public ASPxGridViewBehaviorSettings SettingsBehavior
         {
             get { return settingsBehavior ?? (settingsBehavior = new ASPxGridViewBehaviorSettings()); }
+        }
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
+        public ASPxGridViewEditingSettings SettingsEditing
+        {
+            get { return settingsEditing ?? (settingsEditing = new ASPxGridViewEditingSettings()); }
+        }
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
+        public ASPxGridViewDetailSettings SettingsDetail
+        {
+            get { return settingsDetail ?? (settingsDetail = new ASPxGridViewDetailSettings()); }
+        }
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
+        public ASPxGridViewDataSecuritySettings SettingsDataSecurity
+        {
+            get { return settingsDataSecurity ?? (settingsDataSecurity = new ASPxGridViewDataSecuritySettings(ViewState)); }
         }
 
         [DefaultValue(""), IDReferenceProperty(typeof(DataSourceControl))]
@@ -153,7 +197,7 @@ namespace DevExpress.Web
         [Browsable(false)]
         public int VisibleRowCount
         {
-            get { return Rows.Count; }
+            get { return DataRows.Count; }
         }
 
         /// <summary>
@@ -187,44 +231,23 @@ namespace DevExpress.Web
             get { object o = ViewState["SortDesc"]; return o != null && (bool)o; }
         }
 
-        // ----- events -----
+        // ----- events (editing, detail and rendering events are in the other parts) -----
 
         /// <summary>Raised by custom|parameter (client PerformCallback).</summary>
-        public event ASPxGridViewCustomCallbackEventHandler CustomCallback
-        {
-            add { Events.AddHandler(EventCustomCallback, value); }
-            remove { Events.RemoveHandler(EventCustomCallback, value); }
-        }
+        public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
 
-        public event EventHandler PageIndexChanged
-        {
-            add { Events.AddHandler(EventPageIndexChanged, value); }
-            remove { Events.RemoveHandler(EventPageIndexChanged, value); }
-        }
+        public event EventHandler PageIndexChanged;
 
-        public event EventHandler FocusedRowChanged
-        {
-            add { Events.AddHandler(EventFocusedRowChanged, value); }
-            remove { Events.RemoveHandler(EventFocusedRowChanged, value); }
-        }
+        public event EventHandler FocusedRowChanged;
 
-        protected virtual void OnCustomCallback(ASPxGridViewCustomCallbackEventArgs e)
-        {
-            var h = (ASPxGridViewCustomCallbackEventHandler)Events[EventCustomCallback];
-            if (h != null) h(this, e);
-        }
+        /// <summary>Raised by toolbar|ItemName. Handlers may take ASPxGridToolbarItemClickEventArgs (the base) too.</summary>
+        public event DevExpress.Web.Data.ASPxGridViewToolbarItemClickEventHandler ToolbarItemClick;
 
-        protected virtual void OnPageIndexChanged(EventArgs e)
-        {
-            var h = (EventHandler)Events[EventPageIndexChanged];
-            if (h != null) h(this, e);
-        }
+        /// <summary>Raised for each shown cell (and exported cell): set e.DisplayText to change the text.</summary>
+        public event ASPxGridViewColumnDisplayTextEventHandler CustomColumnDisplayText;
 
-        protected virtual void OnFocusedRowChanged(EventArgs e)
-        {
-            var h = (EventHandler)Events[EventFocusedRowChanged];
-            if (h != null) h(this, e);
-        }
+        /// <summary>Raised just before the grid selects its data from a data source control.</summary>
+        public event EventHandler BeforePerformDataSelect;
 
         // ----- data -----
 
@@ -235,6 +258,7 @@ namespace DevExpress.Web
             base.DataBind(); // raises DataBinding
             LoadData();
             boundByDataBind = true;
+            rebindDetailRows = true;
         }
 
         /// <summary>
@@ -248,13 +272,29 @@ namespace DevExpress.Web
             foreach (string n in fieldNames)
                 foreach (string part in (n ?? "").Split(';'))
                     if (part.Length > 0) names.Add(part);
-            DataView view = Rows;
+            DataView view = DataRows;
             if (visibleIndex < 0 || visibleIndex >= view.Count || names.Count == 0) return null;
             DataRowView row = view[visibleIndex];
             if (names.Count == 1) return GetFieldValue(row, names[0]);
             var values = new object[names.Count];
             for (int i = 0; i < values.Length; i++) values[i] = GetFieldValue(row, names[i]);
             return values;
+        }
+
+        /// <summary>GetRowValues of the row with that key value (null when no row has it).</summary>
+        public object GetRowValuesByKeyValue(object keyValue, params string[] fieldNames)
+        {
+            return GetRowValues(FindVisibleIndexByKeyValue(keyValue), fieldNames);
+        }
+
+        /// <summary>The visible index of the row with that key value (as raw value or key string), or -1.</summary>
+        public int FindVisibleIndexByKeyValue(object keyValue)
+        {
+            if (keyValue == null || KeyFieldName.Length == 0) return -1;
+            string key = keyValue as string ?? KeyString(keyValue);
+            int count = DataRows.Count;
+            for (int i = 0; i < count; i++) if (GetRowKey(i) == key) return i;
+            return -1;
         }
 
         private object GetFieldValue(DataRowView row, string fieldName)
@@ -264,20 +304,78 @@ namespace DevExpress.Web
             return row[fieldName];
         }
 
-        /// <summary>The key string of a row (see the formats at the top of this file); "" without KeyFieldName.</summary>
-        protected string GetRowKey(int visibleIndex)
+        /// <summary>The key fields of KeyFieldName ("a;b" gives a and b).</summary>
+        internal List<string> KeyFields
         {
-            if (KeyFieldName.Length == 0) return "";
-            DataView view = Rows;
-            if (visibleIndex < 0 || visibleIndex >= view.Count) return "";
-            var parts = new List<string>();
-            foreach (string f in KeyFieldName.Split(';'))
+            get
             {
-                if (f.Length == 0) continue;
-                object v = view.Table.Columns.Contains(f) ? view[visibleIndex][f] : null;
-                parts.Add(v == null || v is DBNull ? "" : Convert.ToString(v, CultureInfo.InvariantCulture));
+                var list = new List<string>();
+                foreach (string f in KeyFieldName.Split(';')) if (f.Length > 0) list.Add(f);
+                return list;
             }
+        }
+
+        private static string KeyString(object value)
+        {
+            var parts = value as object[];
+            if (parts == null) return DataSourceHelper.KeyText(value);
+            var texts = new string[parts.Length];
+            for (int i = 0; i < parts.Length; i++) texts[i] = DataSourceHelper.KeyText(parts[i]);
+            return string.Join(";", texts);
+        }
+
+        /// <summary>The key string of a row (see the formats at the top of this file); "" without KeyFieldName.</summary>
+        protected internal string GetRowKey(int visibleIndex)
+        {
+            DataView view = DataRows;
+            if (KeyFieldName.Length == 0 || visibleIndex < 0 || visibleIndex >= view.Count) return "";
+            var parts = new List<string>();
+            foreach (string f in KeyFields)
+                parts.Add(view.Table.Columns.Contains(f) ? DataSourceHelper.KeyText(view[visibleIndex][f]) : "");
             return string.Join(";", parts.ToArray());
+        }
+
+        /// <summary>The row's key value as the events give it: the raw value of a single key field, else the key string.</summary>
+        internal object GetRowKeyValue(int visibleIndex)
+        {
+            List<string> fields = KeyFields;
+            DataView view = DataRows;
+            if (visibleIndex < 0 || visibleIndex >= view.Count || fields.Count == 0) return null;
+            if (fields.Count == 1 && view.Table.Columns.Contains(fields[0])) return view[visibleIndex][fields[0]];
+            return GetRowKey(visibleIndex);
+        }
+
+        /// <summary>Keys of a row as the data events give them: each key field's raw value, by name and position.</summary>
+        internal OrderedDictionary GetRowKeys(int visibleIndex, string key)
+        {
+            var keys = new OrderedDictionary();
+            List<string> fields = KeyFields;
+            string[] parts = (key ?? "").Split(';');
+            DataView view = DataRows;
+            for (int i = 0; i < fields.Count; i++)
+            {
+                string f = fields[i];
+                if (visibleIndex >= 0 && view.Table.Columns.Contains(f)) keys[f] = view[visibleIndex][f];
+                else keys[f] = DataSourceHelper.ConvertValue(i < parts.Length ? parts[i] : null, FieldType(f));
+            }
+            return keys;
+        }
+
+        /// <summary>All fields of a row (raw values).</summary>
+        internal OrderedDictionary GetRowFieldValues(int visibleIndex)
+        {
+            var values = new OrderedDictionary();
+            DataView view = DataRows;
+            if (visibleIndex < 0 || visibleIndex >= view.Count) return values;
+            foreach (DataColumn c in view.Table.Columns) values[c.ColumnName] = view[visibleIndex][c.ColumnName];
+            return values;
+        }
+
+        /// <summary>The data type of a field (null when the data has no such field).</summary>
+        internal Type FieldType(string fieldName)
+        {
+            DataTable table = DataRows.Table;
+            return table.Columns.Contains(fieldName) ? table.Columns[fieldName].DataType : null;
         }
 
         private bool HasDataSource
@@ -286,7 +384,7 @@ namespace DevExpress.Web
         }
 
         /// <summary>The rows in display order (sorted), over all pages.</summary>
-        protected DataView Rows
+        internal DataView DataRows
         {
             get
             {
@@ -307,8 +405,8 @@ namespace DevExpress.Web
             DataTable table = null;
             if (HasDataSource)
             {
-                table = ToTable(Select());
-                dataLoaded = true; // with no source configured yet, nothing is cached
+                dataLoaded = true; // set first: handlers of BeforePerformDataSelect may read the grid
+                table = DataSourceHelper.ToTable(Select(), DataMember);
             }
             if (table == null) table = new DataTable();
             if (Columns.Count == 0 && AutoGenerateColumns)
@@ -323,12 +421,21 @@ namespace DevExpress.Web
             rows = view;
         }
 
+        /// <summary>The data source control the grid is bound to (DataSourceID, or a DataSource that is one), or null.</summary>
+        internal IDataSource DataSourceControl
+        {
+            get
+            {
+                if (dataSource != null) return dataSource as IDataSource;
+                return DataSourceID.Length > 0 ? DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxGridView") : null;
+            }
+        }
+
         private object Select()
         {
-            object source = dataSource;
-            if (source == null && DataSourceID.Length > 0) source = FindDataSourceControl();
-            var ids = source as IDataSource;
-            if (ids == null) return source;
+            IDataSource ids = DataSourceControl;
+            if (ids == null) return dataSource;
+            if (BeforePerformDataSelect != null) BeforePerformDataSelect(this, EventArgs.Empty);
             DataSourceView view = ids.GetView(DataMember);
             if (view != subscribedView)
             {
@@ -344,71 +451,6 @@ namespace DevExpress.Web
         private void OnDataSourceViewChanged(object sender, EventArgs e)
         {
             InvalidateData();
-        }
-
-        private Control FindDataSourceControl()
-        {
-            string id = DataSourceID;
-            Control found = null;
-            for (Control container = NamingContainer; found == null && container != null; container = container.NamingContainer)
-                found = container.FindControl(id);
-            if (found == null && Page != null) found = Page.FindControl(id);
-            if (found == null)
-                throw new HttpException("ASPxGridView '" + ID + "': no control with ID '" + id + "' for DataSourceID.");
-            if (!(found is IDataSource))
-                throw new HttpException("ASPxGridView '" + ID + "': DataSourceID '" + id + "' is not a data source control.");
-            return found;
-        }
-
-        private DataTable ToTable(object data)
-        {
-            if (data == null) return null;
-            var table = data as DataTable;
-            if (table != null) return table;
-            var view = data as DataView;
-            if (view != null) return view.ToTable();
-            var set = data as DataSet;
-            if (set != null)
-            {
-                if (DataMember.Length > 0 && set.Tables.Contains(DataMember)) return set.Tables[DataMember];
-                return set.Tables.Count > 0 ? set.Tables[0] : null;
-            }
-            var listSource = data as IListSource;
-            if (listSource != null) return ToTable(listSource.GetList());
-            var reader = data as IDataReader;
-            if (reader != null)
-            {
-                var t = new DataTable();
-                t.Load(reader);
-                return t;
-            }
-            var items = data as IEnumerable;
-            if (items == null) throw new InvalidOperationException("ASPxGridView '" + ID + "': unsupported DataSource type " + data.GetType().FullName + ".");
-
-            DataTable result = null;
-            PropertyDescriptorCollection props = null;
-            foreach (object item in items)
-            {
-                var drv = item as DataRowView;
-                if (drv != null)
-                {
-                    if (result == null) result = drv.Row.Table.Clone();
-                    result.ImportRow(drv.Row);
-                    continue;
-                }
-                if (result == null)
-                {
-                    result = new DataTable();
-                    props = TypeDescriptor.GetProperties(item);
-                    foreach (PropertyDescriptor p in props)
-                        result.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
-                }
-                DataRow row = result.NewRow();
-                foreach (PropertyDescriptor p in props)
-                    row[p.Name] = p.GetValue(item) ?? DBNull.Value;
-                result.Rows.Add(row);
-            }
-            return result ?? new DataTable();
         }
 
         // ----- postback -----
@@ -453,10 +495,19 @@ namespace DevExpress.Web
                     if (int.TryParse(argument, NumberStyles.Integer, CultureInfo.InvariantCulture, out n)) FocusRow(n);
                     break;
                 case "custom":
-                    OnCustomCallback(new ASPxGridViewCustomCallbackEventArgs(argument));
+                    if (CustomCallback != null) CustomCallback(this, new ASPxGridViewCustomCallbackEventArgs(argument));
                     break;
                 case "refresh":
                     InvalidateData();
+                    break;
+                case "toolbar":
+                    ClickToolbarItem(argument);
+                    break;
+                case "detail":
+                    ToggleDetailRow(argument);
+                    break;
+                default:
+                    RaiseEditCommand(command, argument);
                     break;
             }
         }
@@ -470,7 +521,7 @@ namespace DevExpress.Web
             int size = EffectivePageSize;
             int focused = FocusedRowIndex;
             if (focused >= 0 && focused / size != page) FocusedRowIndex = Math.Min(page * size, VisibleRowCount - 1);
-            OnPageIndexChanged(EventArgs.Empty);
+            if (PageIndexChanged != null) PageIndexChanged(this, EventArgs.Empty);
         }
 
         private void SortBy(string fieldName)
@@ -488,33 +539,84 @@ namespace DevExpress.Web
             if (visibleIndex >= count) visibleIndex = count - 1;
             FocusedRowIndex = visibleIndex;
             if (visibleIndex >= 0) PageIndex = visibleIndex / EffectivePageSize;
-            OnFocusedRowChanged(EventArgs.Empty);
+            if (FocusedRowChanged != null) FocusedRowChanged(this, EventArgs.Empty);
         }
 
-        // ----- view state -----
+        private void ClickToolbarItem(string name)
+        {
+            GridViewToolbarItem item = Toolbars.FindItem(name);
+            if (item == null || !item.Visible || !item.Enabled) return;
+            if (ToolbarItemClick != null) ToolbarItemClick(this, new DevExpress.Web.Data.ASPxGridViewToolbarItemClickEventArgs(item));
+            string focusedKey = GetRowKey(FocusedRowIndex);
+            switch (item.Command)
+            {
+                case GridViewToolbarCommand.New: RaiseEditCommand("addnew", ""); break;
+                case GridViewToolbarCommand.Edit: if (focusedKey.Length > 0) RaiseEditCommand("startedit", focusedKey); break;
+                case GridViewToolbarCommand.Delete: if (focusedKey.Length > 0) RaiseEditCommand("delete", focusedKey); break;
+                case GridViewToolbarCommand.Refresh: InvalidateData(); break;
+                case GridViewToolbarCommand.Update: RaiseEditCommand(SaveCommand, EditingKey ?? ""); break;
+                case GridViewToolbarCommand.Cancel: CancelEdit(); break;
+            }
+        }
+
+        /// <summary>The text of a cell: the column's format of the value, then CustomColumnDisplayText.</summary>
+        internal string GetCellText(GridViewDataColumn column, int visibleIndex, object value)
+        {
+            string text = column.FormatValue(value, this);
+            if (CustomColumnDisplayText == null) return text;
+            var e = new ASPxGridViewColumnDisplayTextEventArgs(column, visibleIndex, value is DBNull ? null : value, text);
+            CustomColumnDisplayText(this, e);
+            return e.DisplayText ?? "";
+        }
+
+        // ----- life cycle and view state -----
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            EnsureDetailContainers(false);
+            EnsureEditors();
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            // Rows selected from a data source control before the postback's events ran may be stale: select again.
+            if (dataLoaded && !boundByDataBind && dataSource == null && DataSourceID.Length > 0) InvalidateData();
+            if (!Visible) return;
+            DataView unused = DataRows;
+            RaiseHtmlRowCreated();
+            EnsureDetailContainers(true);
+            EnsureEditors();
+            EnsureDataItemContainers();
+        }
 
         protected override void TrackViewState()
         {
             base.TrackViewState();
             if (columns != null) ((IStateManager)columns).TrackViewState();
+            if (toolbars != null) ((IStateManager)toolbars).TrackViewState();
         }
 
         protected override object SaveViewState()
         {
             object baseState = base.SaveViewState();
             object columnsState = columns == null ? null : ((IStateManager)columns).SaveViewState();
-            return baseState == null && columnsState == null ? null : new Pair(baseState, columnsState);
+            object toolbarsState = toolbars == null ? null : ((IStateManager)toolbars).SaveViewState();
+            if (baseState == null && columnsState == null && toolbarsState == null) return null;
+            return new Triplet(baseState, columnsState, toolbarsState);
         }
 
         protected override void LoadViewState(object savedState)
         {
-            var pair = savedState as Pair;
-            if (pair == null) { base.LoadViewState(savedState); return; }
-            base.LoadViewState(pair.First);
-            if (pair.Second != null) ((IStateManager)Columns).LoadViewState(pair.Second);
+            var state = savedState as Triplet;
+            if (state == null) { base.LoadViewState(savedState); return; }
+            base.LoadViewState(state.First);
+            if (state.Second != null) ((IStateManager)Columns).LoadViewState(state.Second);
+            if (state.Third != null) ((IStateManager)Toolbars).LoadViewState(state.Third);
+            // The detail rows come back before their saved state is handed to the children.
+            EnsureDetailContainers(false, true);
         }
-
-        // ----- rendering -----
 
         private int EffectivePageSize
         {
@@ -525,23 +627,18 @@ namespace DevExpress.Web
             }
         }
 
-        protected override string ClientTypeName { get { return "grid"; } }
-
-        protected override void AddClientOptions(IDictionary<string, object> options)
+        /// <summary>First and last+1 visible index of the shown page.</summary>
+        internal void GetPageRange(out int start, out int end)
         {
-            options["callbackPrefix"] = "custom|";
-        }
-
-        protected override void OnPreRender(EventArgs e)
-        {
-            base.OnPreRender(e);
-            // Rows selected from a data source control before the postback's events ran may be stale: select again.
-            if (dataLoaded && !boundByDataBind && dataSource == null && DataSourceID.Length > 0) InvalidateData();
-            if (Visible) { DataView unused = Rows; }
+            int count = DataRows.Count;
+            int size = EffectivePageSize;
+            int page = Math.Max(0, Math.Min(PageIndex, PageCount - 1));
+            start = (int)Math.Min((long)page * size, count);
+            end = (int)Math.Min((long)start + size, count);
         }
 
         /// <summary>The columns shown, in display order.</summary>
-        protected List<GridViewColumn> GetVisibleColumns()
+        protected internal List<GridViewColumn> GetVisibleColumns()
         {
             var list = new List<KeyValuePair<int, GridViewColumn>>();
             int position = 0;
@@ -556,133 +653,6 @@ namespace DevExpress.Web
             var ordered = new List<GridViewColumn>();
             foreach (var kv in list) ordered.Add(kv.Value);
             return ordered;
-        }
-
-        /// <summary>The text of one cell (hook for display-text events later).</summary>
-        protected virtual string GetCellText(GridViewDataColumn column, int visibleIndex, object value)
-        {
-            if (value == null || value is DBNull) return "";
-            return Convert.ToString(value, CultureInfo.CurrentCulture);
-        }
-
-        protected override void AddAttributesToRender(HtmlTextWriter writer)
-        {
-            base.AddAttributesToRender(writer);
-            if (CssClass.Length == 0) writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgv");
-        }
-
-        protected override void RenderContents(HtmlTextWriter writer)
-        {
-            DataView view = Rows;
-            List<GridViewColumn> visibleColumns = GetVisibleColumns();
-            int count = view.Count;
-            int size = EffectivePageSize;
-            int pageCount = PageCount;
-            int page = Math.Max(0, Math.Min(PageIndex, pageCount - 1));
-            int start = (int)Math.Min((long)page * size, count);
-            int end = (int)Math.Min((long)start + size, count);
-            int focused = FocusedRowIndex;
-            string uid = Json.QuoteForAttribute(UniqueID);
-            string cid = Json.QuoteForAttribute(ClientID);
-
-            writer.AddAttribute(HtmlTextWriterAttribute.Type, "hidden");
-            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_FR");
-            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
-            writer.AddAttribute(HtmlTextWriterAttribute.Value, focused.ToString(CultureInfo.InvariantCulture));
-            writer.RenderBeginTag(HtmlTextWriterTag.Input);
-            writer.RenderEndTag();
-
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvTable");
-            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_DXMainTable");
-            writer.RenderBeginTag(HtmlTextWriterTag.Table);
-
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvHeader");
-            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-            foreach (GridViewColumn column in visibleColumns)
-            {
-                var dataColumn = column as GridViewDataColumn;
-                if (!column.Width.IsEmpty) writer.AddStyleAttribute(HtmlTextWriterStyle.Width, column.Width.ToString(CultureInfo.InvariantCulture));
-                bool sortable = SettingsBehavior.AllowSort && dataColumn != null && dataColumn.FieldName.Length > 0;
-                if (sortable)
-                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "dxs.post(" + uid + "," + Json.QuoteForAttribute("sort|" + dataColumn.FieldName) + ");return false;");
-                writer.RenderBeginTag(HtmlTextWriterTag.Th);
-                writer.WriteEncodedText(column.GetDisplayCaption());
-                if (sortable && dataColumn.FieldName == SortFieldName)
-                    writer.Write(SortDescending ? " &#9660;" : " &#9650;");
-                writer.RenderEndTag();
-            }
-            writer.RenderEndTag();
-
-            for (int i = start; i < end; i++)
-            {
-                writer.AddAttribute(HtmlTextWriterAttribute.Class, i == focused ? "dxgvDataRow dxgvFocusedRow" : "dxgvDataRow");
-                writer.AddAttribute("data-vi", i.ToString(CultureInfo.InvariantCulture));
-                if (KeyFieldName.Length > 0) writer.AddAttribute("data-key", GetRowKey(i));
-                writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "dxs.rowClick(" + cid + "," + i.ToString(CultureInfo.InvariantCulture) + ")");
-                writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-                DataRowView row = view[i];
-                foreach (GridViewColumn column in visibleColumns)
-                {
-                    writer.RenderBeginTag(HtmlTextWriterTag.Td);
-                    var dataColumn = column as GridViewDataColumn;
-                    if (dataColumn != null && dataColumn.FieldName.Length > 0 && view.Table.Columns.Contains(dataColumn.FieldName))
-                        writer.WriteEncodedText(GetCellText(dataColumn, i, row[dataColumn.FieldName]));
-                    writer.RenderEndTag();
-                }
-                writer.RenderEndTag();
-            }
-
-            if (count == 0)
-            {
-                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
-                writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-                writer.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(1, visibleColumns.Count).ToString(CultureInfo.InvariantCulture));
-                writer.RenderBeginTag(HtmlTextWriterTag.Td);
-                writer.WriteEncodedText("No data to display");
-                writer.RenderEndTag();
-                writer.RenderEndTag();
-            }
-            writer.RenderEndTag(); // table
-
-            if (pageCount > 1) RenderPager(writer, uid, page, pageCount);
-        }
-
-        private void RenderPager(HtmlTextWriter writer, string uid, int page, int pageCount)
-        {
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvPager");
-            writer.RenderBeginTag(HtmlTextWriterTag.Div);
-            if (page > 0) RenderPageLink(writer, uid, page - 1, "\u2039", "prev");
-            int first = Math.Max(0, page - 4), last = Math.Min(pageCount - 1, page + 4);
-            if (first > 0) { RenderPageLink(writer, uid, 0, "1", null); if (first > 1) writer.Write("&hellip;"); }
-            for (int p = first; p <= last; p++)
-            {
-                if (p == page)
-                {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvPagerCurrent");
-                    writer.RenderBeginTag(HtmlTextWriterTag.B);
-                    writer.Write((p + 1).ToString(CultureInfo.InvariantCulture));
-                    writer.RenderEndTag();
-                }
-                else RenderPageLink(writer, uid, p, (p + 1).ToString(CultureInfo.InvariantCulture), null);
-            }
-            if (last < pageCount - 1)
-            {
-                if (last < pageCount - 2) writer.Write("&hellip;");
-                RenderPageLink(writer, uid, pageCount - 1, pageCount.ToString(CultureInfo.InvariantCulture), null);
-            }
-            if (page < pageCount - 1) RenderPageLink(writer, uid, page + 1, "\u203A", "next");
-            writer.RenderEndTag();
-        }
-
-        private static void RenderPageLink(HtmlTextWriter writer, string uid, int page, string text, string cssClass)
-        {
-            writer.AddAttribute(HtmlTextWriterAttribute.Href, "#");
-            if (cssClass != null) writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvPager_" + cssClass);
-            writer.AddAttribute(HtmlTextWriterAttribute.Onclick,
-                "dxs.post(" + uid + "," + Json.QuoteForAttribute("page|" + page.ToString(CultureInfo.InvariantCulture)) + ");return false;");
-            writer.RenderBeginTag(HtmlTextWriterTag.A);
-            writer.WriteEncodedText(text);
-            writer.RenderEndTag();
         }
     }
 }

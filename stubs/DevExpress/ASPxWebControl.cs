@@ -17,6 +17,7 @@ namespace DevExpress.Web
     {
         private Dictionary<string, object> jsProperties;
         private ClientSideEvents clientSideEvents;
+        private bool focusRequested;
 
         protected ASPxWebControl() : base(HtmlTextWriterTag.Div) { }
         protected ASPxWebControl(HtmlTextWriterTag tag) : base(tag) { }
@@ -76,6 +77,12 @@ namespace DevExpress.Web
             if (context.ApplicationInstance != null) context.ApplicationInstance.CompleteRequest();
         }
 
+        /// <summary>Puts the input focus on the control when the page has loaded in the browser.</summary>
+        public override void Focus()
+        {
+            focusRequested = true;
+        }
+
         /// <summary>Short client type name used by the client script ("label", "textbox", "button", "callbackpanel", "grid").</summary>
         protected virtual string ClientTypeName { get { return "control"; } }
 
@@ -119,6 +126,7 @@ namespace DevExpress.Web
             bool callback = IsCallback;
             options["callback"] = callback;
             if (callback) options["command"] = CallbackArgument;
+            if (focusRequested) options["focus"] = true;
             AddClientOptions(options);
             return options;
         }

@@ -42,7 +42,14 @@ namespace DevExpress.Web
             ".dxgv th,.dxgv td{border:1px solid #ccc;padding:3px 6px}" +
             ".dxgv th{background:#eee;cursor:pointer}" +
             ".dxgv tr.dxgvFocusedRow td{background:#cfe2f7}" +
-            ".dxgvPager a,.dxgvPager span{margin:0 3px}";
+            ".dxgvPager a,.dxgvPager span{margin:0 3px}" +
+            ".dxgvToolbar{margin:2px 0}.dxgvToolbar a{display:inline-block;margin:0 2px;padding:2px 8px;border:1px solid #bbb;background:#f4f4f4;text-decoration:none}" +
+            ".dxgvDisabled{opacity:.5}.dxgvEditForm td{border:0}.dxeError,.dxgvRowError{color:#c00}" +
+            ".dxpc{position:fixed;z-index:1001;top:50%;left:50%;transform:translate(-50%,-50%);background:#fff;border:1px solid #888;min-width:320px;box-shadow:0 2px 12px #0004}" +
+            ".dxpcHeader{background:#eee;padding:4px 8px;font-weight:bold}.dxpcClose{float:left;text-decoration:none}.dxpcContent{padding:8px}" +
+            ".dxpcModal{position:fixed;z-index:1000;inset:0;background:#0003}" +
+            ".dxtv ul{list-style:none;padding-inline-start:16px;margin:0}.dxtvBtn{display:inline-block;width:1.2em}.dxtvSelected{font-weight:bold}" +
+            ".dxflCaption{padding:3px 6px;white-space:nowrap}.dxflGroup{margin:4px 0}";
 
         /// <summary>Called from OnPreRender: the script block, and ASP.NET's __doPostBack (needed by every postback the script makes).</summary>
         public static void RegisterCommonScript(Control control)

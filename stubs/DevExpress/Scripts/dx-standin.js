@@ -76,34 +76,131 @@
     };
 
     // Editors, labels and buttons.
+    // The element that holds an editor's value: the input itself, or the inner input/select (id + '_I').
+    P.GetInputElement = function () {
+        return d.getElementById(this.id + '_I') || this.GetMainElement();
+    };
+
     P.GetText = function () {
-        var el = this.GetMainElement();
+        var el = this.GetInputElement();
         if (!el) return '';
+        if (el.tagName === 'SELECT') return el.selectedIndex >= 0 ? el.options[el.selectedIndex].text : '';
         return el.tagName === 'INPUT' || el.tagName === 'TEXTAREA' ? el.value : (el.textContent || '');
     };
 
     P.SetText = function (text) {
-        var el = this.GetMainElement();
+        var el = this.GetInputElement();
         if (!el) return;
         text = text == null ? '' : String(text);
+        if (el.tagName === 'SELECT') {
+            for (var i = 0; i < el.options.length; i++) if (el.options[i].text === text) { el.selectedIndex = i; return; }
+            return;
+        }
         if (el.tagName === 'INPUT' || el.tagName === 'TEXTAREA') el.value = text; else el.textContent = text;
     };
 
     P.GetValue = function () {
+        var el = this.GetInputElement();
+        if (this.type === 'checkbox') return !!(el && el.checked);
+        if (this.type === 'radiolist') {
+            var r = this.GetMainElement().querySelectorAll('input[type=radio]');
+            for (var i = 0; i < r.length; i++) if (r[i].checked) return r[i].value;
+            return null;
+        }
+        if (this.type === 'combobox') return el && el.value !== '' ? el.value : null;
         var t = this.GetText();
         return this.type === 'textbox' && t === '' ? null : t;
     };
 
-    P.SetValue = function (value) { this.SetText(value); };
+    P.SetValue = function (value) {
+        var el = this.GetInputElement();
+        var v = value == null ? '' : String(value);
+        if (this.type === 'checkbox') { if (el) el.checked = !!value; return; }
+        if (this.type === 'radiolist') {
+            var r = this.GetMainElement().querySelectorAll('input[type=radio]');
+            for (var i = 0; i < r.length; i++) r[i].checked = r[i].value === v;
+            return;
+        }
+        if (this.type === 'combobox') {
+            if (!el) return;
+            for (var j = 0; j < el.options.length; j++) if (el.options[j].value === v) { el.selectedIndex = j; return; }
+            var o = d.createElement('option');
+            o.value = v; o.text = v;
+            el.appendChild(o);
+            el.value = v;
+            return;
+        }
+        this.SetText(value);
+    };
+
+    P.GetChecked = function () { return this.GetValue() === true; };
+    P.SetChecked = function (checked) { this.SetValue(!!checked); };
+
+    // Combo box / radio list: index among the items (the combo's empty placeholder option does not count).
+    P.GetSelectedIndex = function () {
+        var el = this.GetInputElement();
+        if (this.type === 'radiolist') {
+            var r = this.GetMainElement().querySelectorAll('input[type=radio]');
+            for (var i = 0; i < r.length; i++) if (r[i].checked) return i;
+            return -1;
+        }
+        if (!el || el.tagName !== 'SELECT' || el.value === '') return -1;
+        var offset = el.options.length && el.options[0].value === '' ? 1 : 0;
+        return el.selectedIndex - offset;
+    };
+
+    P.SetSelectedIndex = function (index) {
+        var el = this.GetInputElement();
+        if (this.type === 'radiolist') {
+            var r = this.GetMainElement().querySelectorAll('input[type=radio]');
+            for (var i = 0; i < r.length; i++) r[i].checked = i === index;
+            return;
+        }
+        if (!el || el.tagName !== 'SELECT') return;
+        var offset = el.options.length && el.options[0].value === '' ? 1 : 0;
+        el.selectedIndex = index < 0 ? (offset ? 0 : -1) : index + offset;
+    };
 
     P.Focus = function () {
-        var el = this.GetMainElement();
+        var el = this.GetInputElement();
         if (el && el.focus) el.focus();
     };
 
+    // Hidden field: the values are a JSON object in the hidden input.
+    function hfRead(c) {
+        var el = c.GetMainElement();
+        try { return el && el.value ? JSON.parse(el.value) : {}; } catch (e) { return {}; }
+    }
+    function hfWrite(c, values) {
+        var el = c.GetMainElement();
+        if (el) el.value = JSON.stringify(values);
+    }
+    P.Get = function (key) { var v = hfRead(this)[key]; return v === undefined ? null : v; };
+    P.Set = function (key, value) { var v = hfRead(this); v[key] = value; hfWrite(this, v); };
+    P.Contains = function (key) { return Object.prototype.hasOwnProperty.call(hfRead(this), key); };
+    P.Remove = function (key) { var v = hfRead(this); delete v[key]; hfWrite(this, v); };
+    P.Clear = function () { hfWrite(this, {}); };
+
+    // Popup: shown state goes to the hidden input id + '_S', posted with the next postback.
+    P.Show = function () { setPopup(this, true); };
+    P.Hide = function () { setPopup(this, false); };
+    P.IsVisible = function () { return this.GetVisible(); };
+    function setPopup(c, visible) {
+        var el = c.GetMainElement(), m = d.getElementById(c.id + '_M'), s = d.getElementById(c.id + '_S');
+        if (el) el.style.display = visible ? '' : 'none';
+        if (m) m.style.display = visible ? '' : 'none';
+        if (s) s.value = visible ? '1' : '0';
+        c.RaiseEvent(visible ? 'Shown' : 'CloseUp', {});
+    }
+
+    // Upload control: posts the form (with the chosen file) to the control.
+    P.Upload = function () { post(this.uniqueID, 'upload'); };
+
     // Callback panel: posts arg as is. Grid: posts 'custom|' + arg (options.callbackPrefix).
     P.PerformCallback = function (arg) {
-        post(this.uniqueID, (this.options.callbackPrefix || '') + (arg == null ? '' : String(arg)));
+        var command = (this.options.callbackPrefix || '') + (arg == null ? '' : String(arg));
+        this.RaiseEvent('BeginCallback', { command: command });
+        post(this.uniqueID, command);
     };
 
     // Button.
@@ -146,12 +243,29 @@
     P.GotoPage = function (pageIndex) { post(this.uniqueID, 'page|' + pageIndex); };
     P.SortBy = function (fieldName) { post(this.uniqueID, 'sort|' + fieldName); };
     P.Refresh = function () { post(this.uniqueID, 'refresh'); };
+    P.AddNewRow = function () { post(this.uniqueID, 'addnew'); };
+    P.StartEditRow = function (visibleIndex) { this.StartEditRowByKey(this.GetRowKey(visibleIndex)); };
+    P.StartEditRowByKey = function (key) { if (key != null) post(this.uniqueID, 'startedit|' + key); };
+    P.UpdateEdit = function () {
+        var o = this.options;
+        post(this.uniqueID, o.saveCommand === 'update' ? 'update|' + o.editKey : o.saveCommand);
+    };
+    P.CancelEdit = function () { post(this.uniqueID, 'canceledit'); };
+    P.DeleteRow = function (visibleIndex) { this.DeleteRowByKey(this.GetRowKey(visibleIndex)); };
+    P.DeleteRowByKey = function (key) { if (key != null) post(this.uniqueID, 'delete|' + key); };
+    P.IsEditing = function () { return !!this.options.isEditing; };
+    P.IsNewRowEditing = function () { return !!this.options.isNew; };
 
     function start() {
         if (started) return;
         started = true;
         var i, c, redirect = null;
         for (i = 0; i < list.length; i++) list[i].RaiseEvent('Init', {});
+        for (i = 0; i < list.length; i++) if (list[i].options.focus) list[i].Focus();
+        for (i = 0; i < list.length; i++) {
+            var u = list[i].options.uploaded;
+            if (u) list[i].RaiseEvent('FileUploadComplete', { callbackData: u.callbackData, isValid: u.isValid, errorText: u.errorText });
+        }
         for (i = 0; i < list.length; i++) {
             c = list[i];
             if (c.options.callback && c.events.EndCallback) {
@@ -191,12 +305,61 @@
             var c = all[id];
             if (c) c.RaiseEvent('ValueChanged', {});
         },
-        // Grid row click: focuses the row (client side; posted with the next postback).
+        // Editor keydown: runs ClientSideEvents.KeyDown with e.htmlEvent.
+        keyDown: function (id, ev) {
+            var c = all[id];
+            if (c) c.RaiseEvent('KeyDown', { htmlEvent: ev });
+            return !ev.defaultPrevented;
+        },
+        // Grid row click: focuses the row (client side, posted with the next postback; at once with focusOnServer).
         rowClick: function (id, visibleIndex) {
             var c = all[id];
             if (!c) return;
+            var changed = c.GetFocusedRowIndex() !== visibleIndex;
             c.SetFocusedRowIndex(visibleIndex);
+            if (!changed) return;
             c.RaiseEvent('FocusedRowChanged', {});
+            if (c.options.focusOnServer) post(c.uniqueID, 'focus|' + visibleIndex);
+        },
+        rowDblClick: function (id, visibleIndex) {
+            var c = all[id];
+            if (c) c.RaiseEvent('RowDblClick', { visibleIndex: visibleIndex });
+        },
+        // Grid toolbar item: ClientSideEvents.ToolbarItemClick may keep it on the client (e.processOnServer = false).
+        toolbarClick: function (id, name) {
+            var c = all[id];
+            if (!c) return false;
+            var e = c.RaiseEvent('ToolbarItemClick', { item: { name: name }, processOnServer: true, usePostBack: true });
+            if (e.processOnServer) post(c.uniqueID, 'toolbar|' + name);
+            return false;
+        },
+        // Tree view node: ClientSideEvents.NodeClick gets e.node; posts "node|name" when the server handles clicks.
+        nodeClick: function (id, name, text) {
+            var c = all[id];
+            if (!c) return;
+            var e = c.RaiseEvent('NodeClick', {
+                node: { name: name, text: text, GetText: function () { return text; }, GetName: function () { return name; } },
+                processOnServer: !!c.options.nodeClickOnServer
+            });
+            if (e.processOnServer) post(c.uniqueID, 'node|' + name);
+        },
+        // Combo box filter box: Enter posts "filter|text".
+        comboFilter: function (id, ev, minLength) {
+            if ((ev.keyCode || ev.which) !== 13) return true;
+            var c = all[id], f = d.getElementById(id + '_F');
+            if (c && f && f.value.length >= minLength) post(c.uniqueID, 'filter|' + f.value);
+            return false;
+        }
+    };
+
+    // The helpers markup scripts use with DevExpress editors.
+    w.ASPxClientUtils = w.ASPxClientUtils || {
+        GetKeyCode: function (ev) { return ev ? (ev.keyCode || ev.which || 0) : 0; },
+        PreventEvent: function (ev) { if (ev && ev.preventDefault) ev.preventDefault(); return false; },
+        PreventEventAndBubble: function (ev) {
+            if (ev && ev.preventDefault) ev.preventDefault();
+            if (ev && ev.stopPropagation) ev.stopPropagation();
+            return false;
         }
     };
 })(window, document);

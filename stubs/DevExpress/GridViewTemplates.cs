@@ -1,0 +1,308 @@
+// Stand-in for the DevExpress ASP.NET controls: the grid's templates, detail rows and row events (Templates.DetailRow,
+// DetailRows, the template containers, HtmlRowCreated, FindDetailRowTemplateControl, ...).
+//
+// Markup:
+//   <dx:ASPxGridView ID="ASPxGridView1" runat="server" KeyFieldName="id" ...>
+//     <SettingsDetail ShowDetailRow="True" AllowOnlyOneMasterRowExpanded="False" />
+//     <Templates>
+//       <DetailRow>
+//         <dx:ASPxGridView ID="ASPxGridView2" runat="server" DataSourceID="SqlDataSource2" KeyFieldName="id"
+//             OnBeforePerformDataSelect="detailGrid_DataSelect"> ... </dx:ASPxGridView>
+//       </DetailRow>
+//     </Templates>
+//   </dx:ASPxGridView>
+// A detail row is shown under each expanded row ("detail|key" toggles it): the template is instantiated in a
+// GridViewDetailRowTemplateContainer (a naming container whose DataItem is the master row, so <%# Eval("x") %> works),
+// data-bound once when the row is expanded, and rebuilt from view state on later postbacks before the page loads, so
+// the nested controls keep their state and raise their own events. In the template, ASPxGridView.GetDetailRowKeyValue(c)
+// and the nested grid's GetMasterRowKeyValue() give the master row's key value.
+// A column's DataItemTemplate is instantiated (for the rows of the shown page, at PreRender) in a
+// GridViewDataItemTemplateContainer; those controls show data but do not post events of their own.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Globalization;
+using System.Text;
+using System.Web.UI;
+
+namespace DevExpress.Web
+{
+    [ParseChildren(true)]
+    public class GridViewTemplates
+    {
+        [Browsable(false), PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridViewDetailRowTemplateContainer))]
+        public ITemplate DetailRow { get; set; }
+
+        public override string ToString() { return string.Empty; }
+    }
+
+    /// <summary>Base of the template containers: the grid, the row (visible index, key value) and the row as DataItem.</summary>
+    public abstract class GridViewBaseRowTemplateContainer : Control, INamingContainer, IDataItemContainer
+    {
+        internal GridViewBaseRowTemplateContainer(ASPxGridView grid, string key)
+        {
+            Grid = grid;
+            Key = key;
+            // ClientIDs follow the UniqueID (no row-index suffix), so they stay the same while the row moves.
+            ClientIDMode = ClientIDMode.AutoID;
+        }
+
+        public ASPxGridView Grid { get; private set; }
+
+        /// <summary>The row's key string.</summary>
+        internal string Key { get; private set; }
+
+        /// <summary>The row's visible index now (-1 once the row is gone).</summary>
+        public int VisibleIndex { get { return Grid.FindVisibleIndexByKeyValue(Key); } }
+
+        public object KeyValue
+        {
+            get
+            {
+                int i = VisibleIndex;
+                return i < 0 ? Key : Grid.GetRowKeyValue(i);
+            }
+        }
+
+        /// <summary>The row (DataRowView), for Eval.</summary>
+        public object DataItem
+        {
+            get
+            {
+                int i = VisibleIndex;
+                return i < 0 ? null : Grid.DataRows[i];
+            }
+        }
+
+        int IDataItemContainer.DataItemIndex { get { return VisibleIndex; } }
+        int IDataItemContainer.DisplayIndex { get { return VisibleIndex; } }
+    }
+
+    public class GridViewDetailRowTemplateContainer : GridViewBaseRowTemplateContainer
+    {
+        internal GridViewDetailRowTemplateContainer(ASPxGridView grid, string key) : base(grid, key) { }
+    }
+
+    public class GridViewDataItemTemplateContainer : GridViewBaseRowTemplateContainer
+    {
+        internal GridViewDataItemTemplateContainer(ASPxGridView grid, string key, GridViewDataColumn column) : base(grid, key) { Column = column; }
+
+        public GridViewDataColumn Column { get; private set; }
+    }
+
+    /// <summary>The grid's DetailRows: which rows show their detail row.</summary>
+    public class GridViewDetailRows
+    {
+        private readonly ASPxGridView grid;
+
+        internal GridViewDetailRows(ASPxGridView grid) { this.grid = grid; }
+
+        public void ExpandRowByKey(object keyValue)
+        {
+            int i = grid.FindVisibleIndexByKeyValue(keyValue);
+            if (i >= 0) grid.SetExpanded(grid.GetRowKey(i), true);
+        }
+
+        public void CollapseAllRows() { grid.ExpandedKeys = new List<string>(); }
+    }
+
+    public partial class ASPxGridView
+    {
+        private GridViewTemplates templates;
+        private GridViewDetailRows detailRows;
+        private readonly List<GridViewDetailRowTemplateContainer> detailContainers = new List<GridViewDetailRowTemplateContainer>();
+        private readonly Dictionary<string, GridViewDataItemTemplateContainer> dataItemContainers = new Dictionary<string, GridViewDataItemTemplateContainer>();
+        private bool rebindDetailRows;
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
+        public GridViewTemplates Templates
+        {
+            get { return templates ?? (templates = new GridViewTemplates()); }
+        }
+
+        [Browsable(false)]
+        public GridViewDetailRows DetailRows
+        {
+            get { return detailRows ?? (detailRows = new GridViewDetailRows(this)); }
+        }
+
+        /// <summary>Raised for each shown row with a detail button: ButtonState = Hidden hides it.</summary>
+        public event ASPxGridViewDetailRowButtonEventHandler DetailRowGetButtonVisibility;
+
+        /// <summary>Raised by "detail|key".</summary>
+        public event ASPxGridViewDetailRowEventHandler DetailRowExpandedChanged;
+
+        /// <summary>Raised at PreRender for each row of the shown page (e.g. to expand its detail row).</summary>
+        public event ASPxGridViewTableRowEventHandler HtmlRowCreated;
+
+        /// <summary>Raised as each data row is written.</summary>
+        public event ASPxGridViewTableRowEventHandler HtmlRowPrepared;
+
+        /// <summary>Raised as each data cell is written.</summary>
+        public event ASPxGridViewTableDataCellEventHandler HtmlDataCellPrepared;
+
+        /// <summary>The key strings of the expanded rows, in the order they were expanded.</summary>
+        internal List<string> ExpandedKeys
+        {
+            get { return new List<string>((ViewState["Expanded"] as string[]) ?? new string[0]); }
+            set { ViewState["Expanded"] = value.ToArray(); }
+        }
+
+        internal bool IsExpanded(string key) { return Array.IndexOf((ViewState["Expanded"] as string[]) ?? new string[0], key) >= 0; }
+
+        internal void SetExpanded(string key, bool expanded)
+        {
+            List<string> keys = ExpandedKeys;
+            if (expanded)
+            {
+                if (SettingsDetail.AllowOnlyOneMasterRowExpanded) keys.Clear();
+                if (!keys.Contains(key)) keys.Add(key);
+            }
+            else keys.Remove(key);
+            ExpandedKeys = keys;
+        }
+
+        private void ToggleDetailRow(string key)
+        {
+            int visibleIndex = FindVisibleIndexByKeyValue(key);
+            if (visibleIndex < 0 || !SettingsDetail.ShowDetailRow) return;
+            bool expand = !IsExpanded(key);
+            SetExpanded(key, expand);
+            if (DetailRowExpandedChanged != null) DetailRowExpandedChanged(this, new ASPxGridViewDetailRowEventArgs(visibleIndex, expand));
+        }
+
+        /// <summary>A control ID made from a key (letters and digits kept, anything else as _hex).</summary>
+        private static string KeyId(string prefix, string key)
+        {
+            var sb = new StringBuilder(prefix);
+            foreach (char c in key)
+            {
+                if (c < 128 && char.IsLetterOrDigit(c)) sb.Append(c);
+                else sb.Append('_').Append(((int)c).ToString("x", CultureInfo.InvariantCulture));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Makes the detail containers match the expanded rows. From LoadViewState (restore) they are only rebuilt, their
+        /// state follows; otherwise new ones are data-bound. At PreRender (prune) keys of rows that are gone are dropped,
+        /// and after the grid's DataBind() every container is bound again.
+        /// </summary>
+        private void EnsureDetailContainers(bool prune, bool restore = false)
+        {
+            bool enabled = SettingsDetail.ShowDetailRow && Templates.DetailRow != null;
+            List<string> keys = enabled ? ExpandedKeys : new List<string>();
+            if (prune && keys.RemoveAll(k => FindVisibleIndexByKeyValue(k) < 0) > 0) ExpandedKeys = keys;
+            foreach (GridViewDetailRowTemplateContainer c in detailContainers.ToArray())
+            {
+                if (keys.Contains(c.Key)) continue;
+                Controls.Remove(c);
+                detailContainers.Remove(c);
+            }
+            var created = new List<GridViewDetailRowTemplateContainer>();
+            foreach (string key in keys)
+            {
+                if (detailContainers.Exists(c => c.Key == key)) continue;
+                var container = new GridViewDetailRowTemplateContainer(this, key) { ID = KeyId("DXDR_", key) };
+                Templates.DetailRow.InstantiateIn(container);
+                Controls.AddAt(detailContainers.Count, container);
+                detailContainers.Add(container);
+                if (!restore) { container.DataBind(); created.Add(container); }
+            }
+            if (prune && rebindDetailRows)
+            {
+                rebindDetailRows = false;
+                foreach (GridViewDetailRowTemplateContainer c in detailContainers) if (!created.Contains(c)) c.DataBind();
+            }
+        }
+
+        internal GridViewDetailRowTemplateContainer GetDetailContainer(string key)
+        {
+            return detailContainers.Find(c => c.Key == key);
+        }
+
+        /// <summary>The control with that ID in the detail row of the row (null when the row is not expanded).</summary>
+        public Control FindDetailRowTemplateControl(int visibleIndex, string id)
+        {
+            string key = GetRowKey(visibleIndex);
+            if (key.Length == 0 || !IsExpanded(key)) return null;
+            GridViewDetailRowTemplateContainer container = GetDetailContainer(key);
+            if (container == null) { EnsureDetailContainers(false); container = GetDetailContainer(key); }
+            return container == null ? null : container.FindControl(id);
+        }
+
+        /// <summary>The key value of the master row whose detail row holds the control, or null.</summary>
+        public static object GetDetailRowKeyValue(Control control)
+        {
+            for (Control c = control; c != null; c = c.Parent)
+            {
+                var container = c as GridViewDetailRowTemplateContainer;
+                if (container != null) return container.KeyValue;
+            }
+            return null;
+        }
+
+        /// <summary>For a grid inside a detail row: the master row's key value; else null.</summary>
+        public object GetMasterRowKeyValue() { return GetDetailRowKeyValue(Parent); }
+
+        /// <summary>Collapses the group rows; this grid does not group, so there are none.</summary>
+        public void CollapseAll() { }
+
+        private void RaiseHtmlRowCreated()
+        {
+            if (HtmlRowCreated == null) return;
+            int start, end;
+            GetPageRange(out start, out end);
+            for (int i = start; i < end; i++) HtmlRowCreated(this, new ASPxGridViewTableRowEventArgs(this, i, GetRowKeyValue(i)));
+        }
+
+        /// <summary>Instantiates the DataItemTemplates of the shown page's rows (again, for the current data).</summary>
+        private void EnsureDataItemContainers()
+        {
+            foreach (GridViewDataItemTemplateContainer c in dataItemContainers.Values) Controls.Remove(c);
+            dataItemContainers.Clear();
+            int start, end;
+            GetPageRange(out start, out end);
+            for (int columnIndex = 0; columnIndex < Columns.Count; columnIndex++)
+            {
+                var column = Columns[columnIndex] as GridViewDataColumn;
+                if (column == null || column.DataItemTemplate == null) continue;
+                for (int i = start; i < end; i++)
+                {
+                    string key = GetRowKey(i);
+                    var container = new GridViewDataItemTemplateContainer(this, key, column)
+                    {
+                        ID = "DXCT" + i.ToString(CultureInfo.InvariantCulture) + "_" + columnIndex.ToString(CultureInfo.InvariantCulture),
+                        EnableViewState = false,
+                    };
+                    column.DataItemTemplate.InstantiateIn(container);
+                    Controls.Add(container);
+                    dataItemContainers[i.ToString(CultureInfo.InvariantCulture) + "|" + columnIndex.ToString(CultureInfo.InvariantCulture)] = container;
+                    container.DataBind();
+                }
+            }
+        }
+
+        internal GridViewDataItemTemplateContainer GetDataItemContainer(int visibleIndex, GridViewDataColumn column)
+        {
+            GridViewDataItemTemplateContainer container;
+            string id = visibleIndex.ToString(CultureInfo.InvariantCulture) + "|" + Columns.IndexOf(column).ToString(CultureInfo.InvariantCulture);
+            return dataItemContainers.TryGetValue(id, out container) ? container : null;
+        }
+
+        /// <summary>The control with that ID in a cell's DataItemTemplate (rows of the shown page), or null.</summary>
+        public Control FindRowCellTemplateControl(int visibleIndex, GridViewDataColumn column, string id)
+        {
+            if (column == null || column.DataItemTemplate == null) return null;
+            if (dataItemContainers.Count == 0) EnsureDataItemContainers();
+            GridViewDataItemTemplateContainer container = GetDataItemContainer(visibleIndex, column);
+            return container == null ? null : container.FindControl(id);
+        }
+
+        public Control FindRowCellTemplateControlByKey(object keyValue, GridViewDataColumn column, string id)
+        {
+            return FindRowCellTemplateControl(FindVisibleIndexByKeyValue(keyValue), column, id);
+        }
+    }
+}
