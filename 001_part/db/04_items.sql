@@ -11,6 +11,10 @@ begin
 end $$;
 create trigger items_base_unit after insert or update of unit_id on items for each row execute function items_base_unit();
 
+-- The unit and item type a new item starts with (the items and prices screens default them to 0).
+insert into units (id, name, code) values (0, 'حبة', 'حبة');
+insert into item_type (id, name, comp_id) values (0, 'عام', 1);
+
 -- Rows of an uploaded workbook (one per sheet row, f1.. = its cells), with what validation found wrong.
 create table if not exists excel_log (id serial, f1 text, f2 text, f3 text, f4 text, f5 text, f6 text, f7 text, f8 text, user_id integer, error text,
   f9 text, f10 text);
