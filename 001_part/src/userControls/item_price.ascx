@@ -31,7 +31,9 @@
     <dx:GridViewDataComboBoxColumn FieldName="unit_id" Caption="الوحدة">
       <PropertiesComboBox DataSourceID="SqlDataSource_all_units" TextField="name" ValueField="id" ValueType="System.Int32" />
     </dx:GridViewDataComboBoxColumn>
-    <dx:GridViewDataSpinEditColumn FieldName="sls_u_price" Caption="سعر البيع للوحدة الأساسية" />
+    <dx:GridViewDataSpinEditColumn FieldName="sls_u_price" Caption="سعر البيع للوحدة الأساسية">
+      <PropertiesSpinEdit DisplayFormatString="#,##0.####" />
+    </dx:GridViewDataSpinEditColumn>
     <dx:GridViewDataComboBoxColumn FieldName="curr_id" Caption="العملة">
       <PropertiesComboBox DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" ValueType="System.Int32" />
     </dx:GridViewDataComboBoxColumn>
