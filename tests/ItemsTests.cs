@@ -27,12 +27,16 @@ public class ItemsTests
     static string Unit(string name) =>
         Site.Sql($"insert into units(name,code) values('{name}','{name}') on conflict (name) do update set code=excluded.code returning id").Split('\n')[0];
 
-    // The visible index and key of the grid row showing text.
-    static (string index, string key) Row(string html, string text)
+    // The visible index and key of the grid row showing text, turning the grid's pages until it is shown.
+    static async Task<(string index, string key)> Row(Site site, string grid, string text)
     {
-        var m = Regex.Match(html, "<tr[^>]*data-vi=\"(\\d+)\" data-key=\"([^\"]*)\"(?:(?!</tr>).)*?" + Regex.Escape(text), RegexOptions.Singleline);
-        Assert.True(m.Success, "no row with " + text);
-        return (m.Groups[1].Value, WebUtility.HtmlDecode(m.Groups[2].Value));
+        for (int page = 0; page < 50; page++)
+        {
+            var m = Regex.Match(site.Html, "<tr[^>]*data-vi=\"(\\d+)\" data-key=\"([^\"]*)\"(?:(?!</tr>).)*?" + Regex.Escape(text), RegexOptions.Singleline);
+            if (m.Success) return (m.Groups[1].Value, WebUtility.HtmlDecode(m.Groups[2].Value));
+            await site.PostBack(grid, "page|" + (page + 1));
+        }
+        throw new Exception("no row with " + text);
     }
 
     [Fact]
@@ -47,7 +51,7 @@ public class ItemsTests
             [Items + "$o_qty"] = "5", [Items + "$o_cost"] = "2.5", [Items + "$o_date"] = "2025-01-01", [Items + "$is_active"] = "1",
             [Items + "$unit_item_id"] = box, [Items + "$unit_item_val"] = "-12",
         });
-        Assert.Contains(name, site.Html);
+        await Row(site, Items, name);
         Assert.Equal($"1:B{name.GetHashCode()},12:", Site.Sql($"select string_agg(u_val::int||':'||coalesce(barcode,''),',' order by u_val) from unit_item where item_id=(select id from items where name='{name}')"));
     }
 
@@ -59,12 +63,11 @@ public class ItemsTests
         Site.Sql($"insert into bill_transactions(bill_id,item_id,qty) values(null,{used_id},1); insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id) values({unused_id},0,3,current_date,0)");
         var site = await Open("pages/items.aspx");
 
-        await site.PostBack(Items, "delete|" + Row(site.Html, used).key);
+        await site.PostBack(Items, "delete|" + (await Row(site, Items, used)).key);
         Assert.Contains("\"cpError\":true", site.Html);
-        Assert.Equal("1", Site.Sql($"select count(*) from items where id={used_id}"));
+        Assert.Equal("1|1", Site.Sql($"select (select count(*) from items where id={used_id})||'|'||(select count(*) from unit_item where item_id={used_id})"));
 
-        await site.PostBack(Items, "delete|" + Row(site.Html, unused).key);
-        Assert.DoesNotContain(unused, site.Html);
+        await site.PostBack(Items, "delete|" + (await Row(site, Items, unused)).key);
         Assert.Equal("0|0|0", Site.Sql($"select (select count(*) from items where id={unused_id})||'|'||(select count(*) from unit_item where item_id={unused_id})||'|'||(select count(*) from item_price where item_id={unused_id})"));
     }
 
@@ -73,7 +76,7 @@ public class ItemsTests
     {
         string name = Unique("شاي"), id = NewItem(name);
         var site = await Open("pages/items.aspx");
-        await site.PostBack(Items, "toolbar|barcode_a4", new() { [Items] = Row(site.Html, name).index });
+        await site.PostBack(Items, "toolbar|barcode_a4", new() { [Items] = (await Row(site, Items, name)).index });
         Assert.StartsWith("%PDF", site.Html);
         Assert.Matches("^[0-9]{14}$", Site.Sql($"select barcode from items where id={id}"));
     }
@@ -84,7 +87,7 @@ public class ItemsTests
         string name = Unique("قهوة"), id = NewItem(name, "'628100'");
         DateTime before = Newest();
         var site = await Open("pages/items.aspx");
-        await site.PostBack(Items, "toolbar|barcode_thr", new() { [Items] = Row(site.Html, name).index });
+        await site.PostBack(Items, "toolbar|barcode_thr", new() { [Items] = (await Row(site, Items, name)).index });
         // Print_BARCODE drew the label (it logs its scaling with the page width) and the queue wrote a PDF.
         Assert.Matches("#[1-9]", Site.Sql("select log_text from logs where log_text like 'w=%#%' order by id desc limit 1"));
         for (int i = 0; i < 60 && Newest() <= before; i++) await Task.Delay(500);
@@ -108,7 +111,7 @@ public class ItemsTests
         });
         Assert.Equal("3.5", Site.Sql($"select round(sls_u_price,2)::float from item_price where item_id={id} and unit_id={box}"));
 
-        string key = Row(site.Html, name).key;
+        string key = (await Row(site, Prices, name)).key;
         await site.PostBack(Prices, "startedit|" + key);
         await site.PostBack(Prices, "update|" + key, new() { [Prices + "$sls_u_price"] = "5" });
         Assert.Equal("|5", Site.Sql($"select string_agg(coalesce(unit_id::text,'')||'|'||sls_u_price::float,',') from item_price where item_id={id}"));
@@ -122,8 +125,8 @@ public class ItemsTests
         var site = await Open("pages/unit_item.aspx");
         await site.PostBack(Units, "addnew");
         await site.PostBack(Units, "insert", new() { [Units + "$name"] = unit, [Units + "$code"] = "R" });
-        Assert.Contains(unit, site.Html);
-        string unit_id = Site.Sql($"select id from units where name='{unit}'");
+        string unit_id = Site.Sql($"select id from units where name='{unit}' and code='R'");
+        Assert.NotEqual("", unit_id);
 
         await site.PostBack(UnitItems, "toolbar|New");
         await site.PostBack(UnitItems, "insert", new() { [UnitItems + "$item_id"] = id, [UnitItems + "$unit_id"] = unit_id, [UnitItems + "$u_val"] = "-6", [UnitItems + "$barcode"] = "77" });

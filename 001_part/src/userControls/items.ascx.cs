@@ -580,9 +580,9 @@ public partial class userControls_items : mohaseb.ControlBase
         parmVls[1] = sql_number(ASPxComboBox1.Value);
 
         DB.fun db = base.define_db();
-        string cmd = string.Format( "delete from item_price where item_id={0}  ",parmVls);
+        string cmd = string.Format( "delete from item_price where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id={0}) ",parmVls);
         string cmd2 = string.Format("update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", parmVls);
-        string cmd3 = string.Format("delete from unit_item  where item_id={0} ",parmVls);
+        string cmd3 = string.Format("delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id={0}) ",parmVls);
         string sql = string.Format("delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", parmVls);
         db.ExecuteTransaction(new string[] { cmd,cmd2,cmd3,sql});
         int cnt = int.Parse(db.excute_query(string.Format("select count(*) from items where id={0} and comp_id={1}", parmVls)));
