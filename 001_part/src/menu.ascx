@@ -51,6 +51,7 @@
   </details>
   <details><summary>الإعدادات</summary>
     <a href="~/pages/others.aspx" runat="server">الإعدادات العامة</a>
+    <a href="~/pages/currency.aspx" runat="server">العملات</a>
     <a href="~/pages/users.aspx" runat="server">المستخدمون والصلاحيات</a>
     <a href="~/pages/backup_db.aspx" runat="server">النسخ الاحتياطي</a>
     <a href="~/pages/logs.aspx" runat="server">السجل</a>

@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class userControls_backup_db : mohaseb.ControlBase
 {
-string path = @"c:\dbm\backup\";
+string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dbm", "backup") + "/";
 
     protected void Page_Load(object sender, EventArgs e)
     {
