@@ -8,7 +8,7 @@
             <dx:ASPxPanel ID="ASPxPanel1" runat="server">
               <PanelCollection>
                 <dx:PanelContent>
-                  <p>العملة <dx:ASPxTextBox ID="curr_name_" runat="server" ClientInstanceName="curr_name_add" ReadOnly="true" /></p>
+                  <p>العملة <dx:ASPxTextBox ID="curr_name_" runat="server" ClientInstanceName="curr_name_add" /></p>
                   <p>من تاريخ <dx:ASPxTextBox ID="curr_price_date_" runat="server" ClientInstanceName="curr_date_add" /></p>
                   <p>السعر <dx:ASPxSpinEdit ID="curr_price_value" runat="server" ClientInstanceName="curr_price_add" /></p>
                   <dx:ASPxHiddenField ID="hf_comp_id" runat="server" />

@@ -5,7 +5,5 @@
 <h3>استعادة نسخة</h3>
 <p>تؤخذ نسخة احتياطية من البيانات الحالية قبل الاستعادة.</p>
 <dx:ASPxUploadControl ID="ASPxUploadControl2" runat="server" ShowUploadButton="true" UploadButton-Text="استعادة"
-  OnFileUploadComplete="ASPxUploadControl2_FileUploadComplete">
-  <ValidationSettings AllowedFileExtensions=".backup" />
-</dx:ASPxUploadControl>
+  OnFileUploadComplete="ASPxUploadControl2_FileUploadComplete" />
 <p class="error"><dx:ASPxLabel ID="result_out" runat="server" /></p>
