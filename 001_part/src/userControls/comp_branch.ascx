@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="userControls_comp_branch" %>
-<dx:ASPxGridView ID="ASPxGridView1" runat="server" DataSourceID="SqlDataSource_comps" KeyFieldName="id" AutoGenerateColumns="False"
+<dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="gv_comps" DataSourceID="SqlDataSource_comps" KeyFieldName="id" AutoGenerateColumns="False"
   OnCellEditorInitialize="ASPxGridView1_CellEditorInitialize" OnHtmlRowCreated="ASPxGridView1_HtmlRowCreated">
   <Columns>
     <dx:GridViewCommandColumn Name="new" ShowNewButtonInHeader="true" ShowEditButton="true" />
@@ -11,7 +11,7 @@
   </Columns>
 </dx:ASPxGridView>
 <h3>الفروع</h3>
-<dx:ASPxGridView ID="ASPxGridView2" runat="server" DataSourceID="SqlDataSource_branches" KeyFieldName="id" AutoGenerateColumns="False"
+<dx:ASPxGridView ID="ASPxGridView2" runat="server" ClientInstanceName="gv_branches" DataSourceID="SqlDataSource_branches" KeyFieldName="id" AutoGenerateColumns="False"
   OnCellEditorInitialize="ASPxGridView2_CellEditorInitialize" OnInitNewRow="ASPxGridView2_InitNewRow">
   <Columns>
     <dx:GridViewCommandColumn ShowNewButtonInHeader="true" ShowEditButton="true" />
@@ -49,3 +49,8 @@
     <asp:Parameter Name="comp_id" Type="Int32" /><asp:Parameter Name="name" /><asp:Parameter Name="is_active" Type="Int32" /><asp:Parameter Name="id" Type="Int32" />
   </UpdateParameters>
 </asp:SqlDataSource>
+<script type="text/javascript">
+  // Enter in an editor saves the company (editor_KeyDown) or the branch (editor_KeyDown2).
+  function editor_KeyDown(s, e) { if (e.htmlEvent.keyCode == 13) { e.htmlEvent.preventDefault(); gv_comps.UpdateEdit(); } }
+  function editor_KeyDown2(s, e) { if (e.htmlEvent.keyCode == 13) { e.htmlEvent.preventDefault(); gv_branches.UpdateEdit(); } }
+</script>

@@ -59,3 +59,29 @@
   </UpdateParameters>
   <DeleteParameters><asp:Parameter Name="original_curr_id" Type="Int32" /><asp:Parameter Name="original_f_date" Type="DateTime" /></DeleteParameters>
 </asp:SqlDataSource>
+<script type="text/javascript">
+  // Enter in an editor saves: the currency row, the rate popup (editor_KeyDown) or the rate row (editor_KeyDown2).
+  function editor_KeyDown(s, e) {
+    if (e.htmlEvent.keyCode != 13) return;
+    e.htmlEvent.preventDefault();
+    if (s.name == 'curr_price_add') cp_add_curr.PerformCallback('1'); else gv_curr.UpdateEdit();
+  }
+  function editor_KeyDown2(s, e) {
+    if (e.htmlEvent.keyCode != 13) return;
+    e.htmlEvent.preventDefault();
+    gv_curr_price.UpdateEdit();
+  }
+  // The rate popup opens on the focused currency and today's date.
+  function add_curr_show() {
+    var row = gv_curr.GetMainElement().querySelector('tr.dxgvFocusedRow');
+    curr_name_add.SetText(row ? row.cells[2].innerText.trim() : '');
+    curr_date_add.SetText(new Date().toISOString().substring(0, 10));
+    pc_add_curr.Show();
+  }
+  // The rates of the voucher being written in this session (document -3).
+  function curr_tr_show() {
+    hf_bill_id.Set('cpVal', '-3');
+    pc_curr_tr.Show();
+    cp_curr_tr.PerformCallback('-1');
+  }
+</script>

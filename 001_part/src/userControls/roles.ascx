@@ -3,7 +3,7 @@
   <PanelCollection>
     <dx:PanelContent>
       <dx:ASPxComboBox ID="ASPxComboBox1" runat="server" ClientInstanceName="cb_roles" DataSourceID="SqlDataSource_roles" ValueField="id" TextField="name" ValueType="System.Int32">
-        <ClientSideEvents SelectedIndexChanged="function(s,e){ cp_roles.PerformCallback('0'); }" />
+        <ClientSideEvents ValueChanged="function(s,e){ cp_roles.PerformCallback('0'); }" />
       </dx:ASPxComboBox>
       <dx:ASPxButton ID="ASPxButton1" runat="server" Text="دور جديد" AutoPostBack="false">
         <ClientSideEvents Click="function(s,e){ pc_roles.Show(); }" />

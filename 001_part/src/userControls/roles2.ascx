@@ -4,7 +4,7 @@
     <dx:PanelContent>
       <dx:ASPxRadioButtonList ID="ASPxComboBox1" runat="server" ClientInstanceName="rl_roles2" DataSourceID="SqlDataSource_roles"
         ValueField="id" TextField="name" ValueType="System.Int32" RepeatDirection="Horizontal">
-        <ClientSideEvents SelectedIndexChanged="function(s,e){ cp_roles2.PerformCallback('0'); }" />
+        <ClientSideEvents ValueChanged="function(s,e){ cp_roles2.PerformCallback('0'); }" />
       </dx:ASPxRadioButtonList>
       <dx:ASPxButton ID="ASPxButton1" runat="server" Text="دور جديد" AutoPostBack="false">
         <ClientSideEvents Click="function(s,e){ pc_roles2.Show(); }" />

@@ -44,6 +44,6 @@
   ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>" SelectCommand="select id, name from companies order by id" />
 <asp:SqlDataSource ID="SqlDataSource_branches" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
   ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
-  SelectCommand="select id, name from branches where comp_id = coalesce(cast(? as int), comp_id) order by id">
-  <SelectParameters><asp:Parameter Name="comp_id" /></SelectParameters>
+  SelectCommand="select id, name from branches where cast(? as int) in (comp_id, -1) order by id">
+  <SelectParameters><asp:Parameter Name="comp_id" DefaultValue="-1" /></SelectParameters>
 </asp:SqlDataSource>
