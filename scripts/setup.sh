@@ -9,7 +9,7 @@ DB="${DB_NAME:-mohaseb}" DB_USER=mohaseb DB_PASS=mohaseb
 DB_DIR="${DB_DIR:-$ROOT/001_part/db}"   # *.sql loaded once, when the database is created
 
 # 1. Debian packages
-PKGS="mono-complete mono-fastcgi-server4 nginx postgresql-15 unixodbc odbc-postgresql cups printer-driver-cups-pdf curl"
+PKGS="mono-complete mono-fastcgi-server4 nginx postgresql-15 unixodbc odbc-postgresql cups printer-driver-cups-pdf curl fonts-dejavu-core"
 MISSING=""
 for p in $PKGS; do
   dpkg -s "$p" 2>/dev/null | grep -q '^Status: install ok installed' || MISSING="$MISSING $p"
