@@ -256,8 +256,8 @@ namespace DevExpress.Web
         {
             InvalidateData();
             base.DataBind(); // raises DataBinding
-            LoadData();
             boundByDataBind = true;
+            LoadData();
             rebindDetailRows = true;
         }
 
@@ -406,6 +406,8 @@ namespace DevExpress.Web
             if (HasDataSource)
             {
                 dataLoaded = true; // set first: handlers of BeforePerformDataSelect may read the grid
+                // Bound from its data source by itself (not by DataBind()): DataBinding is raised, as by the real grid.
+                if (!boundByDataBind && DataSourceControl != null) OnDataBinding(EventArgs.Empty);
                 table = DataSourceHelper.ToTable(Select(), DataMember);
             }
             if (table == null) table = new DataTable();

@@ -2,10 +2,8 @@
 <script>
   // In the new-row form: choosing the parent or the kind asks the server for the next account number ("parent|kind").
   document.addEventListener('change', function (ev) {
-    var m = /ASPxGridView1_(parent_id|acc_type)$/.exec(ev.target.id || '');
-    if (!m || !grid_accounts.IsNewRowEditing()) return;
-    var p = ev.target.id.replace(/(parent_id|acc_type)$/, '');
-    grid_accounts.PerformCallback(document.getElementById(p + 'parent_id').value + '|' + document.getElementById(p + 'acc_type').value);
+    var f = ev.target.form, m = /^(.*ASPxGridView1\$)(parent_id|acc_type)$/.exec(ev.target.name || '');
+    if (m && grid_accounts.IsNewRowEditing()) grid_accounts.PerformCallback(f.elements[m[1] + 'parent_id'].value + '|' + f.elements[m[1] + 'acc_type'].value);
   });
 </script>
 <p>الشركة
