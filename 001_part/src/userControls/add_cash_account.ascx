@@ -16,7 +16,10 @@
         <ContentCollection>
           <dx:PopupControlContentControl runat="server">
             <dx:ASPxRadioButtonList ID="ASPxRadioButtonList1" runat="server" DataSourceID="SqlDataSource_cash" TextField="name" ValueField="id" />
-            <p>حساب نقدي جديد <dx:ASPxTextBox ID="account_money" runat="server" /></p>
+            <p>حساب نقدي جديد
+              <dx:ASPxTextBox ID="account_money" runat="server">
+                <ValidationSettings><RequiredField IsRequired="True" ErrorText="أدخل اسم الحساب" /></ValidationSettings>
+              </dx:ASPxTextBox></p>
             <p>تحت الحساب <dx:ASPxComboBox ID="acc_parent_add" runat="server" DataSourceID="SqlDataSource_cash_parent" TextField="name" ValueField="id" /></p>
             <dx:ASPxButton ID="btn_add_cash" runat="server" Text="إضافة" AutoPostBack="false">
               <ClientSideEvents Click="function(s,e){ cp_add_cash.PerformCallback(add_cash_comp_id); }" />
