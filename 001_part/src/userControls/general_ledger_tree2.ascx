@@ -15,7 +15,7 @@
   بحث
   <dx:ASPxComboBox ID="ASPxComboBox2" runat="server" TextField="acc_name" ValueField="acc_parent" IncrementalFilteringMode="Contains"
       OnItemsRequestedByFilterCondition="ASPxComboBox_OnItemsRequestedByFilterCondition_SQL" OnItemRequestedByValue="ASPxComboBox_OnItemRequestedByValue_SQL">
-    <ClientSideEvents SelectedIndexChanged="function(s,e){ grid_tree.PerformCallback(s.GetValue()); }" />
+    <ClientSideEvents ValueChanged="function(s,e){ grid_tree.PerformCallback(s.GetValue()); }" />
   </dx:ASPxComboBox>
 </p>
 <table class="tree-layout"><tr>
