@@ -131,6 +131,30 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task A_right_ticked_in_the_per_page_grid_of_the_older_role_screen_is_saved()
+    {
+        string role = "دور " + Uid(), r = "ctl00$MainContent$roles1$";
+        string rid = Returning($"insert into roles(name) values('{role}') returning id");
+        string view = Site.Sql("select id from page_privilege where page_id=14 and priv_id=1"), add = Site.Sql("select id from page_privilege where page_id=14 and priv_id=2");
+        Site.Sql($"insert into role_privilege(role_id,page_priv_id) values({rid},{add})");
+        var site = new Site();
+        await site.SignIn();
+        await site.Get("pages/users.aspx");
+        await site.PostBack(r + "ASPxCallbackPanel1", "0", new() { [r + "ASPxComboBox1"] = rid });
+        // The page's own grid of rights sits in the row's DataItemTemplate: tick "view", untick "add", save that grid.
+        string grid = System.Text.RegularExpressions.Regex.Match(site.Html, $"name=\"({System.Text.RegularExpressions.Regex.Escape(r)}ASPxGridView1\\$\\w+\\$ASPxGridView2)\\$batch\\${view}\\$enable_\"").Groups[1].Value;
+        Assert.Contains($"name=\"{grid}$batch${add}$enable_\" value=\"1\" checked", site.Html);
+        await site.PostBack(grid, "batchupdate", new() { [r + "ASPxComboBox1"] = rid, [$"{grid}$batch${view}$enable_"] = "1", [$"{grid}$batch${add}$enable_"] = "0" });
+        Assert.Equal(view, Site.Sql($"select string_agg(page_priv_id::text, ',') from role_privilege where role_id={rid}"));
+        Assert.Contains($"name=\"{grid}$batch${view}$enable_\" value=\"1\" checked", site.Html);
+
+        // The system manager's role (0) keeps its rights when one is unticked.
+        await site.PostBack(r + "ASPxCallbackPanel1", "0", new() { [r + "ASPxComboBox1"] = "0" });
+        await site.PostBack(grid, "batchupdate", new() { [r + "ASPxComboBox1"] = "0", [$"{grid}$batch${view}$enable_"] = "0" });
+        Assert.Equal("1", Site.Sql($"select count(*) from role_privilege where role_id=0 and page_priv_id={view}"));
+    }
+
+    [Fact]
     public async Task A_backup_is_downloaded_and_dated_and_a_file_that_is_no_backup_is_not_restored()
     {
         var site = new Site();

@@ -470,6 +470,7 @@ namespace DevExpress.Web
 
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
+            PrepareTemplateCell();
             string command = eventArgument ?? "";
             string argument = "";
             int bar = command.IndexOf('|');
@@ -618,6 +619,7 @@ namespace DevExpress.Web
             if (state.Third != null) ((IStateManager)Toolbars).LoadViewState(state.Third);
             // The detail rows come back before their saved state is handed to the children.
             EnsureDetailContainers(false, true);
+            RestoreDataItemContainers();
         }
 
         private int EffectivePageSize

@@ -17,7 +17,11 @@
 // the nested controls keep their state and raise their own events. In the template, ASPxGridView.GetDetailRowKeyValue(c)
 // and the nested grid's GetMasterRowKeyValue() give the master row's key value.
 // A column's DataItemTemplate is instantiated (for the rows of the shown page, at PreRender) in a
-// GridViewDataItemTemplateContainer; those controls show data but do not post events of their own.
+// GridViewDataItemTemplateContainer (ID "DXCT<visible index>_<column index>"). The shown rows' keys are kept in view
+// state, and on the next postback the containers are made again from them before the post data is loaded, so the
+// nested controls load it and raise their own events. Just before a grid inside such a container carries out its own
+// postback command, the outer grid raises HtmlDataCellPrepared for that cell again (as the real grid prepares the cells
+// it remakes for a callback), so a page that binds the nested grid there binds it for the event too.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -257,31 +261,60 @@ namespace DevExpress.Web
             for (int i = start; i < end; i++) HtmlRowCreated(this, new ASPxGridViewTableRowEventArgs(this, i, GetRowKeyValue(i)));
         }
 
-        /// <summary>Instantiates the DataItemTemplates of the shown page's rows (again, for the current data).</summary>
+        /// <summary>Instantiates the DataItemTemplates of the shown page's rows (again, for the current data) and keeps their keys.</summary>
         private void EnsureDataItemContainers()
         {
             foreach (GridViewDataItemTemplateContainer c in dataItemContainers.Values) Controls.Remove(c);
             dataItemContainers.Clear();
             int start, end;
             GetPageRange(out start, out end);
+            var rows = new List<string>();
+            for (int i = start; i < end; i++) { rows.Add(i.ToString(CultureInfo.InvariantCulture)); rows.Add(GetRowKey(i)); }
             for (int columnIndex = 0; columnIndex < Columns.Count; columnIndex++)
             {
                 var column = Columns[columnIndex] as GridViewDataColumn;
                 if (column == null || column.DataItemTemplate == null) continue;
-                for (int i = start; i < end; i++)
-                {
-                    string key = GetRowKey(i);
-                    var container = new GridViewDataItemTemplateContainer(this, key, column)
-                    {
-                        ID = "DXCT" + i.ToString(CultureInfo.InvariantCulture) + "_" + columnIndex.ToString(CultureInfo.InvariantCulture),
-                        EnableViewState = false,
-                    };
-                    column.DataItemTemplate.InstantiateIn(container);
-                    Controls.Add(container);
-                    dataItemContainers[i.ToString(CultureInfo.InvariantCulture) + "|" + columnIndex.ToString(CultureInfo.InvariantCulture)] = container;
-                    container.DataBind();
-                }
+                for (int i = start; i < end; i++) AddDataItemContainer(i, GetRowKey(i), column, columnIndex).DataBind();
+                ViewState["DataItemRows"] = rows.ToArray();
             }
+        }
+
+        private GridViewDataItemTemplateContainer AddDataItemContainer(int visibleIndex, string key, GridViewDataColumn column, int columnIndex)
+        {
+            string vi = visibleIndex.ToString(CultureInfo.InvariantCulture), ci = columnIndex.ToString(CultureInfo.InvariantCulture);
+            var container = new GridViewDataItemTemplateContainer(this, key, column) { ID = "DXCT" + vi + "_" + ci, EnableViewState = false };
+            column.DataItemTemplate.InstantiateIn(container);
+            Controls.Add(container);
+            dataItemContainers[vi + "|" + ci] = container;
+            return container;
+        }
+
+        /// <summary>From LoadViewState: the DataItemTemplates of the rows last shown (visible index and key, as kept), not data-bound.</summary>
+        private void RestoreDataItemContainers()
+        {
+            var rows = ViewState["DataItemRows"] as string[];
+            if (rows == null || dataItemContainers.Count > 0) return;
+            for (int columnIndex = 0; columnIndex < Columns.Count; columnIndex++)
+            {
+                var column = Columns[columnIndex] as GridViewDataColumn;
+                if (column == null || column.DataItemTemplate == null) continue;
+                for (int j = 0; j + 1 < rows.Length; j += 2)
+                    AddDataItemContainer(int.Parse(rows[j], CultureInfo.InvariantCulture), rows[j + 1], column, columnIndex);
+            }
+        }
+
+        /// <summary>For a grid inside a DataItemTemplate, before its own postback command: the outer grid's HtmlDataCellPrepared for that cell.</summary>
+        private void PrepareTemplateCell()
+        {
+            GridViewDataItemTemplateContainer container = null;
+            for (Control c = Parent; c != null && container == null; c = c.Parent) container = c as GridViewDataItemTemplateContainer;
+            if (container == null || container.Grid.HtmlDataCellPrepared == null) return;
+            ASPxGridView grid = container.Grid;
+            int i = container.VisibleIndex;
+            if (i < 0) return;
+            string field = container.Column.FieldName;
+            object value = field.Length > 0 && grid.DataRows.Table.Columns.Contains(field) ? grid.DataRows[i][field] : null;
+            grid.HtmlDataCellPrepared(grid, new ASPxGridViewTableDataCellEventArgs(grid, i, grid.GetRowKeyValue(i), container.Column, value));
         }
 
         internal GridViewDataItemTemplateContainer GetDataItemContainer(int visibleIndex, GridViewDataColumn column)
