@@ -53,7 +53,7 @@ public class SettingsTests
         await site.SignIn();
         await site.Get("pages/currency.aspx");
         string sid = SessionId(site);
-        Site.Sql($"insert into tr_p_temps(curr_id,p_curr_id,date_,bill_id,user_id,session_id) values({c},0,'2024-03-01',-3,1,'{sid}'),(0,{c},'2024-03-01',-3,1,'{sid}'),({c},0,'2024-03-01',-3,1,'other')");
+        Site.Sql($"insert into tr_p_temps(curr_id,p_curr_id,date_,bill_id,user_id,session_id) values({c},0,'2024-03-01',-3,0,'{sid}'),(0,{c},'2024-03-01',-3,0,'{sid}'),({c},0,'2024-03-01',-3,0,'other')");
 
         string tr = Cur + "add_curr_price_tr$";
         await site.PostBack(tr + "ASPxCallbackPanel_add_curr", "-1", new() { [tr + "hf_bill_id"] = "{\"cpVal\":\"-3\"}", [tr + "pcMain_curr_list"] = "1" });

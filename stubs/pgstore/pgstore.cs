@@ -1,6 +1,6 @@
 // Stand-in for pgstore, a PostgreSQL backup library that can't be had: only the members backup_db calls.
 // It hands on to Debian's pg_dump and pg_restore (postgresql-client-15), reaching the database named by the site's
-// ODBC connection string (connectionString: Server, Port, Database, Uid, Pwd).
+// ODBC connection string (connectionString: Server, Port, Database, Uid, Pwd, or the Dsn that holds them).
 using System;
 using System.Configuration;
 using System.Data.Common;
@@ -19,11 +19,28 @@ namespace pgstore
         {
             DbConnectionStringBuilder b = new DbConnectionStringBuilder();
             b.ConnectionString = ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString;
+            if (b.ContainsKey("Dsn")) read_dsn(b, b["Dsn"].ToString());
             Host = read(b, "Server", Host);
             Port = read(b, "Port", Port);
             Database = read(b, "Database", null);
             User = read(b, "Uid", null);
             Password = read(b, "Pwd", null);
+        }
+
+        // The settings of an ODBC data source, as unixODBC keeps them in /etc/odbc.ini.
+        static void read_dsn(DbConnectionStringBuilder b, string dsn)
+        {
+            string[] names = { "Servername", "Server", "Port", "Port", "Database", "Database", "Username", "Uid", "Password", "Pwd" };
+            bool inside = false;
+            foreach (string line in File.ReadAllLines(Environment.GetEnvironmentVariable("ODBCINI") ?? "/etc/odbc.ini"))
+            {
+                string l = line.Trim();
+                if (l.StartsWith("[")) { inside = string.Equals(l, "[" + dsn + "]", StringComparison.OrdinalIgnoreCase); continue; }
+                int eq = l.IndexOf('=');
+                if (!inside || eq < 0) continue;
+                int i = Array.FindIndex(names, n => n.Equals(l.Substring(0, eq).Trim(), StringComparison.OrdinalIgnoreCase));
+                if (i >= 0 && i % 2 == 0) b[names[i + 1]] = l.Substring(eq + 1).Trim();
+            }
         }
 
         static string read(DbConnectionStringBuilder b, string key, string fallback)

@@ -25,9 +25,7 @@ string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.L
     {
         SetConf();
         if (!Directory.Exists(path)) Directory.CreateDirectory(path);
-        // Connection string names are matched ignoring case, so this may be the full ODBC string: take its DSN or database.
-        var cs = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString };
-        string db_name = (cs.ContainsKey("Dsn") ? cs["Dsn"] : cs["Database"]).ToString();
+        string db_name = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString.Replace("Dsn=", "");
 
         string filenam_ = db_name + "_" + DateTime.Now.Year.ToString()
                     + "_" + DateTime.Now.Month.ToString()
