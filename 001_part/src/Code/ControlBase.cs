@@ -125,16 +125,10 @@ namespace mohaseb
             return scalar("select id from customers where name=? and comp_id=?", name, int.Parse(comp_id));
         }
 
-        private static string scalar(string sql, params object[] values)
+        private string scalar(string sql, params object[] values)
         {
-            using (OdbcConnection conn = new OdbcConnection(DB.fun.default_conn_string))
-            using (OdbcCommand cmd = new OdbcCommand(sql, conn))
-            {
-                foreach (object v in values) cmd.Parameters.AddWithValue("p" + cmd.Parameters.Count, v);
-                conn.Open();
-                object o = cmd.ExecuteScalar();
-                return o == null ? null : o.ToString();
-            }
+            System.Data.DataTable dt = define_db().get_table(sql, values);
+            return dt == null || dt.Rows.Count == 0 ? null : dt.Rows[0][0].ToString();
         }
     }
 }

@@ -96,6 +96,28 @@ namespace DB
             }
         }
 
+        // A filled table for SQL with ? parameters; null when the query fails.
+        public DataTable get_table(string sql, params object[] values)
+        {
+            try
+            {
+                using (OdbcConnection conn = open())
+                using (OdbcCommand cmd = new OdbcCommand(sql, conn))
+                using (OdbcDataAdapter da = new OdbcDataAdapter(cmd))
+                {
+                    foreach (object v in values) cmd.Parameters.AddWithValue("p" + cmd.Parameters.Count, v);
+                    DataTable dt = new DataTable();
+                    da.Fill(dt);
+                    return dt;
+                }
+            }
+            catch (Exception ex)
+            {
+                insert_log(ex.Message + " : " + sql);
+                return null;
+            }
+        }
+
         // Runs all statements in one transaction; how many ran, or 0 when it was rolled back.
         public int ExecuteTransaction(params string[] q)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.Odbc;
 
 namespace DB
 {
@@ -40,28 +39,6 @@ namespace DB
         {
             DataTable dt = get_table("select value_ from sys_conf where id=8");
             return dt == null || dt.Rows.Count == 0 ? null : dt.Rows[0][0].ToString();
-        }
-
-        // A filled table for SQL with ? parameters; null when the query fails.
-        private DataTable get_table(string sql, params object[] values)
-        {
-            try
-            {
-                using (OdbcConnection conn = open())
-                using (OdbcCommand cmd = new OdbcCommand(sql, conn))
-                using (OdbcDataAdapter da = new OdbcDataAdapter(cmd))
-                {
-                    foreach (object v in values) cmd.Parameters.AddWithValue("p" + cmd.Parameters.Count, v);
-                    DataTable dt = new DataTable();
-                    da.Fill(dt);
-                    return dt;
-                }
-            }
-            catch (Exception ex)
-            {
-                insert_log(ex.Message + " : " + sql);
-                return null;
-            }
         }
     }
 }
