@@ -33,8 +33,8 @@ create table thr_bills (user_id int, session_id text, json_ text, file_name int)
 -- The stock and cost ledger the reports read, rebuilt by recreate_items_calc(): one row a document line per item and branch
 -- (a transfer gives two: out of br_id, into to_br_id), quantities in base units, prices per base unit, the moving average cost.
 -- o_q/o_u: quantity and price out; i_q/i_u: in; n_u: unit cost (the average before an outgoing line, after an incoming one);
--- n_q/n_t: the branch's quantity and value after the line; r_u: the unit cost a sales return brings back.
-create table items_cost_calc (item_id int, br_id int, tr_type int, is_back int, adj_id int, bill_id int, bill_no2 numeric, name text,
+-- n_q/n_t: the branch's quantity and value after the line; r_u: the unit cost a sales return brings back; seq: the ledger's order.
+create table items_cost_calc (seq serial, item_id int, br_id int, tr_type int, is_back int, adj_id int, bill_id int, bill_no2 numeric, name text,
   date_ date, e_date date, o_q numeric default 0, o_u numeric default 0, i_q numeric default 0, i_u numeric default 0,
   n_u numeric default 0, n_q numeric default 0, n_t numeric default 0, r_u numeric default 0);
 
@@ -43,7 +43,7 @@ declare
   r record; br int; s_q numeric; s_t numeric; avg_ numeric; incoming boolean;
 begin
   lock table items_cost_calc in exclusive mode;   -- one rebuild at a time
-  delete from items_cost_calc;
+  truncate items_cost_calc restart identity;
   create temp table if not exists calc_state (item_id int, br_id int, n_q numeric, n_t numeric, n_u numeric, primary key (item_id, br_id)) on commit drop;
   truncate calc_state;
   for r in
