@@ -6,7 +6,8 @@
 // The postback is an ordinary full postback; RaisePostBackEvent raises Callback with e.Parameter = __EVENTARGUMENT.
 // After it, the page comes back whole; the panel's JSProperties become s.cp_xxx on the client object, then
 // ClientSideEvents.EndCallback(s, e) runs. Without an EndCallback, JSProperties cp_redirect == true and
-// cp_redirect_url make the client script navigate to cp_redirect_url.
+// cp_redirect_url make the client script navigate to cp_redirect_url. An exception in Callback makes no error page: the
+// page comes back and the client raises CallbackError (unhandled, an alert of the message) instead (ASPxWebControl.RaiseCallback).
 //
 // Markup (checked under Mono's page parser; PanelContent works with or without runat="server"; its children are
 // ordinary controls and, since neither the panel nor PanelContent is a naming container, they bind to the
@@ -127,7 +128,7 @@ namespace DevExpress.Web
 
         protected virtual void RaisePostBackEvent(string eventArgument)
         {
-            OnCallback(new CallbackEventArgsBase(eventArgument));
+            RaiseCallback(() => OnCallback(new CallbackEventArgsBase(eventArgument)));
         }
 
         protected override string ClientTypeName { get { return "callbackpanel"; } }

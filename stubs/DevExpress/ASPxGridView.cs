@@ -479,7 +479,7 @@ namespace DevExpress.Web
                 argument = command.Substring(bar + 1);
                 command = command.Substring(0, bar);
             }
-            RaiseGridCommand(command, argument);
+            RaiseCallback(() => RaiseGridCommand(command, argument));
         }
 
         /// <summary>Carries out one postback command (formats at the top of this file).</summary>

@@ -18,6 +18,7 @@ namespace DevExpress.Web
         private Dictionary<string, object> jsProperties;
         private ClientSideEvents clientSideEvents;
         private bool focusRequested;
+        private string callbackError;
 
         protected ASPxWebControl() : base(HtmlTextWriterTag.Div) { }
         protected ASPxWebControl(HtmlTextWriterTag tag) : base(tag) { }
@@ -77,6 +78,22 @@ namespace DevExpress.Web
             if (context.ApplicationInstance != null) context.ApplicationInstance.CompleteRequest();
         }
 
+        /// <summary>
+        /// Runs a callback's server work as the real controls do: an exception in it (a redirect's abort aside) makes no error
+        /// page. HandleCallbackException may show it in the control (the grid's edit row); else its message goes to the client
+        /// object, which raises CallbackError and, unless e.handled, shows it, instead of EndCallback. The page renders on.
+        /// </summary>
+        protected void RaiseCallback(Action action)
+        {
+            try { action(); }
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
+            {
+                if (!HandleCallbackException(ex)) callbackError = ex.Message;
+            }
+        }
+
+        protected virtual bool HandleCallbackException(Exception ex) { return false; }
+
         /// <summary>Puts the input focus on the control when the page has loaded in the browser.</summary>
         public override void Focus()
         {
@@ -127,6 +144,7 @@ namespace DevExpress.Web
             options["callback"] = callback;
             if (callback) options["command"] = CallbackArgument;
             if (focusRequested) options["focus"] = true;
+            if (callbackError != null) options["callbackError"] = callbackError;
             AddClientOptions(options);
             return options;
         }

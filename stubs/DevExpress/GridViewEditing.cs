@@ -289,6 +289,14 @@ namespace DevExpress.Web
 
         internal string RowError { get { return rowError ?? ""; } }
 
+        /// <summary>A callback's exception while a row is edited (its save: the handlers or the data source) shows in the edit row, which stays open.</summary>
+        protected override bool HandleCallbackException(Exception ex)
+        {
+            if (!IsEditing) return false;
+            rowError = ex.Message;
+            return true;
+        }
+
         /// <summary>Makes the editors of the edited row (or new row) when they are not there yet; drops them when nothing is edited.</summary>
         private void EnsureEditors()
         {

@@ -268,7 +268,9 @@
         }
         for (i = 0; i < list.length; i++) {
             c = list[i];
-            if (c.options.callback && c.events.EndCallback) {
+            if (c.options.callbackError != null) {
+                if (!c.RaiseEvent('CallbackError', { message: c.options.callbackError, handled: false }).handled) w.alert(c.options.callbackError);
+            } else if (c.options.callback && c.events.EndCallback) {
                 c.RaiseEvent('EndCallback', { command: c.options.command || '' });
             } else if (!redirect && (c.cp_redirect === true || c.cp_redirect === 'true') && c.cp_redirect_url) {
                 redirect = c.cp_redirect_url;
