@@ -19,6 +19,7 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.ComponentModel;
 using System.Globalization;
 using System.Web.UI;
@@ -41,7 +42,19 @@ namespace DevExpress.Web
         internal abstract void Attach(ASPxFormLayout owner);
 
         internal abstract void Render(HtmlTextWriter writer);
+
+        internal virtual System.Collections.Generic.IEnumerable<LayoutItemBase> All() { yield return this; }
     }
+
+    /// <summary>LayoutItemDataBound: an item with a FieldName got its value from the layout's data (DataSourceID, first row).</summary>
+    public class LayoutItemDataBoundEventArgs : EventArgs
+    {
+        public LayoutItemDataBoundEventArgs(LayoutItem item, object value) { LayoutItem = item; NestedControlValue = value; }
+        public LayoutItem LayoutItem { get; private set; }
+        public object NestedControlValue { get; private set; }
+    }
+
+    public delegate void LayoutItemDataBoundEventHandler(object sender, LayoutItemDataBoundEventArgs e);
 
     /// <summary>Holds the controls of a layout item; renders its children only.</summary>
     public class LayoutItemNestedControlContainer : PanelContent
@@ -79,6 +92,14 @@ namespace DevExpress.Web
         public LayoutItemNestedControlCollection LayoutItemNestedControlCollection { get { return nested; } }
 
         internal override void Attach(ASPxFormLayout owner) { nested.Attach(owner); }
+
+        /// <summary>The item's first control (its editor).</summary>
+        public Control GetNestedControl()
+        {
+            foreach (LayoutItemNestedControlContainer c in nested)
+                foreach (Control child in c.Controls) if (!(child is LiteralControl)) return child;
+            return null;
+        }
 
         internal override void Render(HtmlTextWriter writer)
         {
@@ -154,6 +175,12 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { items.Attach(owner); }
 
+        internal override System.Collections.Generic.IEnumerable<LayoutItemBase> All()
+        {
+            yield return this;
+            foreach (LayoutItemBase item in items) foreach (LayoutItemBase i in item.All()) yield return i;
+        }
+
         internal override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxflGroup");
@@ -195,6 +222,43 @@ namespace DevExpress.Web
                 }
                 return items;
             }
+        }
+
+        [DefaultValue("")]
+        public string DataSourceID
+        {
+            get { return (string)ViewState["DataSourceID"] ?? ""; }
+            set { ViewState["DataSourceID"] = value; }
+        }
+
+        public event LayoutItemDataBoundEventHandler LayoutItemDataBound;
+
+        public LayoutItemBase FindItemOrGroupByName(string name)
+        {
+            foreach (LayoutItemBase item in Items) foreach (LayoutItemBase i in item.All()) if (i.Name == name) return i;
+            return null;
+        }
+
+        /// <summary>DataBind: each item with a FieldName sets its editor's Value (a hyperlink's Text) from the data's first row,
+        /// then LayoutItemDataBound is raised; without a row nothing changes.</summary>
+        protected override void OnDataBinding(EventArgs e)
+        {
+            base.OnDataBinding(e);
+            if (DataSourceID.Length == 0) return;
+            DataTable t = DataSourceHelper.ToTable(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), null);
+            if (t == null || t.Rows.Count == 0) return;
+            foreach (LayoutItemBase b in Items)
+                foreach (LayoutItemBase i in b.All())
+                {
+                    var item = i as LayoutItem;
+                    if (item == null || item.FieldName.Length == 0) continue;
+                    object value = t.Columns.Contains(item.FieldName) ? t.Rows[0][item.FieldName] : null;
+                    if (value is DBNull) value = null;
+                    Control c = item.GetNestedControl();
+                    if (c is ASPxEditBase) ((ASPxEditBase)c).Value = value;
+                    else if (c is ASPxHyperLink) ((ASPxHyperLink)c).Text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                    if (LayoutItemDataBound != null) LayoutItemDataBound(this, new LayoutItemDataBoundEventArgs(item, value));
+                }
         }
 
         protected override string ClientTypeName { get { return "formlayout"; } }

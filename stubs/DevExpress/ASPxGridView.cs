@@ -136,6 +136,23 @@ namespace DevExpress.Web
             get { return settingsDataSecurity ?? (settingsDataSecurity = new ASPxGridViewDataSecuritySettings(ViewState)); }
         }
 
+        private readonly System.Collections.ObjectModel.Collection<ASPxSummaryItem> totalSummary = new System.Collections.ObjectModel.Collection<ASPxSummaryItem>();
+
+        /// <summary>Totals over all rows (markup: &lt;TotalSummary&gt;&lt;dx:ASPxSummaryItem FieldName="x" SummaryType="Sum" Tag="t" /&gt;).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public System.Collections.ObjectModel.Collection<ASPxSummaryItem> TotalSummary { get { return totalSummary; } }
+
+        /// <summary>A total over all rows: Sum (0 without rows) or Count.</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            DataView view = DataRows;
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return view.Count;
+            decimal sum = 0;
+            if (view.Table.Columns.Contains(item.FieldName))
+                foreach (DataRowView r in view) if (!(r[item.FieldName] is DBNull)) sum += Convert.ToDecimal(r[item.FieldName], CultureInfo.InvariantCulture);
+            return sum;
+        }
+
         [DefaultValue(""), IDReferenceProperty(typeof(DataSourceControl))]
         public string DataSourceID
         {
@@ -659,4 +676,16 @@ namespace DevExpress.Web
             return ordered;
         }
     }
+
+    public class ASPxSummaryItem
+    {
+        public string FieldName { get; set; } = "";
+        public DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        public string Tag { get; set; } = "";
+    }
+}
+
+namespace DevExpress.Data
+{
+    public enum SummaryItemType { Sum, Count }
 }

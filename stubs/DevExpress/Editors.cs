@@ -209,6 +209,22 @@ namespace DevExpress.Web
         protected override string InputType { get { return Password ? "password" : "text"; } }
     }
 
+    /// <summary>Text box with buttons; here a text box (the buttons' ButtonClick is not raised).</summary>
+    public class ASPxButtonEdit : ASPxTextBox { }
+
+    public class ButtonEditClickEventArgs : EventArgs
+    {
+        public int ButtonIndex { get; set; }
+    }
+
+    /// <summary>An editor's Validation: IsValid / ErrorText.</summary>
+    public class ValidationEventArgs : EventArgs
+    {
+        public object Value { get; set; }
+        public bool IsValid { get; set; } = true;
+        public string ErrorText { get; set; } = "";
+    }
+
     public enum SpinEditNumberType
     {
         Float,

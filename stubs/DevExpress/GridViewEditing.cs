@@ -227,16 +227,41 @@ namespace DevExpress.Web
             return UniqueID + "$batch$" + key + "$" + column.FieldName;
         }
 
+        /// <summary>Values of a batch new row: InitNewRow's, then those posted as "&lt;UniqueID&gt;$batch$&lt;newKey&gt;$&lt;FieldName&gt;".</summary>
+        internal OrderedDictionary BatchNewValues(string newKey)
+        {
+            var values = new OrderedDictionary();
+            if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(values));
+            if (newKey == null) return values;
+            foreach (GridViewDataColumn column in EditColumns)
+            {
+                string[] posted = Page.Request.Form.GetValues(BatchFieldName(newKey, column));
+                if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(posted[posted.Length - 1], FieldType(column.FieldName));
+            }
+            return values;
+        }
+
+        private OrderedDictionary batchFailedNew;
+
+        /// <summary>
+        /// batchupdate: changed rows go to UpdateValues, rows whose "&lt;UniqueID&gt;$batch$delete" box is ticked to DeleteValues,
+        /// filled new rows ("&lt;UniqueID&gt;$batch$new&lt;N&gt;$&lt;FieldName&gt;") to InsertValues. RowValidating is raised for each
+        /// inserted and updated row first; a row with errors saves nothing (the errors show, a new row keeps its values).
+        /// Unless BatchUpdate sets Handled, the updates go through RowUpdating and the data source.
+        /// </summary>
         private void SaveBatch()
         {
             var updates = new List<ASPxDataUpdateValues>();
+            var e = new ASPxDataBatchUpdateEventArgs(updates);
             NameValueCollection form = Page.Request.Form;
+            var deleted = new List<string>(form.GetValues(UniqueID + "$batch$delete") ?? new string[0]);
             int start, end;
             GetPageRange(out start, out end);
             for (int i = start; i < end; i++)
             {
                 string key = GetRowKey(i);
                 if (key.Length == 0) continue;
+                if (deleted.Contains(key)) { e.DeleteValues.Add(new ASPxDataDeleteValues(GetRowKeys(i, key), GetRowFieldValues(i))); continue; }
                 var newValues = new OrderedDictionary();
                 bool changed = false;
                 foreach (GridViewDataColumn column in EditColumns)
@@ -253,11 +278,41 @@ namespace DevExpress.Web
                 }
                 if (changed) updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
             }
-            var e = new ASPxDataBatchUpdateEventArgs(updates);
+            var newKeys = new List<string>();
+            string prefix = UniqueID + "$batch$new";
+            foreach (string name in form.AllKeys)
+            {
+                if (name == null || !name.StartsWith(prefix, StringComparison.Ordinal) || form[name].Length == 0) continue;
+                string newKey = name.Substring(UniqueID.Length + 7).Split('$')[0];
+                if (!newKeys.Contains(newKey)) newKeys.Add(newKey);
+            }
+            foreach (string newKey in newKeys)
+            {
+                OrderedDictionary values = BatchNewValues(newKey);
+                var validation = new ASPxDataValidationEventArgs(true, new OrderedDictionary(), new OrderedDictionary(), values);
+                if (RowValidating != null) RowValidating(this, validation);
+                if (validation.HasErrors) { BatchFailed(validation); batchFailedNew = values; return; }
+                e.InsertValues.Add(new ASPxDataInsertValues(values));
+            }
+            foreach (ASPxDataUpdateValues u in updates)
+            {
+                var validation = new ASPxDataValidationEventArgs(false, u.Keys, u.OldValues, u.NewValues);
+                if (RowValidating != null) RowValidating(this, validation);
+                if (validation.HasErrors) { BatchFailed(validation); return; }
+            }
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
             InvalidateData();
+        }
+
+        private void BatchFailed(ASPxDataValidationEventArgs validation)
+        {
+            validationErrors = validation.Errors;
+            var text = new List<string>();
+            foreach (KeyValuePair<GridViewColumn, string> kv in validation.Errors) text.Add(kv.Key.GetDisplayCaption() + ": " + kv.Value);
+            if (validation.RowError.Length > 0) text.Add(validation.RowError);
+            rowError = string.Join("; ", text);
         }
 
         // ----- editors -----

@@ -178,6 +178,12 @@ namespace DevExpress.Web
 
 namespace DevExpress.Web.Data
 {
+    public class ASPxParseValueEventArgs : EventArgs
+    {
+        public string FieldName { get; set; }
+        public object Value { get; set; }
+    }
+
     /// <summary>ToolbarItemClick arguments; Item is the clicked GridViewToolbarItem.</summary>
     public class ASPxGridViewToolbarItemClickEventArgs : ASPxGridToolbarItemClickEventArgs
     {

@@ -67,7 +67,24 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (count == 0 && !IsNewRowEditing)
+            bool batchNew = IsBatchEditing && SettingsDataSecurity.AllowInsert;
+            if (batchNew)
+            {
+                // the batch new row: "<UniqueID>$batch$new0$<FieldName>"
+                System.Collections.Specialized.OrderedDictionary values = batchFailedNew ?? BatchNewValues(null);
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
+                writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+                if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+                foreach (GridViewColumn column in visibleColumns)
+                {
+                    writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                    var dataColumn = column as GridViewDataColumn;
+                    if (dataColumn != null && dataColumn.IsEditable) RenderBatchInput(writer, dataColumn, "new0", values[dataColumn.FieldName]);
+                    writer.RenderEndTag();
+                }
+                writer.RenderEndTag();
+            }
+            if (count == 0 && !IsNewRowEditing && !batchNew)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -79,10 +96,11 @@ namespace DevExpress.Web
             }
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || batchNew))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                if (RowError.Length > 0) { writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvRowError"); writer.RenderBeginTag(HtmlTextWriterTag.Div); writer.WriteEncodedText(RowError); writer.RenderEndTag(); }
                 RenderPostLink(writer, "dxgvCommand_Update", "حفظ التغييرات", "batchupdate", null);
                 RenderPostLink(writer, "dxgvCommand_Cancel", "إلغاء التغييرات", "canceledit", null);
                 writer.RenderEndTag();
@@ -212,7 +230,20 @@ namespace DevExpress.Web
 
         private void RenderCommandLinks(HtmlTextWriter writer, GridViewCommandColumn column, int i, string key)
         {
-            if (IsBatchEditing) return;
+            if (IsBatchEditing)
+            {
+                // batch mode: a box that marks the row for deletion at the next batchupdate
+                if (!column.ShowDeleteButton || !SettingsDataSecurity.AllowDelete) return;
+                writer.RenderBeginTag(HtmlTextWriterTag.Label);
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batch$delete");
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, key);
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.WriteEncodedText("حذف");
+                writer.RenderEndTag();
+                return;
+            }
             if (column.ShowNewButton && SettingsDataSecurity.AllowInsert)
                 RenderCommandLink(writer, column, ColumnCommandButtonType.New, i, "جديد", "addnew", null);
             if (column.ShowEditButton && SettingsDataSecurity.AllowEdit)
