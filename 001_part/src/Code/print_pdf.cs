@@ -40,7 +40,7 @@ public partial class print_pdf
         if (h["remarks"].ToString().Length > 0) pairs.Add(new[] { "ملاحظات", h["remarks"].ToString() });
 
         DataTable lines = db.get_table(string.Format(@"select i.name, coalesce(u.name,'') unit_name, round(l.qty,3) qty,
-            round((l.cost_price+l.sls_u_price)*coalesce(l.u_val,1),2) price, round(l.qty*(l.cost_price+l.sls_u_price)*coalesce(l.u_val,1),2) amount
+            round((coalesce(l.cost_price,0)+coalesce(l.sls_u_price,0))*coalesce(l.u_val,1),2) price, round(l.qty*(coalesce(l.cost_price,0)+coalesce(l.sls_u_price,0))*coalesce(l.u_val,1),2) amount
             from {0} l join items i on i.id=l.item_id left join units u on u.id=l.unit_id where l.bill_id=? order by i.name", t[1]), int.Parse(tr_id));
         decimal total = 0;
         foreach (DataRow r in lines.Rows) total += (decimal)r["amount"];
