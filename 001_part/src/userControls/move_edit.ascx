@@ -87,10 +87,11 @@
   <SelectParameters><asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" DefaultValue="0" /></SelectParameters>
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_to_br" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
-  ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>" SelectCommand="select id, name from branches where comp_id = ? and id &lt;&gt; ? order by id">
+  ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>" SelectCommand="select id, name from branches where comp_id = ? and id &lt;&gt; coalesce(nullif(?, -1), (select br_id from users where id = ?)) order by id">
   <SelectParameters>
     <asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" DefaultValue="0" />
     <asp:ControlParameter Name="br_id" ControlID="br_name" PropertyName="Value" Type="Int32" DefaultValue="-1" />
+    <asp:SessionParameter Name="user_id" SessionField="user_id" Type="Int32" />
   </SelectParameters>
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_gv" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
