@@ -21,7 +21,7 @@ public class MovesOffersTests
 
     // A branch of company 1; returns its id.
     static string Branch(string name) =>
-        Site.Sql($"insert into branches(id,comp_id,name) select coalesce(max(id),0)+1,1,'{name}' from branches returning id").Split('\n')[0];
+        Site.Sql($"insert into branches(id,comp_id,name) values({NewId()},1,'{name}') returning id").Split('\n')[0];
 
     // An item with opening stock in a branch (base unit 0) and a second unit of 10; returns its id.
     static string Item(string name, string br, int qty, string e_date = "null")
