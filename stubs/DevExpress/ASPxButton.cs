@@ -33,6 +33,14 @@ namespace DevExpress.Web
             set { ViewState["AutoPostBack"] = value; }
         }
 
+        /// <summary>Kept for code: AutoPostBack alone decides whether the button submits the form.</summary>
+        [DefaultValue(true)]
+        public bool UseSubmitBehavior
+        {
+            get { object o = ViewState["UseSubmitBehavior"]; return o == null || (bool)o; }
+            set { ViewState["UseSubmitBehavior"] = value; }
+        }
+
         public event EventHandler Click
         {
             add { Events.AddHandler(EventClick, value); }

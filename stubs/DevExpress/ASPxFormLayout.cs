@@ -20,6 +20,7 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Data;
 using System.Globalization;
 using System.Web.UI;
 
@@ -79,6 +80,14 @@ namespace DevExpress.Web
         public LayoutItemNestedControlCollection LayoutItemNestedControlCollection { get { return nested; } }
 
         internal override void Attach(ASPxFormLayout owner) { nested.Attach(owner); }
+
+        /// <summary>The item's first control (the editor its FieldName binds), or null.</summary>
+        public Control GetNestedControl()
+        {
+            foreach (LayoutItemNestedControlContainer c in nested)
+                foreach (Control child in c.Controls) if (!(child is LiteralControl)) return child;
+            return null;
+        }
 
         internal override void Render(HtmlTextWriter writer)
         {
@@ -169,6 +178,13 @@ namespace DevExpress.Web
         }
     }
 
+    public class LayoutItemDataBoundEventArgs : EventArgs
+    {
+        public LayoutItemDataBoundEventArgs(LayoutItem item, object value) { LayoutItem = item; NestedControlValue = value; }
+        public LayoutItem LayoutItem { get; private set; }
+        public object NestedControlValue { get; private set; }
+    }
+
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxFormLayout : ASPxWebControl
     {
@@ -194,6 +210,60 @@ namespace DevExpress.Web
                     items.Attach(this);
                 }
                 return items;
+            }
+        }
+
+        /// <summary>A data source control whose first row DataBind() puts into the editors of the items that name a FieldName.</summary>
+        [DefaultValue("")]
+        public string DataSourceID
+        {
+            get { return (string)ViewState["DataSourceID"] ?? ""; }
+            set { ViewState["DataSourceID"] = value; }
+        }
+
+        /// <summary>Raised by DataBind() for each item with a FieldName, after its editor took the value.</summary>
+        public event EventHandler<LayoutItemDataBoundEventArgs> LayoutItemDataBound;
+
+        /// <summary>The item or group with that Name, searched through the groups; null when there is none.</summary>
+        public LayoutItemBase FindItemOrGroupByName(string name)
+        {
+            return Find(Items, name);
+        }
+
+        private static LayoutItemBase Find(LayoutItemCollection items, string name)
+        {
+            foreach (LayoutItemBase item in items)
+            {
+                if (item.Name == name) return item;
+                var group = item as LayoutGroup;
+                LayoutItemBase found = group == null ? null : Find(group.Items, name);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        /// <summary>Binds the nested controls, then (with a DataSourceID) shows the first row's fields; no row leaves the editors as they are.</summary>
+        public override void DataBind()
+        {
+            base.DataBind();
+            if (DataSourceID.Length == 0) return;
+            DataTable table = DataSourceHelper.ToTable(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), null);
+            if (table == null || table.Rows.Count == 0) return;
+            Bind(Items, table.Rows[0]);
+        }
+
+        private void Bind(LayoutItemCollection items, DataRow row)
+        {
+            foreach (LayoutItemBase item in items)
+            {
+                var group = item as LayoutGroup;
+                if (group != null) { Bind(group.Items, row); continue; }
+                var layoutItem = item as LayoutItem;
+                if (layoutItem == null || layoutItem.FieldName.Length == 0 || !row.Table.Columns.Contains(layoutItem.FieldName)) continue;
+                object value = row[layoutItem.FieldName];
+                var editor = layoutItem.GetNestedControl() as ASPxEditBase;
+                if (editor != null) editor.Value = value is DBNull ? null : value;
+                if (LayoutItemDataBound != null) LayoutItemDataBound(this, new LayoutItemDataBoundEventArgs(layoutItem, value));
             }
         }
 

@@ -26,7 +26,10 @@
 //   canceledit        close the form without saving.
 //   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
 //   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
-//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
+//                     unless e.Handled, RowUpdating and the data source's Update for each changed row. With a header
+//                     New button (command column ShowNewButtonInHeader) a filled new row is in InsertValues; with
+//                     ShowDeleteButton the rows marked for deletion are in DeleteValues. RowValidating runs first for
+//                     each new and changed row; an error saves nothing and the grid shows it.
 //   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
 // Posted fields:
 //   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
@@ -34,7 +37,8 @@
 //   <grid UniqueID>$<FieldName>   the edited row's value of that field (the editors of the edit form / inline row;
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
-//                                 when checked, "1": the last value counts).
+//                                 when checked, "1": the last value counts); key "new" is the new row.
+//   <grid UniqueID>$batchdelete   batch mode: the key of a row to delete (one value a row).
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
 // UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.
@@ -57,11 +61,24 @@ namespace DevExpress.Web
     /// PreRender when it came from a data source control and DataBind() was not called, so the page shows fresh rows.
     /// Nothing of the data is kept in view state; page index, sort, focused row, edit state and expanded rows are.
     /// </summary>
+    /// <summary>A total of the grid's footer; Tag names it for code.</summary>
+    public class ASPxSummaryItem
+    {
+        public string FieldName { get; set; } = "";
+        public DevExpress.Data.SummaryItemType SummaryType { get; set; } = DevExpress.Data.SummaryItemType.None;
+        public string Tag { get; set; } = "";
+        /// <summary>A format with {0}, e.g. "{0:0.00}"; empty shows the value.</summary>
+        public string DisplayFormat { get; set; } = "";
+    }
+
+    public class ASPxSummaryItemCollection : System.Collections.ObjectModel.Collection<ASPxSummaryItem> { }
+
     [ParseChildren(true), PersistChildren(false)]
     public partial class ASPxGridView : ASPxWebControl, IPostBackEventHandler, IPostBackDataHandler, INamingContainer
     {
         private GridViewColumnCollection columns;
         private GridViewToolbarCollection toolbars;
+        private ASPxSummaryItemCollection totalSummary;
         private ASPxGridViewPagerSettings settingsPager;
         private ASPxGridViewBehaviorSettings settingsBehavior;
         private ASPxGridViewEditingSettings settingsEditing;
@@ -103,6 +120,39 @@ namespace DevExpress.Web
                     if (IsTrackingViewState) ((IStateManager)toolbars).TrackViewState();
                 }
                 return toolbars;
+            }
+        }
+
+        /// <summary>The footer's totals over all rows (markup: &lt;TotalSummary&gt;&lt;dx:ASPxSummaryItem FieldName="x" SummaryType="Sum" Tag="t" /&gt;).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public ASPxSummaryItemCollection TotalSummary
+        {
+            get { return totalSummary ?? (totalSummary = new ASPxSummaryItemCollection()); }
+        }
+
+        /// <summary>The value of a total over all rows: Sum/Average/Min/Max skip empty values (a Sum of none is 0), Count counts rows.</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            DataView view = DataRows;
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return view.Count;
+            if (!view.Table.Columns.Contains(item.FieldName)) return null;
+            decimal sum = 0; int n = 0; decimal? min = null, max = null;
+            foreach (DataRowView row in view)
+            {
+                object v = row[item.FieldName];
+                if (v == null || v is DBNull) continue;
+                decimal d = Convert.ToDecimal(v, CultureInfo.InvariantCulture);
+                sum += d; n++;
+                if (min == null || d < min) min = d;
+                if (max == null || d > max) max = d;
+            }
+            switch (item.SummaryType)
+            {
+                case DevExpress.Data.SummaryItemType.Sum: return sum;
+                case DevExpress.Data.SummaryItemType.Average: return n == 0 ? null : (object)(sum / n);
+                case DevExpress.Data.SummaryItemType.Min: return min;
+                case DevExpress.Data.SummaryItemType.Max: return max;
+                default: return null;
             }
         }
 

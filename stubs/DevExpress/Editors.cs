@@ -209,6 +209,22 @@ namespace DevExpress.Web
         protected override string InputType { get { return Password ? "password" : "text"; } }
     }
 
+    /// <summary>A button of a button editor was clicked (ButtonIndex counts from 0).</summary>
+    public class ButtonEditClickEventArgs : EventArgs
+    {
+        public ButtonEditClickEventArgs(int buttonIndex) { ButtonIndex = buttonIndex; }
+        public int ButtonIndex { get; private set; }
+    }
+
+    /// <summary>An editor's value is validated: set IsValid and ErrorText.</summary>
+    public class ValidationEventArgs : EventArgs
+    {
+        public ValidationEventArgs(object value) { Value = value; IsValid = true; ErrorText = ""; }
+        public object Value { get; set; }
+        public bool IsValid { get; set; }
+        public string ErrorText { get; set; }
+    }
+
     public enum SpinEditNumberType
     {
         Float,

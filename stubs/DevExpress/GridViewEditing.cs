@@ -233,10 +233,11 @@ namespace DevExpress.Web
             NameValueCollection form = Page.Request.Form;
             int start, end;
             GetPageRange(out start, out end);
+            var deletedKeys = new HashSet<string>(form.GetValues(UniqueID + "$batchdelete") ?? new string[0]);
             for (int i = start; i < end; i++)
             {
                 string key = GetRowKey(i);
-                if (key.Length == 0) continue;
+                if (key.Length == 0 || deletedKeys.Contains(key)) continue;
                 var newValues = new OrderedDictionary();
                 bool changed = false;
                 foreach (GridViewDataColumn column in EditColumns)
@@ -253,11 +254,63 @@ namespace DevExpress.Web
                 }
                 if (changed) updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
             }
-            var e = new ASPxDataBatchUpdateEventArgs(updates);
+            var inserts = new List<ASPxDataInsertValues>();
+            if (ShowsBatchNewRow)
+            {
+                var newValues = new OrderedDictionary();
+                if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(newValues));
+                bool filled = false;
+                foreach (GridViewDataColumn column in EditColumns)
+                {
+                    string[] posted = form.GetValues(BatchFieldName("new", column));
+                    if (posted == null || posted.Length == 0) continue;
+                    string text = posted[posted.Length - 1];
+                    var check = column as GridViewDataCheckColumn;
+                    newValues[column.FieldName] = check != null ? check.PropertiesCheckEdit.ToValue(text == "1", FieldType(column.FieldName))
+                        : ToFieldValue(text, FieldType(column.FieldName));
+                    if (check == null && text.Length > 0) filled = true;
+                }
+                if (filled) inserts.Add(new ASPxDataInsertValues(newValues));
+            }
+            var deletes = new List<ASPxDataDeleteValues>();
+            foreach (string key in deletedKeys)
+            {
+                int i = FindVisibleIndexByKeyValue(key);
+                if (i >= 0) deletes.Add(new ASPxDataDeleteValues(GetRowKeys(i, key), GetRowFieldValues(i)));
+            }
+            // every new and changed row is validated first; with an error nothing is saved and the grid shows the errors
+            var checks = new List<ASPxDataValidationEventArgs>();
+            foreach (ASPxDataInsertValues v in inserts) checks.Add(new ASPxDataValidationEventArgs(true, new OrderedDictionary(), new OrderedDictionary(), v.NewValues));
+            foreach (ASPxDataUpdateValues v in updates) checks.Add(new ASPxDataValidationEventArgs(false, v.Keys, v.OldValues, v.NewValues));
+            foreach (ASPxDataValidationEventArgs check in checks)
+            {
+                if (RowValidating != null) RowValidating(this, check);
+                if (!check.HasErrors) continue;
+                if (validationErrors == null) validationErrors = new Dictionary<GridViewColumn, string>();
+                foreach (KeyValuePair<GridViewColumn, string> error in check.Errors) validationErrors[error.Key] = error.Value;
+                rowError = check.RowError;
+            }
+            if (validationErrors != null || !string.IsNullOrEmpty(rowError)) { if (validationErrors == null) validationErrors = new Dictionary<GridViewColumn, string>(); return; }
+            var e = new ASPxDataBatchUpdateEventArgs(updates, inserts, deletes);
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
             InvalidateData();
+        }
+
+        /// <summary>Batch edit whose command column has a header New button: the grid shows an empty new row.</summary>
+        internal bool ShowsBatchNewRow
+        {
+            get
+            {
+                if (!IsBatchEditing || !SettingsDataSecurity.AllowInsert) return false;
+                foreach (GridViewColumn c in Columns)
+                {
+                    var command = c as GridViewCommandColumn;
+                    if (command != null && command.ShowNewButtonInHeader && command.Visible) return true;
+                }
+                return false;
+            }
         }
 
         // ----- editors -----

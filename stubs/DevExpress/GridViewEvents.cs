@@ -187,6 +187,14 @@ namespace DevExpress.Web.Data
 
     public delegate void ASPxGridViewToolbarItemClickEventHandler(object source, ASPxGridViewToolbarItemClickEventArgs e);
 
+    /// <summary>ParseValue: a posted value of a field (Value may be replaced).</summary>
+    public class ASPxParseValueEventArgs : EventArgs
+    {
+        public ASPxParseValueEventArgs(string fieldName, object value) { FieldName = fieldName; Value = value; }
+        public string FieldName { get; private set; }
+        public object Value { get; set; }
+    }
+
     public class ASPxDataInitNewRowEventArgs : EventArgs
     {
         public ASPxDataInitNewRowEventArgs(OrderedDictionary newValues) { NewValues = newValues; }
@@ -360,10 +368,13 @@ namespace DevExpress.Web.Data
     public class ASPxDataBatchUpdateEventArgs : EventArgs
     {
         public ASPxDataBatchUpdateEventArgs(List<ASPxDataUpdateValues> updateValues)
+            : this(updateValues, new List<ASPxDataInsertValues>(), new List<ASPxDataDeleteValues>()) { }
+
+        public ASPxDataBatchUpdateEventArgs(List<ASPxDataUpdateValues> updateValues, List<ASPxDataInsertValues> insertValues, List<ASPxDataDeleteValues> deleteValues)
         {
             UpdateValues = updateValues;
-            InsertValues = new List<ASPxDataInsertValues>();
-            DeleteValues = new List<ASPxDataDeleteValues>();
+            InsertValues = insertValues;
+            DeleteValues = deleteValues;
         }
 
         public List<ASPxDataUpdateValues> UpdateValues { get; private set; }

@@ -67,7 +67,11 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (count == 0 && !IsNewRowEditing)
+            bool batchNewRow = ShowsBatchNewRow;
+            if (batchNewRow) RenderBatchNewRow(writer, visibleColumns);
+            if (TotalSummary.Count > 0) RenderFooter(writer, visibleColumns);
+
+            if (count == 0 && !IsNewRowEditing && !batchNewRow)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -79,7 +83,15 @@ namespace DevExpress.Web
             }
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
+            if (IsBatchEditing && validationErrors != null)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvError");
+                writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                foreach (KeyValuePair<GridViewColumn, string> error in validationErrors) writer.WriteEncodedText(error.Key.GetDisplayCaption() + ": " + error.Value + " ");
+                writer.WriteEncodedText(RowError);
+                writer.RenderEndTag();
+            }
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || batchNewRow))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
@@ -212,7 +224,18 @@ namespace DevExpress.Web
 
         private void RenderCommandLinks(HtmlTextWriter writer, GridViewCommandColumn column, int i, string key)
         {
-            if (IsBatchEditing) return;
+            if (IsBatchEditing)
+            {
+                // batch edit: a row marked here is deleted with the next save
+                if (!column.ShowDeleteButton || !SettingsDataSecurity.AllowDelete) return;
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batchdelete");
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, key);
+                writer.AddAttribute(HtmlTextWriterAttribute.Title, "حذف");
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                return;
+            }
             if (column.ShowNewButton && SettingsDataSecurity.AllowInsert)
                 RenderCommandLink(writer, column, ColumnCommandButtonType.New, i, "جديد", "addnew", null);
             if (column.ShowEditButton && SettingsDataSecurity.AllowEdit)
@@ -399,6 +422,52 @@ namespace DevExpress.Web
             writer.AddAttribute(HtmlTextWriterAttribute.Name, name);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, EditText(value));
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
+            writer.RenderEndTag();
+        }
+
+        /// <summary>Batch edit with a header New button: an empty row of inputs (key "new") saved with the next batch save.</summary>
+        private void RenderBatchNewRow(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                var dataColumn = column as GridViewDataColumn;
+                if (dataColumn != null && dataColumn.IsEditable)
+                {
+                    // after a failed save the row shows what was posted
+                    string posted = validationErrors == null ? null : Page.Request.Form[BatchFieldName("new", dataColumn)];
+                    RenderBatchInput(writer, dataColumn, "new", string.IsNullOrEmpty(posted) ? null : posted);
+                }
+                else if (column is GridViewCommandColumn) writer.WriteEncodedText("جديد");
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+
+        private void RenderFooter(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvFooter");
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                var dataColumn = column as GridViewDataColumn;
+                if (dataColumn != null)
+                    foreach (ASPxSummaryItem item in TotalSummary)
+                    {
+                        if (item.FieldName != dataColumn.FieldName) continue;
+                        object value = GetTotalSummaryValue(item);
+                        writer.AddAttribute("data-tag", item.Tag);
+                        writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                        writer.WriteEncodedText(item.DisplayFormat.Length > 0 ? string.Format(CultureInfo.InvariantCulture, item.DisplayFormat, value) : EditText(value));
+                        writer.RenderEndTag();
+                    }
+                writer.RenderEndTag();
+            }
             writer.RenderEndTag();
         }
 

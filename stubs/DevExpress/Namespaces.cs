@@ -2,7 +2,12 @@
 // Each needs one public type to be importable (DevExpress.Web.Data holds the grid's data event types, GridViewEvents.cs). Distinct names, none from devexpress.md §5.1.
 // When a real type is added to one of these namespaces, its placeholder may stay or go.
 
-namespace DevExpress.Data { public static class DataNamespacePlaceholder { } }
+namespace DevExpress.Data
+{
+    public static class DataNamespacePlaceholder { }
+    /// <summary>What a grid summary computes (ASPxSummaryItem.SummaryType).</summary>
+    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
+}
 namespace DevExpress.Data.Filtering { public static class FilteringNamespacePlaceholder { } }
 namespace DevExpress.Data.Linq { public static class LinqNamespacePlaceholder { } }
 namespace DevExpress.Data.Linq.Helpers { public static class LinqHelpersNamespacePlaceholder { } }

@@ -105,6 +105,7 @@ public partial class userControls_adj_edit : mohaseb.ControlBase
         var threadStart = new ThreadStart(update_item_qty);
         var thread = new Thread(threadStart);
         thread.Start();
+        thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
 
 
 

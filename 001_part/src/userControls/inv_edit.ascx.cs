@@ -101,6 +101,7 @@ public partial class userControls_inv_edit : ControlBase
         System.Threading.ThreadStart job = new System.Threading.ThreadStart(update_item_qty);
         System.Threading.Thread thread = new System.Threading.Thread(job);
         thread.Start();
+        thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
     }
     private void update_item_qty()
     {

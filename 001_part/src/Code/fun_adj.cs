@@ -1,0 +1,64 @@
+using System;
+using System.Data;
+using System.Data.Odbc;
+using System.Globalization;
+
+namespace DB
+{
+    // Stock balances of the document editors and the inventory check's view and postings.
+    public partial class fun
+    {
+        // The next bills.id, set by get_inv_check_cnt for the adjustment bill it precedes.
+        public int bill_tr_id;
+
+        // Stock per item (item_name holds the item id), branch and, by_date, expiry date (item_date) in base units, from
+        // the ledger without the lines of the document being edited (tr_id). Null when it cannot be read.
+        public DataTable update_item_qty_balance(int tr_id, int x, int br_id, int tr_type, bool is_back, bool flag, string user_id, string session_id, bool by_date)
+        {
+            return get_table(string.Format(@"select item_id item_name, br_id, sum(i_q-o_q) item_qty, {0} item_date from items_cost_calc
+                where br_id=? and (bill_id is distinct from ? or ?=0) group by item_id, br_id{1}",
+                by_date ? "coalesce(to_char(e_date,'yyyy-mm-dd'),'')" : "''::text", by_date ? ", e_date" : ""), br_id, tr_id, tr_id);
+        }
+
+        // Makes inv_check_v_<br_id> over the stock counts f_bill_no..t_bill_no (bills2 ids) as of date; 0 when it failed.
+        public int create_inv_check_view(string br_id, string f_bill_no, string t_bill_no, string date)
+        {
+            DateTime d;
+            object day = DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? (object)d.ToString("yyyy-MM-dd") : DBNull.Value;
+            try
+            {
+                using (OdbcConnection conn = open())
+                using (OdbcCommand cmd = new OdbcCommand("select create_inv_check_view(?,?,?,cast(? as date))", conn))
+                {
+                    cmd.Parameters.AddWithValue("br", int.Parse(br_id));
+                    cmd.Parameters.AddWithValue("f", int.Parse(f_bill_no));
+                    cmd.Parameters.AddWithValue("t", int.Parse(t_bill_no));
+                    cmd.Parameters.AddWithValue("d", day);
+                    return Convert.ToInt32(cmd.ExecuteScalar());
+                }
+            }
+            catch (Exception ex)
+            {
+                insert_log(ex.Message);
+                return 0;
+            }
+        }
+
+        // How many items of the branch's check view have a difference matching cond (" <0 ", " >0 "); sets bill_tr_id.
+        public int get_inv_check_cnt(string cond, string br_id)
+        {
+            DataTable dt = get_table(string.Format("select count(*), (select coalesce(max(id),0)+1 from bills) from inv_check_v_{0} where round(diff_qty::numeric,7) {1} and br_id=?",
+                int.Parse(br_id), cond), int.Parse(br_id));
+            if (dt == null || dt.Rows.Count == 0) return 0;
+            bill_tr_id = Convert.ToInt32(dt.Rows[0][1]);
+            return Convert.ToInt32(dt.Rows[0][0]);
+        }
+
+        // The next document number (bill_no2) of a bill type in the branch's company.
+        public int get_bill_tr_id(int tr_type, int x, string br_id)
+        {
+            DataTable dt = get_table("select coalesce(max(bill_no2),0)+1 from bills where tr_type=? and comp_id=(select comp_id from branches where id=?)", tr_type, int.Parse(br_id));
+            return dt == null || dt.Rows.Count == 0 ? 1 : Convert.ToInt32(dt.Rows[0][0]);
+        }
+    }
+}
