@@ -25,7 +25,7 @@
                   <dx:ASPxDateEdit ID="date_" runat="server" />
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection>
               </dx:LayoutItem>
-              <dx:LayoutItem Name="l_cus_name" Caption="الفرع" FieldName="br_name">
+              <dx:LayoutItem Caption="الفرع" FieldName="br_name">
                 <LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
                   <dx:ASPxComboBox ID="br_name" runat="server" DataSourceID="SqlDataSource_branches" TextField="name" ValueField="id" ValueType="System.Int32" />
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection>
@@ -48,6 +48,7 @@
                   <dx:ASPxSpinEdit ID="amount" runat="server" ReadOnly="true" />
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection>
               </dx:LayoutItem>
+              <dx:LayoutItem Name="l_cus_name" Visible="False" />
               <dx:LayoutItem Caption="ملاحظات" FieldName="remarks">
                 <LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
                   <dx:ASPxTextBox ID="remarks" runat="server" />

@@ -8,7 +8,7 @@
         <Items>
           <dx:LayoutGroup Name="form_title" Caption="مطابقة الجرد" ColCount="2">
             <Items>
-              <dx:LayoutItem Name="l_cus_name" Caption="الفرع">
+              <dx:LayoutItem Caption="الفرع">
                 <LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
                   <dx:ASPxComboBox ID="br_name" runat="server" DataSourceID="SqlDataSource_branches" TextField="name" ValueField="id" ValueType="System.Int32">
                     <ClientSideEvents ValueChanged="function(s,e){ cp.PerformCallback('7'); }" />
