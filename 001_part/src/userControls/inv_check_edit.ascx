@@ -50,7 +50,6 @@
           <dx:GridViewDataTextColumn FieldName="inv_qty" Caption="المجرود" />
           <dx:GridViewDataTextColumn FieldName="br_qty" Caption="الرصيد الدفتري" />
           <dx:GridViewDataTextColumn FieldName="diff_qty" Caption="الفرق" />
-          <dx:GridViewDataTextColumn FieldName="item_cost" Caption="التكلفة" />
           <dx:GridViewDataTextColumn FieldName="item_price" Caption="السعر" />
           <dx:GridViewDataTextColumn FieldName="e_date" Caption="تاريخ الانتهاء" Visible="False" />
         </Columns>
