@@ -59,7 +59,7 @@ public class AdjustmentsTests
         var site = await Open("pages/add_adj.aspx?id=new");
         await Line(site, Adj, a, "3", "7.5");
         await Line(site, Adj, b, "2", "4");
-        Assert.Contains("data-tag=\"C1_Sum\">30.5", site.Html);
+        Assert.Contains("الإجمالي= 30.5", site.Html);
 
         await Line(site, Adj, a, "", "1");
         Assert.Contains("*Required", site.Html);
@@ -78,7 +78,7 @@ public class AdjustmentsTests
         var site = await Open("pages/add_adj.aspx?id=new");
         await Line(site, Adj, a, "2", "24", "كرتون");
         Assert.Equal("2|12", Site.Sql($"select round(price,2)::float||'|'||u_val::int from items_temp where item_id={a}"));
-        Assert.Contains("data-tag=\"C1_Sum\">48", site.Html);
+        Assert.Contains("الإجمالي= 48", site.Html);
 
         string key = Site.Sql($"select no_ from items_temp where item_id={a}");
         await site.PostBack(Adj + "ASPxGridView1", "batchupdate", new() { [Adj + "br_name"] = "0", [Adj + "ASPxGridView1$batch$delete"] = key });
@@ -99,7 +99,7 @@ public class AdjustmentsTests
         Assert.Contains($"value=\"{remarks}\"", site.Html);
         Assert.Contains("name=\"" + Adj + "ASPxRadioButtonList2\" value=\"2\" checked", site.Html);
         Assert.Equal("2", Lines(a, b));
-        Assert.Contains("data-tag=\"C1_Sum\">25", site.Html);
+        Assert.Contains("الإجمالي= 25", site.Html);
 
         await site.PostBack(Adj + "ASPxCallbackPanel1", "-1");
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);

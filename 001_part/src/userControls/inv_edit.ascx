@@ -67,6 +67,7 @@
           <dx:ASPxSummaryItem FieldName="d_val" SummaryType="Sum" Tag="C3_Sum" />
         </TotalSummary>
       </dx:ASPxGridView>
+      <pre id="doc_totals"><%= GetTotalSummaryValue() %></pre>
       <p>
         <dx:ASPxButton ID="btn_add" runat="server" Text="حفظ" AutoPostBack="false">
           <ClientSideEvents Click="function(s,e){ cp.PerformCallback('1'); }" />
