@@ -33,6 +33,14 @@ namespace DevExpress.Web
             set { ViewState["AutoPostBack"] = value; }
         }
 
+        /// <summary>false: the button posts through script (__doPostBack) instead of submitting the form.</summary>
+        [DefaultValue(true)]
+        public bool UseSubmitBehavior
+        {
+            get { object o = ViewState["UseSubmitBehavior"]; return o == null || (bool)o; }
+            set { ViewState["UseSubmitBehavior"] = value; }
+        }
+
         public event EventHandler Click
         {
             add { Events.AddHandler(EventClick, value); }
@@ -87,17 +95,22 @@ namespace DevExpress.Web
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            if (AutoPostBack)
+            if (AutoPostBack && UseSubmitBehavior)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
                 writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             }
-            else
+            else if (!AutoPostBack)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "button");
             }
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
-            writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "return dxs.click(" + Json.QuoteForAttribute(ClientID) + ")");
+            if (AutoPostBack && !UseSubmitBehavior)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "button");
+                writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "if(dxs.click(" + Json.QuoteForAttribute(ClientID) + "))dxs.post(" + Json.QuoteForAttribute(UniqueID) + ",'');return false;");
+            }
+            else writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "return dxs.click(" + Json.QuoteForAttribute(ClientID) + ")");
             base.AddAttributesToRender(writer);
         }
 
@@ -152,5 +165,28 @@ namespace DevExpress.Web
         {
             writer.WriteEncodedText(Text);
         }
+    }
+
+    /// <summary>Hint: a tooltip with Content shown over the elements TargetSelector (a CSS selector) matches; renders a hidden span with both.</summary>
+    public class ASPxHint : ASPxWebControl
+    {
+        public ASPxHint() : base(HtmlTextWriterTag.Span) { }
+
+        [DefaultValue("")]
+        public string Content { get { return (string)ViewState["Content"] ?? ""; } set { ViewState["Content"] = value; } }
+
+        [DefaultValue("")]
+        public string TargetSelector { get { return (string)ViewState["TargetSelector"] ?? ""; } set { ViewState["TargetSelector"] = value; } }
+
+        protected override string ClientTypeName { get { return "hint"; } }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute("data-target", TargetSelector);
+            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer) { writer.WriteEncodedText(Content); }
     }
 }

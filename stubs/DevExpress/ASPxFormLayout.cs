@@ -16,6 +16,8 @@
 //     </Items>
 //   </dx:ASPxFormLayout>
 // Each item is a caption cell and a cell with its controls, ColCount items to a line; a group is a fieldset.
+// With DataSourceID, DataBind() gives each item with a FieldName the first row's value of that field: its nested editor
+// takes it as Value, then LayoutItemDataBound is raised (e.NestedControlValue); with no row the editors are left as they are.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -41,6 +43,29 @@ namespace DevExpress.Web
         internal abstract void Attach(ASPxFormLayout owner);
 
         internal abstract void Render(HtmlTextWriter writer);
+
+        /// <summary>This item, or the item or group of that name inside it, or null.</summary>
+        internal abstract LayoutItemBase Find(string name);
+
+        /// <summary>Gives the data row's values to the item (or the group's items).</summary>
+        internal abstract void Bind(ASPxFormLayout owner, System.Data.DataRow row);
+    }
+
+    public class LayoutItemDataBoundEventArgs : EventArgs
+    {
+        public LayoutItemDataBoundEventArgs(LayoutItem item, object value) { LayoutItem = item; NestedControlValue = value; }
+        public LayoutItem LayoutItem { get; private set; }
+        public object NestedControlValue { get; private set; }
+    }
+
+    public delegate void LayoutItemDataBoundEventHandler(object sender, LayoutItemDataBoundEventArgs e);
+
+    public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }
+
+    public class FormLayoutAdaptivitySettings
+    {
+        [DefaultValue(FormLayoutAdaptivityMode.Off)]
+        public FormLayoutAdaptivityMode AdaptivityMode { get; set; }
     }
 
     /// <summary>Holds the controls of a layout item; renders its children only.</summary>
@@ -80,6 +105,26 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { nested.Attach(owner); }
 
+        /// <summary>The first control of the item's content that is not literal text.</summary>
+        public Control GetNestedControl()
+        {
+            foreach (LayoutItemNestedControlContainer c in nested)
+                foreach (Control child in c.Controls)
+                    if (!(child is LiteralControl)) return child;
+            return null;
+        }
+
+        internal override LayoutItemBase Find(string name) { return Name == name ? this : null; }
+
+        internal override void Bind(ASPxFormLayout owner, System.Data.DataRow row)
+        {
+            if (FieldName.Length == 0 || !row.Table.Columns.Contains(FieldName)) return;
+            object value = row[FieldName] is DBNull ? null : row[FieldName];
+            var editor = GetNestedControl() as ASPxEditBase;
+            if (editor != null) editor.Value = value;
+            owner.RaiseLayoutItemDataBound(new LayoutItemDataBoundEventArgs(this, value));
+        }
+
         internal override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxflCaption");
@@ -110,6 +155,12 @@ namespace DevExpress.Web
         protected override void OnInsertComplete(int index, object value)
         {
             if (owner != null) ((LayoutItemBase)value).Attach(owner);
+        }
+
+        internal LayoutItemBase Find(string name)
+        {
+            foreach (LayoutItemBase item in List) { LayoutItemBase found = item.Find(name); if (found != null) return found; }
+            return null;
         }
 
         /// <summary>Renders the visible items colCount to a line (caption and content cells each).</summary>
@@ -154,6 +205,10 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { items.Attach(owner); }
 
+        internal override LayoutItemBase Find(string name) { return Name == name ? this : items.Find(name); }
+
+        internal override void Bind(ASPxFormLayout owner, System.Data.DataRow row) { foreach (LayoutItemBase i in items) i.Bind(owner, row); }
+
         internal override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxflGroup");
@@ -195,6 +250,35 @@ namespace DevExpress.Web
                 }
                 return items;
             }
+        }
+
+        private readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
+
+        [DefaultValue(""), IDReferenceProperty(typeof(DataSourceControl))]
+        public string DataSourceID
+        {
+            get { return (string)ViewState["DataSourceID"] ?? ""; }
+            set { ViewState["DataSourceID"] = value; }
+        }
+
+        public event LayoutItemDataBoundEventHandler LayoutItemDataBound;
+
+        internal void RaiseLayoutItemDataBound(LayoutItemDataBoundEventArgs e) { if (LayoutItemDataBound != null) LayoutItemDataBound(this, e); }
+
+        /// <summary>The item or group of that name (at any depth), or null.</summary>
+        public LayoutItemBase FindItemOrGroupByName(string name) { return Items.Find(name); }
+
+        /// <summary>Binds child expressions, then gives the items the first row of DataSourceID's data (see the top of this file).</summary>
+        public override void DataBind()
+        {
+            base.DataBind();
+            if (DataSourceID.Length == 0) return;
+            System.Data.DataTable table = DataSourceHelper.ToTable(DataSourceHelper.Select(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), ""), "");
+            if (table == null || table.Rows.Count == 0) return;
+            foreach (LayoutItemBase item in Items) item.Bind(this, table.Rows[0]);
         }
 
         protected override string ClientTypeName { get { return "formlayout"; } }

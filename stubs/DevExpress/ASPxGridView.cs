@@ -25,8 +25,9 @@
 //   insert            save the new-row form the same way: RowValidating, RowInserting, data source Insert, RowInserted.
 //   canceledit        close the form without saving.
 //   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
-//   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
-//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
+//   batchupdate       (SettingsEditing Mode="Batch") save the changed, new and deleted rows of the page: RowValidating for
+//                     each new and changed row (an error saves nothing), then BatchUpdate (UpdateValues, InsertValues,
+//                     DeleteValues); unless e.Handled, the data source's Update, Insert and Delete for each.
 //   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
 // Posted fields:
 //   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
@@ -35,6 +36,8 @@
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
 //                                 when checked, "1": the last value counts).
+//   <grid UniqueID>$batchnew$<n>$<FieldName>  batch mode: new row n (0, 1, ...; the grid shows one); a row with no value is left out.
+//   <grid UniqueID>$batchdel$<key>  batch mode: "1" deletes that row.
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
 // UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.
@@ -658,5 +661,86 @@ namespace DevExpress.Web
             foreach (var kv in list) ordered.Add(kv.Value);
             return ordered;
         }
+
+        // ----- total summary and grouping -----
+
+        private ASPxSummaryItemCollection totalSummary;
+
+        /// <summary>Markup: &lt;TotalSummary&gt;&lt;dx:ASPxSummaryItem FieldName="item_total" SummaryType="Sum" Tag="C1_Sum" /&gt;&lt;/TotalSummary&gt;.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public ASPxSummaryItemCollection TotalSummary { get { return totalSummary ?? (totalSummary = new ASPxSummaryItemCollection()); } }
+
+        /// <summary>The item's summary over all rows (Sum: 0 with no rows; Count: the row count).</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            DataView view = DataRows;
+            if (item.SummaryType == SummaryItemType.Count) return view.Count;
+            decimal sum = 0;
+            if (view.Table.Columns.Contains(item.FieldName))
+                foreach (DataRowView r in view)
+                    if (!(r[item.FieldName] is DBNull)) sum += Convert.ToDecimal(r[item.FieldName], CultureInfo.InvariantCulture);
+            return sum;
+        }
+
+        /// <summary>Changes made between BeginUpdate and EndUpdate apply at once here.</summary>
+        public void BeginUpdate() { }
+
+        public void EndUpdate() { }
+
+        public void ClearSort()
+        {
+            ViewState["SortField"] = null;
+            ViewState["SortDesc"] = null;
+            InvalidateData();
+        }
+
+        /// <summary>Groups by the column: its rows come together (sorted by it); returns the column's group index.</summary>
+        public int GroupBy(GridViewColumn column)
+        {
+            var data = column as GridViewDataColumn;
+            if (data == null) return -1;
+            ViewState["SortField"] = data.FieldName;
+            ViewState["SortDesc"] = false;
+            InvalidateData();
+            return 0;
+        }
+
+        /// <summary>Group rows are always shown expanded.</summary>
+        public void ExpandAll() { }
+    }
+
+    public enum SummaryItemType { Sum, Count }
+
+    public class ASPxSummaryItem
+    {
+        [DefaultValue("")]
+        public string FieldName { get; set; } = "";
+
+        [DefaultValue(SummaryItemType.Sum)]
+        public SummaryItemType SummaryType { get; set; }
+
+        [DefaultValue("")]
+        public string Tag { get; set; } = "";
+    }
+
+    public class ASPxSummaryItemCollection : System.Collections.ObjectModel.Collection<ASPxSummaryItem>
+    {
+    }
+
+    /// <summary>A custom button of a command column (declared by the editors; rendered by none).</summary>
+    public class GridViewCommandColumnCustomButton
+    {
+        [DefaultValue("")]
+        public string ID { get; set; } = "";
+
+        [DefaultValue("")]
+        public string Text { get; set; } = "";
+    }
+
+    public class ASPxGridViewCustomButtonEventArgs : EventArgs
+    {
+        public ASPxGridViewCustomButtonEventArgs(GridViewCommandColumnCustomButton button, int visibleIndex) { Button = button; VisibleIndex = visibleIndex; }
+        public GridViewCommandColumnCustomButton Button { get; private set; }
+        public int VisibleIndex { get; private set; }
     }
 }

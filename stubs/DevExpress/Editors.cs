@@ -414,4 +414,20 @@ namespace DevExpress.Web
             writer.Write(EncodeHtml ? HttpUtility.HtmlEncode(Text) : Text);
         }
     }
+
+    /// <summary>An editor button's click (ButtonIndex: which button).</summary>
+    public class ButtonEditClickEventArgs : EventArgs
+    {
+        public ButtonEditClickEventArgs(int buttonIndex) { ButtonIndex = buttonIndex; }
+        public int ButtonIndex { get; private set; }
+    }
+
+    /// <summary>An editor's Validation: the handler sets IsValid and ErrorText.</summary>
+    public class ValidationEventArgs : EventArgs
+    {
+        public ValidationEventArgs(object value) { Value = value; IsValid = true; ErrorText = ""; }
+        public object Value { get; set; }
+        public bool IsValid { get; set; }
+        public string ErrorText { get; set; }
+    }
 }

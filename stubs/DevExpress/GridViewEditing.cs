@@ -62,6 +62,12 @@ namespace DevExpress.Web
         /// <summary>The command that saves what is being edited.</summary>
         internal string SaveCommand { get { return IsBatchEditing ? "batchupdate" : IsNewRowEditing ? "insert" : "update"; } }
 
+        /// <summary>Saves what is being edited (the edit form, the new row, or the batch changes), as the Update link does.</summary>
+        public void UpdateEdit()
+        {
+            RaiseEditCommand(SaveCommand, EditingKey ?? "");
+        }
+
         /// <summary>Closes the edit form (or new row) without saving.</summary>
         public void CancelEdit()
         {
@@ -227,16 +233,47 @@ namespace DevExpress.Web
             return UniqueID + "$batch$" + key + "$" + column.FieldName;
         }
 
+        /// <summary>The posted field of a batch new row's cell (n = 0, 1, ...).</summary>
+        internal string BatchNewFieldName(int n, GridViewDataColumn column)
+        {
+            return UniqueID + "$batchnew$" + n.ToString(CultureInfo.InvariantCulture) + "$" + column.FieldName;
+        }
+
+        /// <summary>The new rows posted with this request (rows whose cells are all empty are left out).</summary>
+        internal List<OrderedDictionary> PostedNewRows()
+        {
+            var rows = new List<OrderedDictionary>();
+            NameValueCollection form = Page.Request.Form;
+            for (int n = 0; ; n++)
+            {
+                var values = new OrderedDictionary();
+                bool posted = false, filled = false;
+                foreach (GridViewDataColumn column in BatchNewColumns)
+                {
+                    string text = form[BatchNewFieldName(n, column)];
+                    if (text == null) continue;
+                    posted = true;
+                    object value = ToFieldValue(text, FieldType(column.FieldName));
+                    values[column.FieldName] = value;
+                    if (value != null && column.FieldName != "tax_id" && !(column is GridViewDataCheckColumn)) filled = true;
+                }
+                if (!posted) return rows;
+                if (filled) rows.Add(values);
+            }
+        }
+
         private void SaveBatch()
         {
             var updates = new List<ASPxDataUpdateValues>();
             NameValueCollection form = Page.Request.Form;
             int start, end;
             GetPageRange(out start, out end);
+            var deletes = new List<ASPxDataDeleteValues>();
             for (int i = start; i < end; i++)
             {
                 string key = GetRowKey(i);
                 if (key.Length == 0) continue;
+                if (form[UniqueID + "$batchdel$" + key] == "1") { deletes.Add(new ASPxDataDeleteValues(GetRowKeys(i, key), GetRowFieldValues(i))); continue; }
                 var newValues = new OrderedDictionary();
                 bool changed = false;
                 foreach (GridViewDataColumn column in EditColumns)
@@ -251,13 +288,73 @@ namespace DevExpress.Web
                     newValues[column.FieldName] = value;
                     if (check != null ? check.PropertiesCheckEdit.IsChecked(old) != (text == "1") : !ListEditItem.SameValue(old, value)) changed = true;
                 }
-                if (changed) updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
+                if (!changed) continue;
+                // the row's other columns (read-only ones too) keep their values
+                foreach (GridViewColumn c in Columns)
+                {
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && !newValues.Contains(dc.FieldName) && DataRows.Table.Columns.Contains(dc.FieldName))
+                        newValues[dc.FieldName] = DataRows[i][dc.FieldName] is DBNull ? null : DataRows[i][dc.FieldName];
+                }
+                updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
             }
             var e = new ASPxDataBatchUpdateEventArgs(updates);
+            foreach (OrderedDictionary values in PostedNewRows()) e.InsertValues.Add(new ASPxDataInsertValues(values));
+            e.DeleteValues.AddRange(deletes);
+            // Each new and changed row is validated first; with an error nothing is saved and the errors are shown.
+            var errors = new Dictionary<GridViewColumn, string>();
+            string rowErrors = "";
+            foreach (ASPxDataInsertValues u in e.InsertValues) Validate(true, new OrderedDictionary(), new OrderedDictionary(), u.NewValues, errors, ref rowErrors);
+            foreach (ASPxDataUpdateValues u in updates) Validate(false, u.Keys, u.OldValues, u.NewValues, errors, ref rowErrors);
+            if (errors.Count > 0 || rowErrors.Length > 0)
+            {
+                validationErrors = errors;
+                rowError = rowErrors;
+                keepBatchNewRows = true;
+                return;
+            }
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
+            {
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
+                foreach (ASPxDataInsertValues u in e.InsertValues) EditableView("insert").Insert(u.NewValues, (affected, ex) => false);
+                foreach (ASPxDataDeleteValues u in e.DeleteValues) EditableView("delete").Delete(u.Keys, u.Values, (affected, ex) => false);
+            }
             InvalidateData();
+        }
+
+        /// <summary>True when the posted new rows are shown again (after a postback that did not save them).</summary>
+        private bool keepBatchNewRows;
+
+        /// <summary>The cells of a batch new row: the shown data columns (read-only ones too: script may fill them) and the edited hidden ones.</summary>
+        internal IEnumerable<GridViewDataColumn> BatchNewColumns
+        {
+            get
+            {
+                foreach (GridViewColumn c in Columns)
+                {
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && dc.FieldName.Length > 0 && dc.DataItemTemplate == null && (dc.IsEditable || dc.IsShown)) yield return dc;
+                }
+            }
+        }
+
+        /// <summary>The text of new row 0's cell: as posted (unless the row was just saved), else the InitNewRow value.</summary>
+        internal object BatchNewValue(GridViewDataColumn column, OrderedDictionary initial)
+        {
+            string posted = Page.IsPostBack && (keepBatchNewRows || !IsCallback || Page.Request.Form["__EVENTARGUMENT"] != "batchupdate")
+                ? Page.Request.Form[BatchNewFieldName(0, column)] : null;
+            return posted ?? initial[column.FieldName];
+        }
+
+        private void Validate(bool isNew, OrderedDictionary keys, OrderedDictionary oldValues, OrderedDictionary newValues,
+            Dictionary<GridViewColumn, string> errors, ref string rowErrors)
+        {
+            if (RowValidating == null) return;
+            var v = new ASPxDataValidationEventArgs(isNew, keys, oldValues, newValues);
+            RowValidating(this, v);
+            foreach (KeyValuePair<GridViewColumn, string> kv in v.Errors) if (!errors.ContainsKey(kv.Key)) errors[kv.Key] = kv.Value;
+            if (!string.IsNullOrEmpty(v.RowError)) rowErrors += v.RowError + " ";
         }
 
         // ----- editors -----

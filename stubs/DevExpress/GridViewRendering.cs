@@ -67,7 +67,9 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (count == 0 && !IsNewRowEditing)
+            if (IsBatchEditing && SettingsDataSecurity.AllowInsert) RenderBatchNewRow(writer, visibleColumns);
+
+            if (count == 0 && !IsNewRowEditing && !IsBatchEditing)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -79,7 +81,16 @@ namespace DevExpress.Web
             }
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
+            if (IsBatchEditing && validationErrors != null)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvRowError");
+                writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                foreach (KeyValuePair<GridViewColumn, string> kv in validationErrors) writer.WriteEncodedText(kv.Key.GetDisplayCaption() + ": " + kv.Value + "  ");
+                writer.WriteEncodedText(RowError);
+                writer.RenderEndTag();
+            }
+
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || SettingsDataSecurity.AllowInsert))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
@@ -210,9 +221,54 @@ namespace DevExpress.Web
             writer.RenderEndTag();
         }
 
+        /// <summary>Batch mode: the new row's cells, inputs named "&lt;grid UniqueID&gt;$batchnew$0$&lt;FieldName&gt;".</summary>
+        private void RenderBatchNewRow(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
+        {
+            var initial = new System.Collections.Specialized.OrderedDictionary();
+            if (InitNewRow != null) InitNewRow(this, new DevExpress.Web.Data.ASPxDataInitNewRowEventArgs(initial));
+            var cells = new List<GridViewDataColumn>(BatchNewColumns);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            bool first = true;
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                var dataColumn = column as GridViewDataColumn;
+                if (dataColumn != null && cells.Contains(dataColumn))
+                    RenderBatchInput(writer, dataColumn, null, BatchNewValue(dataColumn, initial), BatchNewFieldName(0, dataColumn));
+                if (first)
+                {
+                    foreach (GridViewDataColumn c in cells)
+                        if (!c.IsShown)
+                        {
+                            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+                            writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                            RenderBatchInput(writer, c, null, BatchNewValue(c, initial), BatchNewFieldName(0, c));
+                            writer.RenderEndTag();
+                        }
+                    first = false;
+                }
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+
         private void RenderCommandLinks(HtmlTextWriter writer, GridViewCommandColumn column, int i, string key)
         {
-            if (IsBatchEditing) return;
+            if (IsBatchEditing)
+            {
+                if (!column.ShowDeleteButton || !SettingsDataSecurity.AllowDelete) return;
+                writer.RenderBeginTag(HtmlTextWriterTag.Label);
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batchdel$" + key);
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, "1");
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.WriteEncodedText("حذف");
+                writer.RenderEndTag();
+                return;
+            }
             if (column.ShowNewButton && SettingsDataSecurity.AllowInsert)
                 RenderCommandLink(writer, column, ColumnCommandButtonType.New, i, "جديد", "addnew", null);
             if (column.ShowEditButton && SettingsDataSecurity.AllowEdit)
@@ -364,9 +420,11 @@ namespace DevExpress.Web
         }
 
         /// <summary>A batch-edit cell: an input named "&lt;grid UniqueID&gt;$batch$&lt;key&gt;$&lt;FieldName&gt;".</summary>
-        internal void RenderBatchInput(HtmlTextWriter writer, GridViewDataColumn column, string key, object value)
+        internal void RenderBatchInput(HtmlTextWriter writer, GridViewDataColumn column, string key, object value, string name = null)
         {
-            string name = BatchFieldName(key, column);
+            name = name ?? BatchFieldName(key, column);
+            writer.AddAttribute("data-field", column.FieldName);
+            if (column.ReadOnly) writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
             var check = column as GridViewDataCheckColumn;
             if (check != null)
             {
