@@ -36,7 +36,7 @@
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
 //                                 when checked, "1": the last value counts).
-//   <grid UniqueID>$batchnew$<n>$<FieldName>  batch mode: new row n (0, 1, ...; the grid shows one); a row with no value is left out.
+//   <grid UniqueID>$batchnew$<n>$<FieldName>  batch mode: new row n (0, 1, ...; the grid shows one); a row left empty, or as InitNewRow gave it, is left out.
 //   <grid UniqueID>$batchdel$<key>  batch mode: "1" deletes that row.
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),

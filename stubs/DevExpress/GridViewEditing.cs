@@ -239,11 +239,13 @@ namespace DevExpress.Web
             return UniqueID + "$batchnew$" + n.ToString(CultureInfo.InvariantCulture) + "$" + column.FieldName;
         }
 
-        /// <summary>The new rows posted with this request (rows whose cells are all empty are left out).</summary>
+        /// <summary>The new rows posted with this request (a row whose cells are empty or as InitNewRow gave them is left out).</summary>
         internal List<OrderedDictionary> PostedNewRows()
         {
             var rows = new List<OrderedDictionary>();
             NameValueCollection form = Page.Request.Form;
+            var initial = new OrderedDictionary();
+            if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(initial));
             for (int n = 0; ; n++)
             {
                 var values = new OrderedDictionary();
@@ -255,7 +257,7 @@ namespace DevExpress.Web
                     posted = true;
                     object value = ToFieldValue(text, FieldType(column.FieldName));
                     values[column.FieldName] = value;
-                    if (value != null && column.FieldName != "tax_id" && !(column is GridViewDataCheckColumn)) filled = true;
+                    if (text.Length > 0 && text != EditText(initial[column.FieldName])) filled = true;
                 }
                 if (!posted) return rows;
                 if (filled) rows.Add(values);

@@ -1,0 +1,202 @@
+using System.Net;
+using System.Text.RegularExpressions;
+
+// Sales and purchase bills through the site: the editor's lines, the list, the A4 print, the receipt, the thermal JSON, VAT mode.
+// Bills are written straight into bills / bill_transactions (saving one needs a licence). The tests that change print or VAT
+// settings (sys_conf 10, 18) are in this one class, so they run one after another, and each puts the setting back.
+public class BillsTests
+{
+    const string Editor = "ctl00$MainContent$bill_edit1$";
+    const string Lines = Editor + "ASPxGridView1";
+    const string List = "ctl00$MainContent$bills_list1$ASPxGridView1";
+    static readonly Random random = new Random();
+
+    static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
+    static async Task<Site> Open(string page)
+    {
+        var site = new Site();
+        await site.SignIn();
+        await site.Get(page);
+        return site;
+    }
+
+    // An item with its base unit 0 (حبة) and a box of 12 of it; returns its id.
+    static string NewItem(string name, string opening = "0")
+    {
+        string id = Site.Sql($"insert into items(name,comp_id,o_br_id,unit_id,item_type_id,o_qty,o_cost,o_date) values('{name}',1,0,0,0,{opening},2,'2026-01-01') returning id").Split('\n')[0];
+        Site.Sql($"insert into units(name,code) values('علبة12','B12') on conflict (name) do nothing; insert into unit_item(item_id,unit_id,u_val) select {id},id,12 from units where name='علبة12'");
+        return id;
+    }
+
+    // A bill as the editor's save writes it, with a line of 2 boxes at 30 (taxed 15%) and one of 4 pieces at 5; returns its id.
+    static string NewBill(int tr_type, string item1, string item2, string remarks)
+    {
+        int id;
+        lock (random) id = random.Next(100000, int.MaxValue);
+        string price = tr_type == 2 ? "cost_price" : "sls_u_price";
+        Site.Sql($@"insert into bills(id,tr_type,date_,due_date,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,bill_type,bill_no2,remarks,curr_id,br_id,
+            cash_id,is_back,bill_no,comp_id,user_id,r_user_id,param2,time_) values({id},{tr_type},'2026-12-01','2026-12-01',84,1,5,9,null,2,1,{id % 100000},'{remarks}',0,0,-3,0,0,1,0,0,'','10:11:12');
+            insert into bill_transactions(bill_id,item_id,item_type_id,qty,qty_t,qty_pr,{price},curr_id,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id)
+            values({id},{item1},0,2,2,2,2.5,0,(select id from units where name='علبة12'),12,0,1,9,1,0,1),({id},{item2},0,4,4,4,5,0,0,1,0,-1,0,1,0,null)");
+        return id.ToString();
+    }
+
+    static Dictionary<string, string> Line(string item, string unit, string qty, string price) => new()
+    {
+        [Lines + "$batchnew$0$item_id"] = item, [Lines + "$batchnew$0$unit_id"] = unit, [Lines + "$batchnew$0$qty"] = qty,
+        [Lines + "$batchnew$0$item_price"] = price, [Lines + "$batchnew$0$tax_id"] = "-1",
+    };
+
+    // The list's row of a bill: its visible index, turning the pages until it is shown.
+    static async Task<string> Row(Site site, string id)
+    {
+        for (int page = 0; page < 50; page++)
+        {
+            var m = Regex.Match(site.Html, "data-vi=\"(\\d+)\" data-key=\"" + id + "\"");
+            if (m.Success) return m.Groups[1].Value;
+            await site.PostBack(List, "page|" + (page + 1));
+        }
+        throw new Exception("no row for bill " + id);
+    }
+
+    static string Setting(int id, string value)
+    {
+        string old = Site.Sql($"select value_ from sys_conf where id={id}");
+        Site.Sql($"update sys_conf set value_='{value}' where id={id}");
+        return old;
+    }
+
+    [Fact]
+    public async Task A_purchase_bill_takes_lines_in_any_unit_drops_a_deleted_one_and_its_save_asks_for_the_licence()
+    {
+        string a = NewItem(Unique("سكر")), b = NewItem(Unique("رز"));
+        var site = await Open("pages/add_bill.aspx?t=2");
+        Assert.Contains("فاتورة شراء", site.Html);
+        await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "2", "30"));
+        await site.PostBack(Lines, "batchupdate", Line(b, "حبة", "4", "5"));
+        string session = Site.Sql($"select session_id from items_temp where item_id={a}");
+        Assert.Equal($"{a}:2:30.00,{b}:4:5.00", Site.Sql($"select string_agg(item_id||':'||qty::int||':'||round(price*u_val,2),',' order by no_) from items_temp where session_id='{session}'"));
+        // the base price is kept per piece; the totals under the grid
+        Assert.Equal("2.5000", Site.Sql($"select round(price,4) from items_temp where item_id={a}"));
+        Assert.Matches("الإجمالي= 80[\\s\\S]*الصافي  =  80", site.Html);
+
+        string key = Site.Sql($"select no_ from items_temp where item_id={b}");
+        await site.PostBack(Lines, "batchupdate", new() { [Lines + "$batchdel$" + key] = "1" });
+        Assert.Equal("0", Site.Sql($"select count(*) from items_temp where item_id={b}"));
+
+        await site.PostBack(Editor + "ASPxCallbackPanel1", "1");
+        Assert.EndsWith("/pages/contact_us.aspx", site.Url);
+        Assert.Equal("0", Site.Sql($"select count(*) from bill_transactions where item_id={a}"));
+    }
+
+    [Fact]
+    public async Task A_sale_line_past_the_stock_below_the_cost_or_without_an_item_is_refused_with_its_message()
+    {
+        string a = NewItem(Unique("شاي"), "24");
+        var site = await Open("pages/add_bill.aspx?t=1");
+        Assert.Contains("فاتورة بيع", site.Html);
+        await Task.Delay(1000); // the page reads the stock in the background
+        await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "3", "100"));
+        Assert.Contains("الكمية المتاحة : 2", site.Html);
+        await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "1", "10"));
+        Assert.Contains("سعر التكلفة : 24", site.Html);
+        await site.PostBack(Lines, "batchupdate", Line("", "حبة", "1", "10"));
+        Assert.Contains("*Required", site.Html);
+        Assert.Equal("0", Site.Sql($"select count(*) from items_temp where item_id={a}"));
+        // within the stock and above the cost the line is taken
+        await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "2", "40"));
+        Assert.Equal("1", Site.Sql($"select count(*) from items_temp where item_id={a} and qty=2"));
+    }
+
+    [Fact]
+    public async Task A_unit_chosen_on_a_new_line_brings_the_items_price_for_that_unit()
+    {
+        string a = NewItem(Unique("قهوة"));
+        Site.Sql($"insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id) values({a},0,1.5,current_date,0)");
+        var site = await Open("pages/add_bill.aspx?t=1");
+        var fields = Line(a, "علبة12", "", "");
+        fields[Editor + "hf"] = $"{{\"cpVal\":\"-1|{a}|علبة12\"}}";
+        fields[Editor + "h_item_id"] = "{\"cbVal\":\"-1\"}";
+        await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
+        Assert.Contains("\"cpPrice\":18", site.Html);
+    }
+
+    [Fact]
+    public async Task The_list_shows_its_type_opens_a_bill_with_its_header_and_lines_and_deletes_one()
+    {
+        string a = NewItem(Unique("عدس")), b = NewItem(Unique("فول"));
+        string remark = Unique("شراء"), sale = NewBill(1, a, b, Unique("بيع")), purchase = NewBill(2, a, b, remark);
+        var site = await Open("pages/report_bills.aspx?t=2");
+        Assert.Contains("إضافة فاتورة شراء", site.Html);
+        Assert.DoesNotContain($"data-key=\"{sale}\"", site.Html);
+        await site.PostBack(List, "toolbar|Edit", new() { [List] = await Row(site, purchase) });
+        Assert.EndsWith("/pages/add_bill.aspx?t=2", site.Url);
+        Assert.Contains(remark, site.Html);
+        Assert.Contains($"value=\"{purchase}\"", site.Html);
+        Assert.Matches("الإجمالي= 80[\\s\\S]*الضريبة=   9[\\s\\S]*الخصم   =  5[\\s\\S]*الصافي  =  84", site.Html);
+
+        site = await Open("pages/report_bills.aspx?t=2");
+        await site.PostBack(List, "toolbar|Delete", new() { [List] = await Row(site, purchase) });
+        Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills where id={purchase})||'|'||(select count(*) from bill_transactions where bill_id={purchase})"));
+
+        site = await Open("pages/report_bills.aspx?t=1");
+        await site.PostBack(List, "toolbar|ExportToPDF");
+        Assert.StartsWith("%PDF", site.Html);
+    }
+
+    [Fact]
+    public async Task Printing_a_bill_gives_the_A4_pdf_the_receipt_or_the_thermal_json_as_set()
+    {
+        string a = NewItem(Unique("ملح")), b = NewItem(Unique("زيت")), id = NewBill(1, a, b, Unique("بيع"));
+        var site = await Open("pages/report_bills.aspx?t=1");
+        string index = await Row(site, id);
+        await site.PostBack(List, "toolbar|Print", new() { [List] = index });
+        Assert.Contains("\"cp_redirect_url\":\"print_bill.aspx\"", site.Html);
+        await site.Get("pages/print_bill.aspx");
+        Assert.StartsWith("%PDF", site.Html);
+
+        string old = Setting(10, "2");
+        try
+        {
+            await site.Get("pages/report_bills.aspx?t=1");
+            await site.PostBack(List, "toolbar|Print", new() { [List] = await Row(site, id) });
+            string json = Site.Sql($"select json_ from thr_bills where file_name={Regex.Match(site.Html, "\"cp_print_file\":(\\d+)").Groups[1].Value}");
+            Assert.Contains($"\"bill_pro\":\"مبيعات#{id}\"", json);
+            Assert.Contains("\"total\":\"80.00\"", json);
+            Assert.Contains("\"amount\":\"84.00\"", json);
+            Assert.Equal(2, Regex.Matches(json, "\"name\":\"(ملح|زيت)").Count);
+
+            Setting(10, "1");
+            DateTime before = Newest();
+            await site.Get("pages/report_bills.aspx?t=1");
+            await site.PostBack(List, "toolbar|Print", new() { [List] = await Row(site, id) });
+            for (int i = 0; i < 60 && Newest() <= before; i++) await Task.Delay(500);
+            Assert.True(Newest() > before, "no PDF from the receipt queue");
+        }
+        finally { Setting(10, old); }
+    }
+
+    static DateTime Newest() =>
+        Directory.Exists("/root/PDF") ? Directory.GetFiles("/root/PDF").Select(File.GetLastWriteTimeUtc).DefaultIfEmpty().Max() : default;
+
+    [Fact]
+    public async Task In_vat_mode_a_print_makes_the_qr_image_and_the_list_links_the_bills_xml()
+    {
+        string a = NewItem(Unique("تمر")), b = NewItem(Unique("قمح")), id = NewBill(1, a, b, Unique("بيع"));
+        string file = $"300000000000003_{id}.xml", folder = Path.Combine(AppContext.BaseDirectory, "../../../../001_part/src/UploadFiles/");
+        Site.Sql($"update bills set xml_file='{file}' where id={id}");
+        File.WriteAllText(Path.Combine(folder, file), "<Invoice>" + id + "</Invoice>");
+        string old = Setting(18, "1");
+        try
+        {
+            var site = await Open("pages/report_bills.aspx?t=1");
+            Assert.Contains($"download_.aspx?name={file}", WebUtility.HtmlDecode(site.Html));
+            await site.PostBack(List, "toolbar|Print", new() { [List] = await Row(site, id) });
+            Assert.True(File.Exists(Path.Combine(folder, $"{id}_1_bill.png")), "no QR image");
+            await site.Get($"pages/download_.aspx?name={file}&fid={file}&&id={id}");
+            Assert.Equal("<Invoice>" + id + "</Invoice>", site.Html);
+        }
+        finally { Setting(18, old); }
+    }
+}
