@@ -19,7 +19,9 @@
     ['item_id', 'unit_id'].forEach(function (f) { var c = bill_cell(f); if (c) c.addEventListener('change', bill_unit_price); });
     setTimeout(function () {
       var price = bill_cell('item_price');
-      if (window.cmb_unit && cmb_unit.options.callback && cmb_unit.cpPrice != null && price) price.value = cmb_unit.cpPrice;
+      if (!window.cmb_unit || !cmb_unit.options.callback) return;
+      if (cmb_unit.cpPrice != null && price) price.value = cmb_unit.cpPrice;
+      hf.Remove('cbVal'); // the unit callback's own mark, not a chosen fund: the fund stays as it was
     }, 0);
   });
 </script>
