@@ -109,6 +109,27 @@ public class BillsTests
         Assert.Equal("1", Site.Sql($"select count(*) from items_temp where item_id={a} and qty=2"));
     }
 
+    static bool Shown(Site site, string popup) => Regex.IsMatch(site.Html, "id=\"ctl00_MainContent_bill_edit1_" + popup + "\" class=\"dxpc\"(?! style=\"display:none)");
+
+    [Fact]
+    public async Task A_name_not_known_opens_the_new_item_or_new_account_popup_and_a_currency_without_rate_asks_for_it()
+    {
+        string item = Unique("عصير"), account = Unique("عميل"), curr = Unique("عملة");
+        string id = Site.Sql($"insert into currency(name,code_name) values('{curr}','XX') returning id").Split('\n')[0];
+        var site = await Open("pages/add_bill.aspx?t=1");
+        await site.PostBack(Editor + "ASPxCallbackPanel1", item);
+        Assert.True(Shown(site, "add_item_ASPxPopupControl2"));
+        Assert.Contains($"value=\"{item}\"", site.Html);
+
+        await site.PostBack(Editor + "ASPxCallbackPanel1", "1", new() { [Editor + "ASPxRadioButtonList2"] = "2", [Editor + "cus_name"] = account });
+        Assert.True(Shown(site, "add_account_ASPxPopupControl2"));
+        Assert.Contains($"value=\"{account}\"", site.Html);
+
+        await site.PostBack(Editor + "ASPxCallbackPanel1", "1", new() { [Editor + "ASPxRadioButtonList2"] = "1", [Editor + "curr"] = id });
+        Assert.True(Shown(site, "add_curr_price_ASPxPopupControl_add_curr"));
+        Assert.Contains($"value=\"{curr}\"", site.Html);
+    }
+
     [Fact]
     public async Task A_unit_chosen_on_a_new_line_brings_the_items_price_for_that_unit()
     {

@@ -17,6 +17,9 @@
   }
   document.addEventListener('DOMContentLoaded', function () {
     ['item_id', 'unit_id'].forEach(function (f) { var c = bill_cell(f); if (c) c.addEventListener('change', bill_unit_price); });
+    // a name typed in the account's search box is the account (a new one is offered on save)
+    var f = document.getElementById(cus_name.id + '_F');
+    if (f) f.addEventListener('change', function () { if (f.value) cus_name.SetValue(f.value); });
     setTimeout(function () {
       var price = bill_cell('item_price');
       if (!window.cmb_unit || !cmb_unit.options.callback) return;
@@ -56,7 +59,7 @@
               <dx:LayoutItem Caption="الصندوق" FieldName="fund_name"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
                 <dx:ASPxHyperLink ID="fund_name" runat="server" NavigateUrl="javascript:popup_add_cash.Show();" /></dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
               <dx:LayoutItem Name="l_cus_name" Caption="العميل" FieldName="cus_id"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
-                <dx:ASPxComboBox ID="cus_name" runat="server" DataSourceID="SqlDataSource_accounts" TextField="acc_name" ValueField="id"
+                <dx:ASPxComboBox ID="cus_name" runat="server" ClientInstanceName="cus_name" DataSourceID="SqlDataSource_accounts" TextField="acc_name" ValueField="id"
                     OnItemsRequestedByFilterCondition="ASPxComboBox_OnItemsRequestedByFilterCondition_SQL" OnItemRequestedByValue="ASPxComboBox_OnItemRequestedByValue_SQL" /></dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
               <dx:LayoutItem Caption="العملة" FieldName="curr_id"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
                 <dx:ASPxComboBox ID="curr" runat="server" DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" /></dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
@@ -123,6 +126,8 @@
         <dx:ASPxButton ID="btn_add" runat="server" Text="حفظ" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ cp.PerformCallback('1'); }" /></dx:ASPxButton>
         <dx:ASPxButton ID="btn_print" runat="server" Text="حفظ وطباعة" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ cp.PerformCallback('5'); }" /></dx:ASPxButton>
         <dx:ASPxButton ID="btn_delete" runat="server" Text="حذف" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ if (confirm('حذف الفاتورة؟')) cp.PerformCallback('-1'); }" /></dx:ASPxButton>
+        <input id="new_item_name" placeholder="صنف غير موجود" />
+        <input type="button" value="صنف جديد" onclick="cp.PerformCallback(document.getElementById('new_item_name').value)" />
         <input type="button" value="مرتجع من هذه الفاتورة" onclick="cp.PerformCallback('6')" />
         <input type="button" value="فاتورة جديدة" onclick="cp.PerformCallback('-300')" />
       </p>
