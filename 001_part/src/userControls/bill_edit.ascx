@@ -5,8 +5,15 @@
 <%@ Register Src="~/userControls/add_curr_price.ascx" TagPrefix="uc" TagName="add_curr_price" %>
 <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
 <script>
-  // A new line's unit asks the server for its price (the unit combo's ItemsRequestedByFilterCondition gives cpPrice).
+  // A new line's item asks the server for its units, its unit for its price (the unit combo's ItemsRequestedByFilterCondition
+  // binds the item's units, or gives cpPrice).
   function bill_new_row() { return document.querySelector('tr.dxgvBatchNewRow'); }
+  function bill_item_units() {
+    var item = bill_cell('item_id');
+    if (!item || !item.value) return;
+    h_item_id.Set('cbVal', item.value);
+    dxs.post(cmb_unit.uniqueID, 'filter|');
+  }
   function bill_cell(name) { var r = bill_new_row(); return r && r.querySelector('[data-field=' + name + ']'); }
   function bill_unit_price() {
     var item = bill_cell('item_id'), unit = bill_cell('unit_id');
@@ -16,12 +23,21 @@
     dxs.post(cmb_unit.uniqueID, 'filter|' + unit.value);
   }
   document.addEventListener('DOMContentLoaded', function () {
-    ['item_id', 'unit_id'].forEach(function (f) { var c = bill_cell(f); if (c) c.addEventListener('change', bill_unit_price); });
+    var item = bill_cell('item_id'), unit = bill_cell('unit_id');
+    if (item) item.addEventListener('change', bill_item_units);
+    if (unit) unit.addEventListener('change', bill_unit_price);
     // a name typed in the account's search box is the account (a new one is offered on save)
     var f = document.getElementById(cus_name.id + '_F');
     if (f) f.addEventListener('change', function () { if (f.value) cus_name.SetValue(f.value); });
     setTimeout(function () {
       var price = bill_cell('item_price');
+      var units = window.cmb_unit && cmb_unit.GetInputElement(), unit = bill_cell('unit_id'), item = bill_cell('item_id');
+      if (unit && item && item.value && units && units.options.length > 1) {   // the units of the line's item only
+        var chosen = unit.value;
+        unit.innerHTML = units.innerHTML;
+        unit.value = chosen;
+        if (unit.selectedIndex < 1) { unit.selectedIndex = 1; if (cmb_unit.options.callback) return bill_unit_price(); }
+      }
       if (!window.cmb_unit || !cmb_unit.options.callback) return;
       if (cmb_unit.cpPrice != null && price) price.value = cmb_unit.cpPrice;
       hf.Remove('cbVal'); // the unit callback's own mark, not a chosen fund: the fund stays as it was
