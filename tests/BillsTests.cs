@@ -131,11 +131,14 @@ public class BillsTests
     }
 
     [Fact]
-    public async Task A_unit_chosen_on_a_new_line_brings_the_items_price_for_that_unit()
+    public async Task An_item_chosen_on_a_new_line_lists_its_units_and_a_unit_brings_its_price()
     {
         string a = NewItem(Unique("قهوة"));
         Site.Sql($"insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id) values({a},0,1.5,current_date,0)");
         var site = await Open("pages/add_bill.aspx?t=1");
+        await site.PostBack(Editor + "cmb_unit", "filter|", new() { [Editor + "h_item_id"] = $"{{\"cbVal\":\"{a}\"}}" });
+        var units = Regex.Match(site.Html, "id=\"ctl00_MainContent_bill_edit1_cmb_unit_I\"[\\s\\S]*?</select>").Value;
+        Assert.Equal(new[] { "حبة", "علبة12" }, Regex.Matches(units, "<option value=\"([^\"]+)\"").Select(m => m.Groups[1].Value));
         var fields = Line(a, "علبة12", "", "");
         fields[Editor + "hf"] = $"{{\"cpVal\":\"-1|{a}|علبة12\"}}";
         fields[Editor + "h_item_id"] = "{\"cbVal\":\"-1\"}";
