@@ -159,6 +159,10 @@ public class BillsTests
         Assert.Contains(remark, site.Html);
         Assert.Contains($"value=\"{purchase}\"", site.Html);
         Assert.Matches("الإجمالي= 80[\\s\\S]*الضريبة=   9[\\s\\S]*الخصم   =  5[\\s\\S]*الصافي  =  84", site.Html);
+        // deleting it from the editor asks for the licence too, and leaves it
+        await site.PostBack(Editor + "ASPxCallbackPanel1", "-1");
+        Assert.EndsWith("/pages/contact_us.aspx", site.Url);
+        Assert.Equal("1", Site.Sql($"select count(*) from bills where id={purchase}"));
 
         site = await Open("pages/report_bills.aspx?t=2");
         await site.PostBack(List, "toolbar|Delete", new() { [List] = await Row(site, purchase) });
