@@ -47,6 +47,14 @@ namespace DevExpress.Web
     }
 
     /// <summary>LayoutItemDataBound: an item with a FieldName got its value from the layout's data (DataSourceID, first row).</summary>
+    public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }
+
+    public class FormLayoutAdaptivitySettings
+    {
+        [DefaultValue(FormLayoutAdaptivityMode.Off)]
+        public FormLayoutAdaptivityMode AdaptivityMode { get; set; }
+    }
+
     public class LayoutItemDataBoundEventArgs : EventArgs
     {
         public LayoutItemDataBoundEventArgs(LayoutItem item, object value) { LayoutItem = item; NestedControlValue = value; }
@@ -199,6 +207,11 @@ namespace DevExpress.Web
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxFormLayout : ASPxWebControl
     {
+        private readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
+
         private LayoutItemCollection items;
 
         public ASPxFormLayout() : base(HtmlTextWriterTag.Div) { }

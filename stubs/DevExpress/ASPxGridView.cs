@@ -675,6 +675,32 @@ namespace DevExpress.Web
             foreach (var kv in list) ordered.Add(kv.Value);
             return ordered;
         }
+
+        /// <summary>Changes made between BeginUpdate and EndUpdate apply at once here.</summary>
+        public void BeginUpdate() { }
+
+        public void EndUpdate() { }
+
+        public void ClearSort()
+        {
+            ViewState["SortField"] = null;
+            ViewState["SortDesc"] = null;
+            InvalidateData();
+        }
+
+        /// <summary>Groups by the column: its rows come together (sorted by it); returns the column's group index.</summary>
+        public int GroupBy(GridViewColumn column)
+        {
+            var data = column as GridViewDataColumn;
+            if (data == null) return -1;
+            ViewState["SortField"] = data.FieldName;
+            ViewState["SortDesc"] = false;
+            InvalidateData();
+            return 0;
+        }
+
+        /// <summary>Group rows are always shown expanded.</summary>
+        public void ExpandAll() { }
     }
 
     public class ASPxSummaryItem
@@ -682,6 +708,23 @@ namespace DevExpress.Web
         public string FieldName { get; set; } = "";
         public DevExpress.Data.SummaryItemType SummaryType { get; set; }
         public string Tag { get; set; } = "";
+    }
+
+    /// <summary>A custom button of a command column (declared by the editors; rendered by none).</summary>
+    public class GridViewCommandColumnCustomButton
+    {
+        [DefaultValue("")]
+        public string ID { get; set; } = "";
+
+        [DefaultValue("")]
+        public string Text { get; set; } = "";
+    }
+
+    public class ASPxGridViewCustomButtonEventArgs : EventArgs
+    {
+        public ASPxGridViewCustomButtonEventArgs(GridViewCommandColumnCustomButton button, int visibleIndex) { Button = button; VisibleIndex = visibleIndex; }
+        public GridViewCommandColumnCustomButton Button { get; private set; }
+        public int VisibleIndex { get; private set; }
     }
 }
 

@@ -62,6 +62,12 @@ namespace DevExpress.Web
         /// <summary>The command that saves what is being edited.</summary>
         internal string SaveCommand { get { return IsBatchEditing ? "batchupdate" : IsNewRowEditing ? "insert" : "update"; } }
 
+        /// <summary>Saves what is being edited (the edit form, the new row, or the batch changes), as the Update link does.</summary>
+        public void UpdateEdit()
+        {
+            RaiseEditCommand(SaveCommand, EditingKey ?? "");
+        }
+
         /// <summary>Closes the edit form (or new row) without saving.</summary>
         public void CancelEdit()
         {
@@ -233,12 +239,26 @@ namespace DevExpress.Web
             var values = new OrderedDictionary();
             if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(values));
             if (newKey == null) return values;
-            foreach (GridViewDataColumn column in EditColumns)
+            foreach (GridViewDataColumn column in BatchNewColumns)
             {
                 string[] posted = Page.Request.Form.GetValues(BatchFieldName(newKey, column));
                 if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(posted[posted.Length - 1], FieldType(column.FieldName));
+                else if (!values.Contains(column.FieldName)) values[column.FieldName] = null;
             }
             return values;
+        }
+
+        /// <summary>The cells of a batch new row: the editable columns and the shown read-only ones (their value may be set by the page's script).</summary>
+        internal IEnumerable<GridViewDataColumn> BatchNewColumns
+        {
+            get
+            {
+                foreach (GridViewColumn c in Columns)
+                {
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && dc.FieldName.Length > 0 && dc.DataItemTemplate == null && (dc.IsEditable || dc.IsShown)) yield return dc;
+                }
+            }
         }
 
         private OrderedDictionary batchFailedNew;
@@ -276,14 +296,27 @@ namespace DevExpress.Web
                     newValues[column.FieldName] = value;
                     if (check != null ? check.PropertiesCheckEdit.IsChecked(old) != (text == "1") : !ListEditItem.SameValue(old, value)) changed = true;
                 }
-                if (changed) updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
+                if (!changed) continue;
+                // the row's other columns (read-only ones too) keep their values
+                foreach (GridViewColumn c in Columns)
+                {
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && !newValues.Contains(dc.FieldName) && DataRows.Table.Columns.Contains(dc.FieldName))
+                        newValues[dc.FieldName] = DataRows[i][dc.FieldName] is DBNull ? null : DataRows[i][dc.FieldName];
+                }
+                updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
             }
             var newKeys = new List<string>();
             string prefix = UniqueID + "$batch$new";
+            OrderedDictionary defaults = null;
             foreach (string name in form.AllKeys)
             {
                 if (name == null || !name.StartsWith(prefix, StringComparison.Ordinal) || form[name].Length == 0) continue;
-                string newKey = name.Substring(UniqueID.Length + 7).Split('$')[0];
+                string[] parts = name.Substring(UniqueID.Length + 7).Split('$');
+                // a field left as InitNewRow gave it does not make a new row
+                defaults = defaults ?? BatchNewValues(null);
+                if (parts.Length > 1 && defaults.Contains(parts[1]) && Convert.ToString(defaults[parts[1]], CultureInfo.InvariantCulture) == form[name]) continue;
+                string newKey = parts[0];
                 if (!newKeys.Contains(newKey)) newKeys.Add(newKey);
             }
             foreach (string newKey in newKeys)

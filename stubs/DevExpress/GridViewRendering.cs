@@ -79,7 +79,7 @@ namespace DevExpress.Web
                 {
                     writer.RenderBeginTag(HtmlTextWriterTag.Td);
                     var dataColumn = column as GridViewDataColumn;
-                    if (dataColumn != null && dataColumn.IsEditable) RenderBatchInput(writer, dataColumn, "new0", values[dataColumn.FieldName]);
+                    if (dataColumn != null && new List<GridViewDataColumn>(BatchNewColumns).Contains(dataColumn)) RenderBatchInput(writer, dataColumn, "new0", values[dataColumn.FieldName]);
                     writer.RenderEndTag();
                 }
                 writer.RenderEndTag();
@@ -398,6 +398,8 @@ namespace DevExpress.Web
         internal void RenderBatchInput(HtmlTextWriter writer, GridViewDataColumn column, string key, object value)
         {
             string name = BatchFieldName(key, column);
+            writer.AddAttribute("data-field", column.FieldName);
+            if (column.ReadOnly) writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
             var check = column as GridViewDataCheckColumn;
             if (check != null)
             {
