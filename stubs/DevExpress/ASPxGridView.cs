@@ -420,6 +420,9 @@ namespace DevExpress.Web
             string sortField = SortFieldName;
             if (sortField.Length > 0 && table.Columns.Contains(sortField))
                 view.Sort = "[" + sortField.Replace("\\", "\\\\").Replace("]", "\\]") + "] " + (SortDescending ? "DESC" : "ASC");
+            string groupField = GroupFieldName;
+            if (groupField.Length > 0 && table.Columns.Contains(groupField))
+                view.Sort = "[" + groupField.Replace("\\", "\\\\").Replace("]", "\\]") + "] ASC" + (view.Sort.Length > 0 ? ", " + view.Sort : "");
             rows = view;
         }
 
@@ -644,10 +647,16 @@ namespace DevExpress.Web
         /// <summary>The columns shown, in display order.</summary>
         protected internal List<GridViewColumn> GetVisibleColumns()
         {
+            return GetVisibleColumns(Columns, true);
+        }
+
+        /// <summary>The shown columns of a collection in display order; with leaves, each band gives its own shown columns.</summary>
+        internal static List<GridViewColumn> GetVisibleColumns(GridViewColumnCollection columns, bool leaves)
+        {
             var list = new List<KeyValuePair<int, GridViewColumn>>();
             int position = 0;
             var positions = new Dictionary<GridViewColumn, int>();
-            foreach (GridViewColumn c in Columns)
+            foreach (GridViewColumn c in columns)
             {
                 positions[c] = position++;
                 if (c.IsShown) list.Add(new KeyValuePair<int, GridViewColumn>(c.VisibleIndex, c));
@@ -655,7 +664,12 @@ namespace DevExpress.Web
             // by VisibleIndex, ties in collection order
             list.Sort((a, b) => a.Key != b.Key ? a.Key.CompareTo(b.Key) : positions[a.Value].CompareTo(positions[b.Value]));
             var ordered = new List<GridViewColumn>();
-            foreach (var kv in list) ordered.Add(kv.Value);
+            foreach (var kv in list)
+            {
+                var band = kv.Value as GridViewBandColumn;
+                if (leaves && band != null) ordered.AddRange(GetVisibleColumns(band.Columns, true));
+                else ordered.Add(kv.Value);
+            }
             return ordered;
         }
     }

@@ -242,6 +242,10 @@ namespace DevExpress.Web
                 for (int c = 0; c < columns.Count; c++) values[c] = grid.GetCellText(columns[c], i, rows[i][columns[c].FieldName]);
                 table.Rows.Add(values);
             }
+            // the grid's footer (its totals) as the last row
+            Dictionary<GridViewColumn, string> footer = grid.GetFooterTexts(new List<GridViewColumn>(columns.ToArray()));
+            if (footer != null && footer.Count > 0)
+                table.Rows.Add(columns.ConvertAll(c => { string t; return (object)(footer.TryGetValue(c, out t) ? t : ""); }).ToArray());
             return table;
         }
     }

@@ -88,6 +88,15 @@ namespace DevExpress.Web
             return Caption.Length > 0 ? Caption : Name;
         }
 
+        private GridViewColumnCollection columns;
+
+        /// <summary>The columns under this one (a GridViewBandColumn shows them in its place).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public GridViewColumnCollection Columns
+        {
+            get { return columns ?? (columns = new GridViewColumnCollection(null) { Band = this }); }
+        }
+
         internal void SetDirty() { viewState.SetDirty(true); }
 
         bool IStateManager.IsTrackingViewState { get { return tracking; } }
@@ -437,7 +446,16 @@ namespace DevExpress.Web
     }
 
     /// <summary>
-    /// The grid's Columns. Indexed by position or by Name / FieldName / Caption (first match, null if none).
+    /// A band: a header over the columns of its own Columns (markup: &lt;dx:GridViewBandColumn Name="title" Caption="..."&gt;
+    /// &lt;Columns&gt;...&lt;/Columns&gt;&lt;/dx:GridViewBandColumn&gt;). The grid shows the band's columns in its place; its columns
+    /// are made by markup or by code on each request (not kept in view state).
+    /// </summary>
+    [ParseChildren(true)]
+    public class GridViewBandColumn : GridViewColumn { }
+
+    /// <summary>
+    /// The grid's Columns. Indexed by position or by Name / FieldName / Caption (first match, null if none; the columns of
+    /// bands are searched after the collection's own).
     /// View state: once the collection is changed by code after Init (Add, Remove, Clear), it saves every column with
     /// its type, and rebuilds them on the next request; otherwise each markup column saves only what code changed.
     /// Column types are saved by their index in KnownTypes (add new column types there), else by type name.
@@ -453,14 +471,20 @@ namespace DevExpress.Web
             typeof(GridViewDataCheckColumn),
             typeof(GridViewDataComboBoxColumn),
             typeof(GridViewCommandColumn),
+            typeof(GridViewBandColumn),
         };
 
         private bool tracking;
         private bool saveAll;
 
-        internal GridViewColumnCollection(ASPxGridView grid) { Grid = grid; }
+        private readonly ASPxGridView grid;
 
-        internal ASPxGridView Grid { get; private set; }
+        internal GridViewColumnCollection(ASPxGridView grid) { this.grid = grid; }
+
+        internal ASPxGridView Grid { get { return grid ?? (Band == null ? null : Band.Grid); } }
+
+        /// <summary>The band whose columns these are (null for the grid's own).</summary>
+        internal GridViewColumn Band { get; set; }
 
         public GridViewColumn this[int index]
         {
@@ -479,6 +503,12 @@ namespace DevExpress.Web
                     if (dc != null && dc.FieldName == nameOrFieldName) return c;
                 }
                 foreach (GridViewColumn c in this) if (c.Caption == nameOrFieldName) return c;
+                foreach (GridViewColumn c in this)
+                {
+                    var band = c as GridViewBandColumn;
+                    GridViewColumn found = band == null ? null : band.Columns[nameOrFieldName];
+                    if (found != null) return found;
+                }
                 return null;
             }
         }

@@ -62,6 +62,7 @@ namespace DevExpress.Web
             {
                 string key = GetRowKey(i);
                 bool editing = editingKey != null && key == editingKey;
+                RenderGroupRow(writer, i, start, span);
                 if (!editing || SettingsEditing.Mode == GridViewEditingMode.EditFormAndDisplayRow) RenderDataRow(writer, visibleColumns, i, key, uid);
                 if (editing) RenderEditRow(writer, visibleColumns, i, key, span);
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
@@ -77,6 +78,7 @@ namespace DevExpress.Web
                 writer.RenderEndTag();
                 writer.RenderEndTag();
             }
+            RenderFooter(writer, visibleColumns);
             writer.RenderEndTag(); // table
 
             if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
@@ -128,6 +130,7 @@ namespace DevExpress.Web
 
         private void RenderHeader(HtmlTextWriter writer, List<GridViewColumn> visibleColumns, string uid)
         {
+            RenderBandHeader(writer);
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvHeader");
             writer.RenderBeginTag(HtmlTextWriterTag.Tr);
             if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Th); writer.RenderEndTag(); }
@@ -162,13 +165,17 @@ namespace DevExpress.Web
             if (KeyFieldName.Length > 0) writer.AddAttribute("data-key", key);
             writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "dxs.rowClick(" + cid + "," + vi + ")");
             writer.AddAttribute("ondblclick", "dxs.rowDblClick(" + cid + "," + vi + ")");
+            var rowStyle = HighlightStyle(i, null);
+            if (rowStyle != null) rowStyle.AddAttributesToRender(writer);
             writer.RenderBeginTag(HtmlTextWriterTag.Tr);
             if (ShowDetailColumn) RenderDetailButton(writer, i, key, keyValue);
             foreach (GridViewColumn column in visibleColumns)
             {
-                writer.RenderBeginTag(HtmlTextWriterTag.Td);
                 var command = column as GridViewCommandColumn;
                 var dataColumn = column as GridViewDataColumn;
+                var cellStyle = dataColumn == null ? null : HighlightStyle(i, dataColumn.FieldName);
+                if (cellStyle != null) cellStyle.AddAttributesToRender(writer);
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
                 if (command != null) RenderCommandLinks(writer, command, i, key);
                 else if (dataColumn != null)
                 {
@@ -178,7 +185,7 @@ namespace DevExpress.Web
                     GridViewDataItemTemplateContainer template = dataColumn.DataItemTemplate == null ? null : GetDataItemContainer(i, dataColumn);
                     if (template != null) template.RenderControl(writer);
                     else if (IsBatchEditing && dataColumn.IsEditable && SettingsDataSecurity.AllowEdit) RenderBatchInput(writer, dataColumn, key, value);
-                    else if (hasField) writer.WriteEncodedText(GetCellText(dataColumn, i, value));
+                    else if (hasField) writer.WriteEncodedText(IconMark(i, dataColumn.FieldName) + GetCellText(dataColumn, i, value));
                 }
                 writer.RenderEndTag();
             }

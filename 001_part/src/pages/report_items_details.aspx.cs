@@ -1,0 +1,29 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+
+public partial class pages_report_items_details : PageBase
+{
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            VerifyPermission(2); // the item movement is part of the stock balances (pages/report_items_balance)
+            if (!pageView)
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+        }
+    }
+
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        Session["mobile"] = null;
+        if (Request.Browser.IsMobileDevice)
+        {
+            this.MasterPageFile = "~/Main2.Master";
+            Session["mobile"] = "1";
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public partial class userControls_items_balance_list
+{
+    protected global::DevExpress.Web.ASPxGridView ASPxGridView1;
+    protected global::System.Web.UI.WebControls.SqlDataSource SqlDataSource1;
+    protected global::DevExpress.Web.ASPxGridViewExporter Exporter;
+}
