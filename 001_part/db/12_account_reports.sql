@@ -21,10 +21,11 @@ from transactions t where coalesce(t.cc_cus_id, t.p_cc_cus_id) is not null;
 
 create function rpt_date(d text) returns date language sql immutable as $$ select nullif(nullif(trim(d),'%'),'')::date $$;
 
--- Movement of every account (p_cc 0) or cost centre (p_cc 1) of a company: debit and credit before the period (db1, cr1)
--- and in it (db_, cr_), the period's balance and the balance at its end (net_bal).
+-- Movement of every account (p_cc 0) or cost centre (p_cc 1) of a company: debit and credit before the period (cr1, db1)
+-- and in it (cr_, db_), the period's balance and the balance at its end (net_bal). As the screens read them, cr is the
+-- debit (مدين) side and db the credit (دائن) side.
 create function account_movement(p_comp text, p_f text, p_t text, p_cc int default 0)
-returns table (id int, id_no int, name text, acc_no bigint, db1 numeric, cr1 numeric, db_ numeric, cr_ numeric, balance numeric, net_bal numeric)
+returns table (id int, id_no int, name text, acc_no bigint, cr1 numeric, db1 numeric, cr_ numeric, db_ numeric, balance numeric, net_bal numeric)
 language sql stable as $$
   select m.id, m.id_no, m.name, m.acc_no, m.db1, m.cr1, m.db_, m.cr_, m.db_-m.cr_, m.db1-m.cr1+m.db_-m.cr_ from (
     select a.id, a.id_no, a.name, a.acc_no,
@@ -42,9 +43,10 @@ language sql stable as $$
 $$;
 
 -- The statement of an account (p_cc 0) or cost centre (p_cc 1): its lines in the period with the running balance per
--- currency (bal, from the first line on), in the lines' currencies; p_id is the line's id, org_p_id its document's number.
+-- currency (bal, from the first line on), in the lines' currencies, cr debit and db credit; p_id is the line's id, org_p_id
+-- its document's number.
 create function account_statement(p_acc text, p_comp text, p_f text, p_t text, p_cc int default 0)
-returns table (_id int, b_id int, name text, other_account text, f_name text, fund_name text, date_ date, db numeric, cr numeric,
+returns table (_id int, b_id int, name text, other_account text, f_name text, fund_name text, date_ date, cr numeric, db numeric,
   bal numeric, curr_name text, cc_name text, org_remarks text, bill_id int, bill_tr_type int, org_p_id numeric, p_id int)
 language sql stable as $$
   with l as (
@@ -63,7 +65,7 @@ language sql stable as $$
       left join customers c on c.id=l.cus_id and c.comp_id=b.comp_id left join customers t on t.id=l.t_cus_id and t.comp_id=b.comp_id
       left join customers f on f.id=l.cash_id and f.comp_id=b.comp_id left join account_tree at on at.id=b.acc_p_id
       left join currency cur on cur.id=l.curr_id left join cc_customers cc on cc.id=l.cc_cus_id and cc.comp_id=b.comp_id
-    where rpt_date(p_t) is null or l.date_<=rpt_date(p_t)) s(_id, b_id, name, other_account, f_name, fund_name, date_, db, cr, bal,
+    where rpt_date(p_t) is null or l.date_<=rpt_date(p_t)) s(_id, b_id, name, other_account, f_name, fund_name, date_, cr, db, bal,
       curr_name, cc_name, org_remarks, bill_id, bill_tr_type, org_p_id, p_id)
   where rpt_date(p_f) is null or s.date_>=rpt_date(p_f)
   order by s.curr_name, s.date_, s._id
@@ -77,7 +79,7 @@ create function get_items_cost_total(p_t text, p_comp int) returns numeric langu
     order by c.item_id, c.br_id, c.seq desc) s
 $$;
 
--- The accounts off the balance sheet (not under 1 or 2, or -14) in the period, net credit first, and the goods: the
+-- The accounts off the balance sheet (not under 1 or 2, or -14) in the period, net credit (db) first, and the goods: the
 -- inventory at the end of the period less the one before it.
 create function income_lines(p_comp int, p_f text, p_t text)
 returns table (id int, f1 text, f5 int, f_id int, db_l numeric, cr_l numeric) language sql stable as $$
@@ -106,9 +108,9 @@ returns table (id int, f1 text, f5 int, db_l numeric, cr_l numeric) language sql
 $$;
 
 -- Trial balance of the period: each parent account's balance (f5 1, summed) above its accounts' (f5 2), as debit or
--- credit, local (_l) and in the lines' currencies (_f).
+-- credit (cr debit, db credit), local (_l) and in the lines' currencies (_f).
 create function trial_balance(p_comp text, p_f text, p_t text)
-returns table (id int, f1 text, f5 int, db_l numeric, cr_l numeric, db_f numeric, cr_f numeric) language sql stable as $$
+returns table (id int, f1 text, f5 int, cr_l numeric, db_l numeric, cr_f numeric, db_f numeric) language sql stable as $$
   with a as (
     select v.b_id, v.b_name, v.f_id, sum(v.amt) n, sum(v.amt_f) nf from cus_tr_curr_view v
     where v.comp_id=p_comp::int and (rpt_date(p_f) is null or v.date_>=rpt_date(p_f)) and (rpt_date(p_t) is null or v.date_<=rpt_date(p_t))

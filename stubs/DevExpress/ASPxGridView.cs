@@ -46,6 +46,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -416,10 +417,19 @@ namespace DevExpress.Web
                 foreach (DataColumn dc in table.Columns)
                     Columns.Add(new GridViewDataTextColumn { FieldName = dc.ColumnName });
             }
+            string groupField = GroupFieldName;
+            if (groupField.Length > 0 && table.Columns.Contains(groupField))
+            {
+                // grouped: the groups by value, each group's rows in the data's order
+                DataTable grouped = table.Clone();
+                foreach (DataRow r in table.Rows.Cast<DataRow>().OrderBy(r => r[groupField] as IComparable, Comparer<IComparable>.Default)) grouped.ImportRow(r);
+                table = grouped;
+            }
             var view = new DataView(table);
             string sortField = SortFieldName;
             if (sortField.Length > 0 && table.Columns.Contains(sortField))
-                view.Sort = "[" + sortField.Replace("\\", "\\\\").Replace("]", "\\]") + "] " + (SortDescending ? "DESC" : "ASC");
+                view.Sort = (groupField.Length > 0 && table.Columns.Contains(groupField) ? "[" + groupField + "] ASC, " : "")
+                    + "[" + sortField.Replace("\\", "\\\\").Replace("]", "\\]") + "] " + (SortDescending ? "DESC" : "ASC");
             rows = view;
         }
 
@@ -453,6 +463,83 @@ namespace DevExpress.Web
         private void OnDataSourceViewChanged(object sender, EventArgs e)
         {
             InvalidateData();
+        }
+
+        // ----- grouping and summaries -----
+
+        /// <summary>The field the rows are grouped by ("" = none): GroupBy(column); ClearSort() ends it. Groups are always expanded.</summary>
+        [Browsable(false)]
+        public string GroupFieldName
+        {
+            get { return (string)ViewState["GroupField"] ?? ""; }
+        }
+
+        /// <summary>Groups the rows by the column's field; returns the group index (0).</summary>
+        public int GroupBy(GridViewColumn column)
+        {
+            var dataColumn = column as GridViewDataColumn;
+            ViewState["GroupField"] = dataColumn == null ? "" : dataColumn.FieldName;
+            InvalidateData();
+            return 0;
+        }
+
+        /// <summary>Clears the sorting and the grouping.</summary>
+        public void ClearSort()
+        {
+            ViewState["SortField"] = null;
+            ViewState["GroupField"] = null;
+            InvalidateData();
+        }
+
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+
+        /// <summary>Expands all group rows; they always are.</summary>
+        public void ExpandAll() { }
+
+        private ASPxSummaryItemCollection totalSummary, groupSummary;
+
+        /// <summary>Summaries over all rows, shown in the footer under their column (ShowInColumn, else FieldName).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), MergableProperty(false)]
+        public ASPxSummaryItemCollection TotalSummary { get { return totalSummary ?? (totalSummary = new ASPxSummaryItemCollection()); } }
+
+        /// <summary>Summaries over each group's rows, shown in the group row.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), MergableProperty(false)]
+        public ASPxSummaryItemCollection GroupSummary { get { return groupSummary ?? (groupSummary = new ASPxSummaryItemCollection()); } }
+
+        /// <summary>Raised for SummaryType="Custom" items: Start, Calculate for each row of the group or grid, Finalize.</summary>
+        public event DevExpress.Data.CustomSummaryEventHandler CustomSummaryCalculate;
+
+        /// <summary>Raised for each summary shown: set e.Text to change it.</summary>
+        public event ASPxGridViewSummaryDisplayTextEventHandler SummaryDisplayText;
+
+        /// <summary>The value of a summary item over the rows first..last (visible indexes); Custom items ask CustomSummaryCalculate, Sum and Count are counted.</summary>
+        internal object CalcSummary(ASPxSummaryItem item, int first, int last, bool group)
+        {
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Custom)
+            {
+                var e = new DevExpress.Data.CustomSummaryEventArgs(this, item, group);
+                if (CustomSummaryCalculate == null) return null;
+                CustomSummaryCalculate(this, e.Next(DevExpress.Data.CustomSummaryProcess.Start, -1));
+                for (int i = first; i <= last; i++) CustomSummaryCalculate(this, e.Next(DevExpress.Data.CustomSummaryProcess.Calculate, i));
+                CustomSummaryCalculate(this, e.Next(DevExpress.Data.CustomSummaryProcess.Finalize, -1));
+                return e.TotalValue;
+            }
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return last - first + 1;
+            if (item.SummaryType != DevExpress.Data.SummaryItemType.Sum) return null;
+            decimal sum = 0;
+            for (int i = first; i <= last; i++) { object v = GetRowValues(i, item.FieldName); if (v != null && !(v is DBNull)) sum += Convert.ToDecimal(v, CultureInfo.InvariantCulture); }
+            return sum;
+        }
+
+        /// <summary>The shown text of a summary value: DisplayFormat (or the value), then SummaryDisplayText.</summary>
+        internal string SummaryText(ASPxSummaryItem item, object value, bool group, int visibleIndex)
+        {
+            string text = value == null ? "" : item.DisplayFormat.Length > 0 ? string.Format(CultureInfo.InvariantCulture, item.DisplayFormat, value) : Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (SummaryDisplayText == null) return text;
+            var e = new ASPxGridViewSummaryDisplayTextEventArgs(item, value, text, group, visibleIndex);
+            SummaryDisplayText(this, e);
+            return e.Text ?? "";
         }
 
         // ----- postback -----
@@ -650,7 +737,7 @@ namespace DevExpress.Web
             foreach (GridViewColumn c in Columns)
             {
                 positions[c] = position++;
-                if (c.IsShown) list.Add(new KeyValuePair<int, GridViewColumn>(c.VisibleIndex, c));
+                if (c.IsShown && !(c is GridViewBandColumn)) list.Add(new KeyValuePair<int, GridViewColumn>(c.VisibleIndex, c));
             }
             // by VisibleIndex, ties in collection order
             list.Sort((a, b) => a.Key != b.Key ? a.Key.CompareTo(b.Key) : positions[a.Value].CompareTo(positions[b.Value]));

@@ -294,6 +294,17 @@ namespace DevExpress.Web
         protected override string InputType { get { return "date"; } }
     }
 
+    /// <summary>Calendar: a date input (like ASPxDateEdit); SelectedDate is its day.</summary>
+    public class ASPxCalendar : ASPxDateEdit
+    {
+        [Browsable(false)]
+        public DateTime SelectedDate
+        {
+            get { return Date; }
+            set { Date = value; }
+        }
+    }
+
     /// <summary>
     /// Check box: &lt;input type="checkbox" name="UniqueID" value="1"&gt; with a label. Unchecked boxes post nothing, so the
     /// control asks for its post data on every postback. Value is the Checked bool.

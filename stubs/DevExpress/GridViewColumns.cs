@@ -82,6 +82,10 @@ namespace DevExpress.Web
             set { ViewState["Width"] = value; }
         }
 
+        /// <summary>Content of the column's footer cell (see ASPxGridView.FindFooterCellTemplateControl).</summary>
+        [Browsable(false), PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridViewFooterCellTemplateContainer))]
+        public ITemplate FooterTemplate { get; set; }
+
         /// <summary>The header text: Caption, else the field name, else Name.</summary>
         internal virtual string GetDisplayCaption()
         {
@@ -435,6 +439,29 @@ namespace DevExpress.Web
             set { ViewState["ShowDelete"] = value; }
         }
     }
+
+    /// <summary>
+    /// A band over the grid's columns: its Caption is a title row above the column headers. Markup:
+    /// &lt;dx:GridViewBandColumn Name="title" Caption="..." /&gt; beside the data columns (columns nested in it are not supported).
+    /// </summary>
+    public class GridViewBandColumn : GridViewColumn
+    {
+    }
+
+    /// <summary>A summary of a grid (TotalSummary, GroupSummary). Markup: &lt;dx:ASPxSummaryItem FieldName="cr" SummaryType="Custom" /&gt;.</summary>
+    public class ASPxSummaryItem
+    {
+        public ASPxSummaryItem() { FieldName = ""; ShowInColumn = ""; DisplayFormat = ""; Tag = ""; }
+        public string FieldName { get; set; }
+        public DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        /// <summary>The column (FieldName or Name) whose footer cell shows the total summary; FieldName when empty.</summary>
+        public string ShowInColumn { get; set; }
+        /// <summary>A format with {0} for the value.</summary>
+        public string DisplayFormat { get; set; }
+        public string Tag { get; set; }
+    }
+
+    public class ASPxSummaryItemCollection : System.Collections.ObjectModel.Collection<ASPxSummaryItem> { }
 
     /// <summary>
     /// The grid's Columns. Indexed by position or by Name / FieldName / Caption (first match, null if none).

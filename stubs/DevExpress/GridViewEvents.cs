@@ -174,6 +174,69 @@ namespace DevExpress.Web
     }
 
     public delegate void ASPxGridViewTableDataCellEventHandler(object sender, ASPxGridViewTableDataCellEventArgs e);
+
+    /// <summary>SummaryDisplayText: the summary item, its value and the text to show (group or total summary).</summary>
+    public class ASPxGridViewSummaryDisplayTextEventArgs : EventArgs
+    {
+        public ASPxGridViewSummaryDisplayTextEventArgs(ASPxSummaryItem item, object value, string text, bool isGroupSummary, int visibleIndex)
+        {
+            Item = item;
+            Value = value;
+            Text = text;
+            IsGroupSummary = isGroupSummary;
+            VisibleIndex = visibleIndex;
+        }
+
+        public ASPxSummaryItem Item { get; private set; }
+        public object Value { get; private set; }
+        public string Text { get; set; }
+        public bool IsGroupSummary { get; private set; }
+        public bool IsTotalSummary { get { return !IsGroupSummary; } }
+        /// <summary>A row of the group (group summaries), else -1.</summary>
+        public int VisibleIndex { get; private set; }
+    }
+
+    public delegate void ASPxGridViewSummaryDisplayTextEventHandler(object sender, ASPxGridViewSummaryDisplayTextEventArgs e);
+}
+
+namespace DevExpress.Data
+{
+    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
+
+    public enum CustomSummaryProcess { Start, Calculate, Finalize }
+
+    /// <summary>CustomSummaryCalculate: one call a step; GetValue reads the current row (Calculate); set TotalValue.</summary>
+    public class CustomSummaryEventArgs : EventArgs
+    {
+        private readonly DevExpress.Web.ASPxGridView grid;
+
+        internal CustomSummaryEventArgs(DevExpress.Web.ASPxGridView grid, DevExpress.Web.ASPxSummaryItem item, bool group)
+        {
+            this.grid = grid;
+            Item = item;
+            IsGroupSummary = group;
+        }
+
+        internal CustomSummaryEventArgs Next(CustomSummaryProcess process, int row)
+        {
+            SummaryProcess = process;
+            RowHandle = row;
+            return this;
+        }
+
+        public object Item { get; private set; }
+        public CustomSummaryProcess SummaryProcess { get; private set; }
+        public bool IsGroupSummary { get; private set; }
+        public bool IsTotalSummary { get { return !IsGroupSummary; } }
+        /// <summary>The visible index of the current row (Calculate), else -1.</summary>
+        public int RowHandle { get; private set; }
+        public object TotalValue { get; set; }
+        public object FieldValue { get { return GetValue(((DevExpress.Web.ASPxSummaryItem)Item).FieldName); } }
+
+        public object GetValue(string fieldName) { return RowHandle < 0 ? null : grid.GetRowValues(RowHandle, fieldName); }
+    }
+
+    public delegate void CustomSummaryEventHandler(object sender, CustomSummaryEventArgs e);
 }
 
 namespace DevExpress.Web.Data

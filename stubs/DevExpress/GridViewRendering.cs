@@ -54,6 +54,8 @@ namespace DevExpress.Web
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvTable");
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_DXMainTable");
             writer.RenderBeginTag(HtmlTextWriterTag.Table);
+            foreach (GridViewColumn band in Columns)
+                if (band is GridViewBandColumn && band.IsShown) RenderSpanRow(writer, "dxgvTitle", band.Caption, span, HtmlTextWriterTag.Th);
             RenderHeader(writer, visibleColumns, uid);
 
             if (IsNewRowEditing) RenderEditRow(writer, visibleColumns, -1, "", span);
@@ -61,6 +63,8 @@ namespace DevExpress.Web
             for (int i = start; i < end; i++)
             {
                 string key = GetRowKey(i);
+                if (GroupFieldName.Length > 0 && view.Table.Columns.Contains(GroupFieldName) && (i == start || !Equals(view[i][GroupFieldName], view[i - 1][GroupFieldName])))
+                    RenderGroupRow(writer, i, span);
                 bool editing = editingKey != null && key == editingKey;
                 if (!editing || SettingsEditing.Mode == GridViewEditingMode.EditFormAndDisplayRow) RenderDataRow(writer, visibleColumns, i, key, uid);
                 if (editing) RenderEditRow(writer, visibleColumns, i, key, span);
@@ -77,6 +81,7 @@ namespace DevExpress.Web
                 writer.RenderEndTag();
                 writer.RenderEndTag();
             }
+            RenderFooter(writer, visibleColumns);
             writer.RenderEndTag(); // table
 
             if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
@@ -89,6 +94,54 @@ namespace DevExpress.Web
             }
 
             if (pageCount > 1) RenderPager(writer, uid, page, pageCount);
+        }
+
+        private static void RenderSpanRow(HtmlTextWriter writer, string cssClass, string text, int span, HtmlTextWriterTag cellTag)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, cssClass);
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            writer.AddAttribute(HtmlTextWriterAttribute.Colspan, span.ToString(CultureInfo.InvariantCulture));
+            writer.RenderBeginTag(cellTag);
+            writer.WriteEncodedText(text);
+            writer.RenderEndTag();
+            writer.RenderEndTag();
+        }
+
+        /// <summary>The row above a group: the group column's caption and value, then the group summaries over all its rows.</summary>
+        private void RenderGroupRow(HtmlTextWriter writer, int first, int span)
+        {
+            DataView view = DataRows;
+            object value = view[first][GroupFieldName];
+            int last = first;
+            while (last + 1 < view.Count && Equals(view[last + 1][GroupFieldName], value)) last++;
+            var column = Columns[GroupFieldName] as GridViewDataColumn;
+            string text = (column == null ? GroupFieldName : column.GetDisplayCaption()) + ": " + (column == null ? Convert.ToString(value) : GetCellText(column, first, value));
+            foreach (ASPxSummaryItem item in GroupSummary) text += " " + SummaryText(item, CalcSummary(item, first, last, true), true, first);
+            RenderSpanRow(writer, "dxgvGroupRow", text, span, HtmlTextWriterTag.Td);
+        }
+
+        /// <summary>The footer row, when there are total summaries or footer templates: each column's template or its summaries.</summary>
+        private void RenderFooter(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
+        {
+            if (TotalSummary.Count == 0 && !visibleColumns.Exists(c => c.FooterTemplate != null)) return;
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvFooter");
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                GridViewFooterCellTemplateContainer template = GetFooterContainer(column);
+                if (template != null) template.RenderControl(writer);
+                var dataColumn = column as GridViewDataColumn;
+                foreach (ASPxSummaryItem item in TotalSummary)
+                {
+                    string target = item.ShowInColumn.Length > 0 ? item.ShowInColumn : item.FieldName;
+                    if (target == column.Name || (dataColumn != null && target == dataColumn.FieldName))
+                        writer.WriteEncodedText(SummaryText(item, CalcSummary(item, 0, DataRows.Count - 1, false), false, -1));
+                }
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
         }
 
         private void RenderToolbars(HtmlTextWriter writer)

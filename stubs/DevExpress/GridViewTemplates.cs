@@ -95,6 +95,14 @@ namespace DevExpress.Web
         public GridViewDataColumn Column { get; private set; }
     }
 
+    /// <summary>The container of a column's FooterTemplate (ID "DXFT&lt;column index&gt;").</summary>
+    public class GridViewFooterCellTemplateContainer : Control, INamingContainer
+    {
+        internal GridViewFooterCellTemplateContainer(GridViewColumn column) { Column = column; }
+
+        public GridViewColumn Column { get; private set; }
+    }
+
     /// <summary>The grid's DetailRows: which rows show their detail row.</summary>
     public class GridViewDetailRows
     {
@@ -264,7 +272,8 @@ namespace DevExpress.Web
         /// <summary>Instantiates the DataItemTemplates of the shown page's rows (again, for the current data) and keeps their keys.</summary>
         private void EnsureDataItemContainers()
         {
-            foreach (GridViewDataItemTemplateContainer c in dataItemContainers.Values) Controls.Remove(c);
+            // a cell's container that still shows the same row stays (with what code set in its controls), bound again
+            var kept = new Dictionary<string, GridViewDataItemTemplateContainer>(dataItemContainers);
             dataItemContainers.Clear();
             int start, end;
             GetPageRange(out start, out end);
@@ -274,9 +283,21 @@ namespace DevExpress.Web
             {
                 var column = Columns[columnIndex] as GridViewDataColumn;
                 if (column == null || column.DataItemTemplate == null) continue;
-                for (int i = start; i < end; i++) AddDataItemContainer(i, GetRowKey(i), column, columnIndex).DataBind();
+                for (int i = start; i < end; i++)
+                {
+                    GridViewDataItemTemplateContainer c;
+                    string id = i.ToString(CultureInfo.InvariantCulture) + "|" + columnIndex.ToString(CultureInfo.InvariantCulture);
+                    if (kept.TryGetValue(id, out c) && c.Key == GetRowKey(i)) { kept.Remove(id); dataItemContainers[id] = c; }
+                    else
+                    {
+                        if (c != null) { Controls.Remove(c); kept.Remove(id); }
+                        c = AddDataItemContainer(i, GetRowKey(i), column, columnIndex);
+                    }
+                    c.DataBind();
+                }
                 ViewState["DataItemRows"] = rows.ToArray();
             }
+            foreach (GridViewDataItemTemplateContainer c in kept.Values) Controls.Remove(c);
         }
 
         private GridViewDataItemTemplateContainer AddDataItemContainer(int visibleIndex, string key, GridViewDataColumn column, int columnIndex)
@@ -330,6 +351,28 @@ namespace DevExpress.Web
             if (column == null || column.DataItemTemplate == null) return null;
             if (dataItemContainers.Count == 0) EnsureDataItemContainers();
             GridViewDataItemTemplateContainer container = GetDataItemContainer(visibleIndex, column);
+            return container == null ? null : container.FindControl(id);
+        }
+
+        private readonly Dictionary<GridViewColumn, GridViewFooterCellTemplateContainer> footerContainers = new Dictionary<GridViewColumn, GridViewFooterCellTemplateContainer>();
+
+        /// <summary>The footer cell container of a column with a FooterTemplate (made when first asked for), or null.</summary>
+        internal GridViewFooterCellTemplateContainer GetFooterContainer(GridViewColumn column)
+        {
+            if (column == null || column.FooterTemplate == null) return null;
+            GridViewFooterCellTemplateContainer container;
+            if (footerContainers.TryGetValue(column, out container)) return container;
+            container = new GridViewFooterCellTemplateContainer(column) { ID = "DXFT" + Columns.IndexOf(column).ToString(CultureInfo.InvariantCulture) };
+            column.FooterTemplate.InstantiateIn(container);
+            Controls.Add(container);
+            footerContainers[column] = container;
+            return container;
+        }
+
+        /// <summary>The control with that ID in the column's FooterTemplate, or null.</summary>
+        public Control FindFooterCellTemplateControl(GridViewColumn column, string id)
+        {
+            GridViewFooterCellTemplateContainer container = GetFooterContainer(column);
             return container == null ? null : container.FindControl(id);
         }
 

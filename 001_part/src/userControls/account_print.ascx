@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="userControls_account_print" %>
