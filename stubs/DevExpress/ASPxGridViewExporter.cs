@@ -243,9 +243,7 @@ namespace DevExpress.Web
                 table.Rows.Add(values);
             }
             // the grid's footer (its totals) as the last row
-            Dictionary<GridViewColumn, string> footer = grid.GetFooterTexts(new List<GridViewColumn>(columns.ToArray()));
-            if (footer != null && footer.Count > 0)
-                table.Rows.Add(columns.ConvertAll(c => { string t; return (object)(footer.TryGetValue(c, out t) ? t : ""); }).ToArray());
+            if (grid.TotalSummary.Count > 0) table.Rows.Add(columns.ConvertAll(c => (object)grid.FooterText(c)).ToArray());
             return table;
         }
     }

@@ -4,7 +4,6 @@
     OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText" OnSummaryDisplayText="ASPxGridView1_SummaryDisplayText">
   <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
   <SettingsBehavior AllowFocusedRow="True" />
-  <Settings ShowFooter="True" />
   <Toolbars>
     <dx:GridViewToolbar Name="toolbar">
       <Items>

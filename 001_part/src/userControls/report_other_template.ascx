@@ -22,7 +22,6 @@
           OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText">
         <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
         <SettingsBehavior AllowFocusedRow="True" />
-        <Settings ShowFooter="True" />
         <Toolbars>
           <dx:GridViewToolbar Name="toolbar">
             <Items>
