@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 public class StockReportsTests
 {
     const string Balances = "ctl00$MainContent$items_balance_list1$", Details = "ctl00$MainContent$items_balance_details1$", Report = "report_other_template1$";
+    const string B = Balances + "ASPxGridView1", D = Details + "ASPxGridView1", Grid = Report + "ASPxGridView1";
 
     static readonly Random random = new();
 
@@ -34,9 +35,9 @@ public class StockReportsTests
         return id;
     }
 
-    // Starts the background calculation and asks until it is done (again when a calculation started before the rows were
-    // written ended first: then the expected text is not there yet).
-    static async Task Calc(Site site, string panel, string expected)
+    // Starts the background calculation and asks until it is done; again when the grid has no row with text (a calculation
+    // started before the rows were written ended first).
+    static async Task Calc(Site site, string panel, string grid, string text)
     {
         for (int run = 0; run < 5; run++)
         {
@@ -47,18 +48,27 @@ public class StockReportsTests
                 await site.PostBack(panel + "cpCalc", "poll");
             }
             Assert.Contains("\"cpStatus\":\"done\"", site.Html);
-            if (site.Html.Contains(expected)) return;
+            if (await Find(site, grid, text) != null) return;
         }
-        Assert.Contains(expected, site.Html);
+        Assert.Fail("no row with " + text);
     }
 
-    // The cells of the grid row that shows text (cells as shown, each trimmed), and its visible index.
-    static (string index, string[] cells) Row(string html, string text)
+    // The visible index and the cells (as shown, trimmed) of the grid row showing text, turning the grid's pages; null if none.
+    static async Task<(string index, string[] cells)?> Find(Site site, string grid, string text)
     {
-        var m = Regex.Match(html, "<tr[^>]*data-vi=\"(\\d+)\"[^>]*>((?:(?!</tr>).)*" + Regex.Escape(text) + "(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline);
-        Assert.True(m.Success, "no row with " + text);
-        return (m.Groups[1].Value, Regex.Matches(m.Groups[2].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Select(c => WebUtility.HtmlDecode(c.Groups[1].Value).Trim()).ToArray());
+        for (int page = 0; page < 50; page++)
+        {
+            var m = Regex.Match(site.Html, "<tr[^>]*data-vi=\"(\\d+)\"[^>]*>((?:(?!</tr>).)*" + Regex.Escape(text) + "(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline);
+            if (m.Success)
+                return (m.Groups[1].Value, Regex.Matches(m.Groups[2].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Select(c => WebUtility.HtmlDecode(c.Groups[1].Value).Trim()).ToArray());
+            if (!site.Html.Contains("dxgvPager_next") && page > 0) return null;
+            await site.PostBack(grid, "page|" + page);
+        }
+        return null;
     }
+
+    static async Task<(string index, string[] cells)> Row(Site site, string grid, string text) =>
+        await Find(site, grid, text) ?? throw new Xunit.Sdk.XunitException("no row with " + text);
 
     static string Footer(string html) => WebUtility.HtmlDecode(Regex.Match(html, "<tr class=\"dxgvFooter\">(.*?)</tr>", RegexOptions.Singleline).Groups[1].Value);
 
@@ -70,20 +80,83 @@ public class StockReportsTests
         Bill(1, "2026-01-10", cus, 0, (id, 4, 8, null));
         var site = await Open("pages/report_items_balance.aspx");
         Assert.Contains("startCalc();", site.Html);
-        await Calc(site, Balances, a);
+        await Calc(site, Balances, Balances + "ASPxGridView1", a);
         // opening 0, in 10, out 4, balance 6 at a cost of 5: value 30, cost of goods sold 20
-        var row = Row(site.Html, a);
+        var row = (await Row(site, B, a));
         Assert.Equal(new[] { a, "الفرع الرئيسي", "حبة", "0", "10", "4", "6", "5", "30", "20" }, row.cells);
+
+        // from a date after both documents: all of it is the opening balance; the band's caption says the bounds
+        await site.PostBack(Balances + "ASPxGridView1", "toolbar|Refresh", new() { [Balances + "f_date_"] = "2026-03-01" });
+        Assert.Equal(new[] { "6", "0", "0", "6" }, (await Row(site, B, a)).cells[3..7]);
+        Assert.Contains("تقرير حركة الأصناف  :  من تاريخ 2026-03-01", WebUtility.HtmlDecode(site.Html));
+        row = (await Row(site, B, a));
 
         await site.PostBack(Balances + "ASPxGridView1", "toolbar|Edit", new() { [Balances + "ASPxGridView1"] = row.index });
         Assert.EndsWith("pages/report_items_details.aspx", site.Url);
         Assert.Contains("حركة الصنف :" + a, site.Html);
-        Assert.Equal(new[] { "10", "50", "0", "0", "10", "5", "50" }, Row(site.Html, "مشتريات").cells[4..]);
-        Assert.Equal(new[] { "0", "0", "4", "32", "6", "5", "30" }, Row(site.Html, "مبيعات").cells[4..]);
+        var bought = await Row(site, D, "مشتريات");
+        Assert.Equal(new[] { "10", "50", "0", "0", "10", "5", "50" }, bought.cells[4..]);
+        Assert.Equal(new[] { "0", "0", "4", "32", "6", "5", "30" }, (await Row(site, D, "مبيعات")).cells[4..]);
 
         // a row opens its document: the purchase
-        string index = Row(site.Html, "مشتريات").index;
+        string index = bought.index;
         try { await site.PostBack(Details + "ASPxGridView1", "custom|1", new() { [Details + "ASPxGridView1"] = index }); } catch (Xunit.Sdk.XunitException) { }
         Assert.Contains("pages/add_bill.aspx?t=2", site.Url);
+    }
+
+    // A report of report_other_template.aspx, with the ledger rebuilt, showing text.
+    static async Task<Site> OpenReport(string query, string text)
+    {
+        var site = await Open(query.StartsWith("report_") ? "pages/" + query : "pages/report_other_template.aspx?" + query);
+        await Calc(site, Report, Grid, text);
+        return site;
+    }
+
+    // Opens the row showing text (the grid's callback "1" on the focused row); a document's editor may be another issue's page.
+    static async Task Open(Site site, string text)
+    {
+        try { await site.PostBack(Grid, "custom|1", new() { [Grid] = (await Row(site, Grid, text)).index }); } catch (Xunit.Sdk.XunitException) { }
+    }
+
+    [Fact]
+    public async Task The_reports_list_opens_the_sales_profit_which_leads_to_the_items_sales_and_its_bill()
+    {
+        string a = Name("صنف"), cus = Customer(Name("عميل")), id = Item(a);
+        Bill(2, "2026-01-05", cus, 0, (id, 10, 5, null));
+        string sale = Bill(1, "2026-01-10", cus, 0, (id, 4, 8, null));
+        var site = await Open("pages/reports_others.aspx");
+        Assert.Matches("<iframe src=\"report_other_template.aspx\\?id=1&amp;name=[^\"]+\"", site.Html);
+        string src = WebUtility.HtmlDecode(Regex.Match(site.Html, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
+
+        site = await OpenReport(src, a);
+        // sold 4 at 8 (32) at a cost of 5 (20): profit 12, and 6 left
+        Assert.Equal(new[] { "الفرع الرئيسي", a, "4", "32", "20", "12", "6" }, (await Row(site, Grid, a)).cells);
+        await Open(site, a);
+        Assert.Contains("report_other_template.aspx?id=2", site.Url);
+        Assert.Equal(new[] { sale, "10/01/2026", "4", "8", "5", "12" }, (await Row(site, Grid, sale)).cells);
+        Assert.Contains("12", Footer(site.Html));
+        await Open(site, sale);
+        Assert.Contains("\"cp_redirect_url\":\"add_bill.aspx?t=1\"", site.Html);
+    }
+
+    [Fact]
+    public async Task The_list_selects_another_report_and_a_date_range_bounds_a_report()
+    {
+        var site = await Open("pages/reports_others.aspx");
+        string navbar = "ctl00$MainContent$reports_others1$ASPxNavBar3";
+        string index = Regex.Match(site.Html, "data-index=\"(\\d+)\"[^>]*>فواتير المشتريات<").Groups[1].Value;
+        await site.PostBack(navbar, "select", new() { [navbar] = index });
+        Assert.Matches("<iframe src=\"report_other_template.aspx\\?id=9&amp;t=2&amp;name=", site.Html);
+
+        string a = Name("صنف"), cus = Customer(Name("عميل")), id = Item(a);
+        Bill(2, "2026-01-05", cus, 0, (id, 10, 5, null));
+        Bill(1, "2026-01-10", cus, 0, (id, 4, 8, null));
+        site = await OpenReport("id=1&name=" + Uri.EscapeDataString("الأرباح"), a);
+        // a range with nothing of the item in it: no row of it, and a total of the others only
+        await site.PostBack(Grid, "toolbar|Refresh", new() { [Report + "f_date_"] = "2026-01-11", [Report + "t_date"] = "2026-01-31" });
+        Assert.DoesNotContain(a, site.Html);
+        Assert.Contains("الأرباح من تاريخ 2026-01-11 إلى تاريخ 2026-01-31", WebUtility.HtmlDecode(site.Html));
+        await site.PostBack(Grid, "toolbar|Refresh", new() { [Report + "f_date_"] = "2026-01-10", [Report + "t_date"] = "2026-01-10" });
+        Assert.Equal(new[] { "4", "32", "20", "12", "-4" }, (await Row(site, Grid, a)).cells[2..]);
     }
 }

@@ -40,5 +40,8 @@
   </PanelCollection>
 </dx:ASPxCallbackPanel>
 <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" />
+<%-- The report's select and parameters are set by code; the empty collection is made here, for Mono's view state of it. --%>
 <asp:SqlDataSource ID="SqlDataSource1" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
-  ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>" />
+  ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>">
+  <SelectParameters></SelectParameters>
+</asp:SqlDataSource>
