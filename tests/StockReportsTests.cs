@@ -70,7 +70,8 @@ public class StockReportsTests
     static async Task<(string index, string[] cells)> Row(Site site, string grid, string text) =>
         await Find(site, grid, text) ?? throw new Xunit.Sdk.XunitException("no row with " + text);
 
-    static string Footer(string html) => WebUtility.HtmlDecode(Regex.Match(html, "<tr class=\"dxgvFooter\">(.*?)</tr>", RegexOptions.Singleline).Groups[1].Value);
+    // The grid's footer (its totals) as text.
+    static string Footer(string html) => WebUtility.HtmlDecode(Regex.Replace(Regex.Match(html, "<tr class=\"dxgvFooter\">(.*?)</tr>", RegexOptions.Singleline).Groups[1].Value, "<[^>]*>", "")).Trim();
 
     [Fact]
     public async Task Stock_balance_of_a_purchase_and_a_sale_leads_to_the_items_movement()
@@ -158,5 +159,129 @@ public class StockReportsTests
         Assert.Contains("الأرباح من تاريخ 2026-01-11 إلى تاريخ 2026-01-31", WebUtility.HtmlDecode(site.Html));
         await site.PostBack(Grid, "toolbar|Refresh", new() { [Report + "f_date_"] = "2026-01-10", [Report + "t_date"] = "2026-01-10" });
         Assert.Equal(new[] { "4", "32", "20", "12", "-4" }, (await Row(site, Grid, a)).cells[2..]);
+    }
+
+    [Fact]
+    public async Task Customer_item_and_expiry_reports_drill_down_to_the_lines_and_open_their_documents()
+    {
+        string a = Name("صنف"), cusName = Name("عميل"), cus = Customer(cusName), id = Item(a), e = "2027-05-01";
+        string br = Site.Sql($"insert into branches(id,comp_id,name) values({random.Next(13_000, 13_999_999)},1,'{Name("فرع")}') returning id").Split('\n')[0];
+        Bill(2, "2026-01-05", cus, 0, (id, 10, 5, e));
+        string sale = Bill(1, "2026-01-10", cus, 0, (id, 4, 8, e));
+        string move = Bill(3, "2026-01-11", "null", 0, (id, 3, 0, e)), adj = Bill(4, "2026-01-12", "null", 0, (id, 1, 0, e));
+        Site.Sql($"update bills set to_br_id={br} where id={move}; update bills set adj_id=1 where id={adj}");
+
+        // 3 (customer and item) -> 8 (its sales lines) -> the bill
+        var site = await OpenReport("id=3&name=" + Uri.EscapeDataString("أرباح العملاء"), a);
+        Assert.Equal(new[] { "الفرع الرئيسي", cusName, a, "4", "32", "20", "12" }, (await Row(site, Grid, a)).cells);
+        await Open(site, a);
+        Assert.Contains("id=8&cus=", site.Url);
+        Assert.Equal(new[] { sale, "2026-01-10", "4", "8", "5", "12" }, (await Row(site, Grid, sale)).cells);
+        await Open(site, sale);
+        Assert.Contains("\"cp_redirect_url\":\"add_bill.aspx?t=1\"", site.Html);
+
+        // 6 (sales by customer and item) -> 7 (its bills) -> the bill
+        site = await OpenReport("id=6&t=1&name=" + Uri.EscapeDataString("مبيعات"), a);
+        Assert.Equal(new[] { "الفرع الرئيسي", cusName, cusName, a, "نقدي", "4", "32" }, (await Row(site, Grid, a)).cells);
+        await Open(site, a);
+        Assert.Contains("report_other_template.aspx?id=7", site.Url);
+        Assert.Equal(new[] { sale, "2026-01-10", "نقدي", a, "4", "32" }, (await Row(site, Grid, sale)).cells);
+        await Open(site, sale);
+        Assert.Contains("\"cp_redirect_url\":\"add_bill.aspx?t=1\"", site.Html);
+
+        // 12 (by expiry date) -> 13 (the lines of that date in that branch) -> the transfer and the adjustment
+        site = await OpenReport("id=12&name=" + Uri.EscapeDataString("الصلاحية"), a);
+        Assert.Equal(new[] { "الفرع الرئيسي", a, "حبة", e, "10", "8", "2" }, (await Row(site, Grid, a)).cells);
+        await Open(site, a);
+        Assert.Contains("report_other_template.aspx?id=13", site.Url);
+        Assert.Equal(new[] { "10", "0", "10" }, (await Row(site, Grid, "مشتريات")).cells[4..]);
+        Assert.Equal(new[] { "0", "3", "-3" }, (await Row(site, Grid, "تحويل مخزني")).cells[4..]);
+        await Open(site, "تحويل مخزني");
+        Assert.Contains("\"cp_redirect_url\":\"add_move.aspx?t=3\"", site.Html);
+        await Open(site, "تسوية مخزنية");
+        Assert.Contains("\"cp_redirect_url\":\"add_adj.aspx?t=4\"", site.Html);
+        Assert.Contains("2", Footer(site.Html));
+    }
+
+    // A posted line (bill_id: >0 a bill, -1 opening, -2 journal entry, -3 voucher), as the documents' saves write it.
+    static void Line(string p_id, string date, string cus, decimal out_, int in_, int bill_id, int tr_type, string remarks, int curr = 0, decimal rate = 1) =>
+        Site.Sql($"insert into transactions(p_id,p_amount,date_,p_date,p_remarks,p_ref_no,cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,tr_type,curr_price,p_curr_price,comp_id,r_user_id,user_id,cash_id) " +
+            $"values({p_id},{out_},'{date}','{date}','{remarks}',{p_id},{cus},{out_},{in_},{curr},{curr},{bill_id},'{remarks}',{tr_type},{rate},{rate},1,0,0,-3)");
+
+    [Fact]
+    public async Task Bills_entries_and_vouchers_are_listed_and_open_their_editors()
+    {
+        string cusName = Name("مورد"), cus = Customer(cusName), a = Item(Name("صنف"));
+        string buy = Bill(2, "2026-03-05", cus, 0, (a, 10, 5, null));
+        Site.Sql($"update bills set amount=50, bill_type=2 where id={buy}");
+        string p = random.Next(130_000_000, 139_999_999).ToString(), entry = Name("قيد"), voucher = Name("سند"), billLine = Name("فاتورة");
+        Line(p, "2026-03-06", cus, 70, 1, -2, 0, entry);
+        Line(p + "1", "2026-03-07", cus, 20, -1, -3, 5, voucher);
+        Line(p + "2", "2026-03-05", cus, 50, -1, int.Parse(buy), 2, billLine);
+
+        // 9: the purchase bills, grouped by their type
+        var site = await OpenReport("id=9&t=2&name=" + Uri.EscapeDataString("المشتريات"), buy);
+        Assert.Equal(new[] { "الفرع الرئيسي", buy, "2026-03-05", cusName, "آجل", "", "", "", "", "50", "ريال" }, (await Row(site, Grid, buy)).cells);
+        Assert.Contains("<td colspan=\"11\">نوع الفاتورة: آجل</td>", site.Html);
+        await Open(site, buy);
+        Assert.Contains("\"cp_redirect_url\":\"add_bill.aspx?t=2\"", site.Html);
+
+        // 10: the account's lines; each opens its document's editor
+        site = await OpenReport("id=10&name=" + Uri.EscapeDataString("الحركة"), entry);
+        var line = (await Row(site, Grid, entry)).cells;
+        Assert.Equal(new[] { "06/03/2026", cusName, "قيد يومية#" + entry, "ريال" }, new[] { line[0], line[1], line[3], line[4] });
+        Assert.Matches("^[\u2581-\u2587]+ 70$", line[2]);   // the amount's icon set (gauge) before it
+        await Open(site, entry);
+        Assert.Contains("\"cp_redirect_url\":\"add_daily.aspx\"", site.Html);
+        await Open(site, voucher);
+        Assert.Contains("\"cp_redirect_url\":\"add_doc.aspx?t=5\"", site.Html);
+        Assert.Contains("-20", (await Row(site, Grid, voucher)).cells[2]);
+        await Open(site, billLine);
+        Assert.Contains("\"cp_redirect_url\":\"add_bill.aspx?t=2\"", site.Html);
+
+        // 11: the journal entries
+        site = await OpenReport("id=11&name=" + Uri.EscapeDataString("القيود"), entry);
+        Assert.Equal(new[] { p, "06/03/2026", "ريال", "70", entry }, (await Row(site, Grid, entry)).cells);
+        await Open(site, entry);
+        Assert.Contains("\"cp_redirect_url\":\"add_daily.aspx\"", site.Html);
+    }
+
+    static decimal Number(string text) => decimal.Parse(Regex.Replace(text, "[^0-9.-]", ""), System.Globalization.CultureInfo.InvariantCulture);
+
+    [Fact]
+    public async Task Net_balances_and_currency_differences_total_as_their_rules_say_and_export_with_the_total()
+    {
+        // a day of its own, so the period holds only these lines
+        string day = $"{random.Next(2090, 2099)}-{random.Next(1, 12):00}-{random.Next(1, 28):00}", range = "&name=r";
+        string bankName = Name("بنك"), bank = Customer(bankName), cash = Customer(Name("صندوق")), p = random.Next(130_000_000, 139_999_999).ToString();
+        Site.Sql($"update customers set acc_p_id=122 where id={bank}");
+        string curr = Site.Sql($"insert into currency(name) values('{Name("دولار")}') returning id").Split('\n')[0];
+        Site.Sql($"insert into currency_price(curr_id,f_date,price) values({curr},'2020-01-01',3.75)");
+        Line(p, day, bank, 100, 1, -2, 0, Name("قيد"), int.Parse(curr), 3.5m);   // 100 at 3.5: 350 in the bank, now worth 375
+        Line(p, day, cash, 350, -1, -2, 0, Name("قيد"));
+        var bounds = new Dictionary<string, string> { [Report + "f_date_"] = day, [Report + "t_date"] = day };
+
+        // 4: debit / credit per account and the goods; the total is the credits less the debits
+        var site = await OpenReport("id=4" + range, "البضاعة");
+        await site.PostBack(Grid, "toolbar|Refresh", bounds);
+        var bankRow = (await Row(site, Grid, "البنوك")).cells;
+        var cashRow = (await Row(site, Grid, "النقدية")).cells;
+        var goods = (await Row(site, Grid, "البضاعة")).cells;
+        Assert.Equal(new[] { "350", "0" }, bankRow[1..]);
+        Assert.Equal(new[] { "0", "350" }, cashRow[1..]);
+        Assert.Equal("الصافي  : " + (-Number(goods[1])).ToString("0.##"), Footer(site.Html).Trim().Replace(",", ""));
+
+        // and exports
+        await site.PostBack(Grid, "toolbar|ExportToXLSX", bounds);
+        Assert.StartsWith("PK", site.Html);
+
+        // 5: the difference at today's rate, per account (bold) and per account holder; the total counts the accounts once
+        site = await OpenReport("id=5" + range, bankName);
+        await site.PostBack(Grid, "toolbar|Refresh", bounds);
+        var account = await Row(site, Grid, "البنوك-");
+        Assert.Matches("<tr[^>]*style=\"font-weight:bold;\"[^>]*data-vi=\"" + account.index + "\"|<tr[^>]*data-vi=\"" + account.index + "\"[^>]*style=\"font-weight:bold;\"", site.Html);
+        Assert.Equal("-25", account.cells[4]);
+        Assert.Equal("-25", (await Row(site, Grid, bankName)).cells[4]);
+        Assert.Equal("فارق العملة  : -25", Footer(site.Html).Trim());
     }
 }
