@@ -81,27 +81,33 @@ public class StockReportsTests
         Bill(1, "2026-01-10", cus, 0, (id, 4, 8, null));
         var site = await Open("pages/report_items_balance.aspx");
         Assert.Contains("startCalc();", site.Html);
-        await Calc(site, Balances, Balances + "ASPxGridView1", a);
+        await Calc(site, Balances, B, a);
         // opening 0, in 10, out 4, balance 6 at a cost of 5: value 30, cost of goods sold 20
-        var row = (await Row(site, B, a));
-        Assert.Equal(new[] { a, "الفرع الرئيسي", "حبة", "0", "10", "4", "6", "5", "30", "20" }, row.cells);
+        Assert.Equal(new[] { a, "الفرع الرئيسي", "حبة", "0", "10", "4", "6", "5", "30", "20" }, (await Row(site, B, a)).cells);
 
         // from a date after both documents: all of it is the opening balance; the band's caption says the bounds
-        await site.PostBack(Balances + "ASPxGridView1", "toolbar|Refresh", new() { [Balances + "f_date_"] = "2026-03-01" });
+        await site.PostBack(B, "toolbar|Refresh", new() { [Balances + "f_date_"] = "2026-03-01" });
         Assert.Equal(new[] { "6", "0", "0", "6" }, (await Row(site, B, a)).cells[3..7]);
         Assert.Contains("تقرير حركة الأصناف  :  من تاريخ 2026-03-01", WebUtility.HtmlDecode(site.Html));
-        row = (await Row(site, B, a));
+        await site.PostBack(B, "toolbar|ExportToPDF");
+        Assert.StartsWith("%PDF", site.Html);
 
-        await site.PostBack(Balances + "ASPxGridView1", "toolbar|Edit", new() { [Balances + "ASPxGridView1"] = row.index });
+        // a row leads to the item's movement in its branch, with the running balance
+        await site.Get("pages/report_items_balance.aspx");
+        await Calc(site, Balances, B, a);
+        await site.PostBack(B, "toolbar|Edit", new() { [B] = (await Row(site, B, a)).index });
         Assert.EndsWith("pages/report_items_details.aspx", site.Url);
         Assert.Contains("حركة الصنف :" + a, site.Html);
         var bought = await Row(site, D, "مشتريات");
         Assert.Equal(new[] { "10", "50", "0", "0", "10", "5", "50" }, bought.cells[4..]);
         Assert.Equal(new[] { "0", "0", "4", "32", "6", "5", "30" }, (await Row(site, D, "مبيعات")).cells[4..]);
 
+        await site.PostBack(D, "toolbar|ExportToPDF");
+        Assert.StartsWith("%PDF", site.Html);
+        await site.Get("pages/report_items_details.aspx");
+
         // a row opens its document: the purchase
-        string index = bought.index;
-        try { await site.PostBack(Details + "ASPxGridView1", "custom|1", new() { [Details + "ASPxGridView1"] = index }); } catch (Xunit.Sdk.XunitException) { }
+        try { await site.PostBack(D, "custom|1", new() { [D] = bought.index }); } catch (Xunit.Sdk.XunitException) { }
         Assert.Contains("pages/add_bill.aspx?t=2", site.Url);
     }
 
