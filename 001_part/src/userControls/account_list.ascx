@@ -1,13 +1,13 @@
 <%@ Control Language="C#" Inherits="userControls_account_list" %>
-<p>من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnLoad="f_date__Load" />
-  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnLoad="t_date_Load" /></p>
+<p>من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnInit="f_date__Load" />
+  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" /></p>
 <dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="grid_acc_list" DataSourceID="SqlDataSource1" KeyFieldName="id;id_no"
     AutoGenerateColumns="False" OnToolbarItemClick="ASPxGridView1_ToolbarItemClick" OnCustomCallback="ASPxGridView1_CustomCallback"
     OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText" OnRowDeleting="ASPxGridView1_RowDeleting">
   <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
   <SettingsBehavior AllowFocusedRow="True" ConfirmDelete="True" />
   <SettingsDataSecurity AllowDelete="True" />
-  <SettingsPager PageSize="50" />
+  <SettingsPager Mode="ShowAllRecords" />
   <Toolbars>
     <dx:GridViewToolbar Name="toolbar">
       <Items>

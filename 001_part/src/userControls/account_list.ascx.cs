@@ -54,7 +54,6 @@ public partial class userControls_account_list : mohaseb.ControlBase
 
     private void bind_gv()
     {
-        if (f_date_ == null || t_date_ == null) return; // the date editors load after this control's Page_Load
 
         SqlDataSource1.SelectParameters["f_date"].DefaultValue = f_date_.Text.Length == 0 ? "%" : f_date_.Text;
         SqlDataSource1.SelectParameters["t_date"].DefaultValue = t_date_.Text.Length == 0 ? "%" : t_date_.Text;

@@ -1,4 +1,5 @@
 <%@ Control Language="C#" Inherits="userControls_balance_sheet" %>
+<asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
 <script>
   // The item costs are recalculated in the background first: start it, then ask every second until it is done.
   function startCalc() { setTimeout(function () { cpCalc.PerformCallback('start'); }, 0); }
@@ -16,8 +17,8 @@
   <ClientSideEvents EndCallback="function(s,e){ calcEnded(s); }" />
   <PanelCollection>
     <dx:PanelContent>
-      <p>من تاريخ <dx:ASPxDateEdit ID="f_date" runat="server" OnLoad="f_date_Load" />
-        إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnLoad="t_date_Load" />
+      <p>من تاريخ <dx:ASPxDateEdit ID="f_date" runat="server" OnInit="f_date_Load" />
+        إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" />
         <dx:ASPxButton ID="btn_show" runat="server" Text="عرض" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ cp_sheet.PerformCallback('100'); }" /></dx:ASPxButton></p>
     </dx:PanelContent>
   </PanelCollection>

@@ -11,7 +11,7 @@
     OnCustomSummaryCalculate="ASPxGridView1_CustomSummaryCalculate">
   <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
   <SettingsBehavior AllowFocusedRow="True" />
-  <SettingsPager PageSize="100" />
+  <SettingsPager Mode="ShowAllRecords" />
   <Toolbars>
     <dx:GridViewToolbar Name="toolbar">
       <Items>

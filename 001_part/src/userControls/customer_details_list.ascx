@@ -6,8 +6,8 @@
           OnSelectedIndexChanged="inp_cus_name__SelectedIndexChanged">
           <ClientSideEvents ValueChanged="function(s,e){ cp_details.PerformCallback('100'); }" />
         </dx:ASPxComboBox>
-        من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnLoad="f_date__Load" />
-        إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnLoad="t_date_Load" />
+        من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnInit="f_date__Load" />
+        إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" />
         <dx:ASPxButton ID="btn_show" runat="server" Text="عرض" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ cp_details.PerformCallback('100'); }" /></dx:ASPxButton>
         <dx:ASPxButton ID="btn_print" runat="server" Text="طباعة" AutoPostBack="false"><ClientSideEvents Click="function(s,e){ cp_details.PerformCallback('200'); }" /></dx:ASPxButton>
       </p>
@@ -20,7 +20,7 @@
     OnCustomSummaryCalculate="ASPxGridView1_CustomSummaryCalculate">
   <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
   <SettingsBehavior AllowFocusedRow="True" />
-  <SettingsPager PageSize="100" />
+  <SettingsPager Mode="ShowAllRecords" />
   <Toolbars>
     <dx:GridViewToolbar Name="toolbar">
       <Items>

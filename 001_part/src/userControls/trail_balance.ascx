@@ -1,13 +1,13 @@
 <%@ Control Language="C#" Inherits="userControls_trail_balance" %>
-<p>من تاريخ <dx:ASPxDateEdit ID="f_date" runat="server" OnLoad="f_date_Load" />
-  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnLoad="t_date_Load" /></p>
+<p>من تاريخ <dx:ASPxDateEdit ID="f_date" runat="server" OnInit="f_date_Load" />
+  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" /></p>
 <dx:ASPxGridView ID="ASPxGridView1" runat="server" DataSourceID="SqlDataSource1" AutoGenerateColumns="False"
     OnToolbarItemClick="ASPxGridView1_ToolbarItemClick" OnCustomCallback="ASPxGridView1_CustomCallback"
     OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText" OnSummaryDisplayText="ASPxGridView1_SummaryDisplayText"
     OnCustomSummaryCalculate="ASPxGridView1_CustomSummaryCalculate">
   <ClientSideEvents RowDblClick="function(s,e){ s.PerformCallback('1'); }" />
   <SettingsBehavior AllowFocusedRow="True" />
-  <SettingsPager PageSize="200" />
+  <SettingsPager Mode="ShowAllRecords" />
   <Toolbars>
     <dx:GridViewToolbar Name="toolbar">
       <Items>
