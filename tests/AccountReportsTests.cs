@@ -2,8 +2,18 @@ using System.Text.RegularExpressions;
 
 // Account and cost-centre reports through the running site, on ledger lines written straight into transactions with the
 // columns the voucher and bill saves write: a sale of 100 on credit to a customer and a receipt of 40 into a fund.
+// They run in a company of their own (1200), signed in as its administrator, so no other screen's lists see their accounts.
 public class AccountReportsTests
 {
+    const int Comp = 1200;
+
+    static AccountReportsTests()
+    {
+        Site.Sql($@"insert into companies (id,name) values ({Comp},'شركة التقارير') on conflict do nothing;
+            insert into branches (id,comp_id,name) values ({Comp},{Comp},'فرع التقارير') on conflict do nothing;
+            insert into users (name,password,comp_id,br_id,role_id,all_br) values ('reports12','reports12',{Comp},{Comp},0,1) on conflict do nothing");
+    }
+
     const string Uc = "ctl00$MainContent$";
     // A year of this run's own, so the period reports see only this run's lines.
     static readonly int Y = Random.Shared.Next(2100, 3000);
@@ -15,23 +25,23 @@ public class AccountReportsTests
     {
         string tag = Guid.NewGuid().ToString("N")[..6];
         string c = "عميل " + tag, s = "مبيعات " + tag, f = "صندوق " + tag, cc = "مركز " + tag;
-        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values (1,'{c}',123,0),(1,'{s}',41,0),(1,'{f}',121,0)");
-        Site.Sql($"insert into cc_customers (comp_id,name,acc_p_id,acc_no) values (1,'{cc}',1,0)");
-        int id(string table, string name) => int.Parse(Site.Sql($"select id from {table} where name='{name}' and comp_id=1"));
+        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{c}',123,get_acc_no(123,{Comp})),({Comp},'{s}',41,get_acc_no(41,{Comp})),({Comp},'{f}',121,get_acc_no(121,{Comp}))");
+        Site.Sql($"insert into cc_customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{cc}',1,get_acc_no_cc(1,{Comp}))");
+        int id(string table, string name) => int.Parse(Site.Sql($"select id from {table} where name='{name}' and comp_id={Comp}"));
         int cid = id("customers", c), sid = id("customers", s), fid = id("customers", f), ccid = id("cc_customers", cc);
         int doc = Random.Shared.Next(100000, 999999);
         string d = $"'{Y}-{month}-";
         Site.Sql($@"insert into transactions (p_id,p_amount,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,comp_id,remarks,user_id,r_user_id,cc_cus_id)
-            values ({doc},100,{cid},{sid},100,1,0,0,{doc},1,{fid},{d}10',{d}10',1,'فاتورة آجلة',0,0,null),
-                   ({doc},40,{cid},0,40,-1,0,0,-3,5,{fid},{d}20',{d}20',1,'قبض',0,0,{ccid}),
-                   ({doc},40,{fid},0,40,1,0,0,-3,5,{fid},{d}20',{d}20',1,'سند قبض#{doc}',0,0,null)");
+            values ({doc},100,{cid},{sid},100,1,0,0,{doc},1,{fid},{d}10',{d}10',{Comp},'فاتورة آجلة',0,0,null),
+                   ({doc},40,{cid},0,40,-1,0,0,-3,5,{fid},{d}20',{d}20',{Comp},'قبض',0,0,{ccid}),
+                   ({doc},40,{fid},0,40,1,0,0,-3,5,{fid},{d}20',{d}20',{Comp},'سند قبض#{doc}',0,0,null)");
         return new Ledger(month, c, s, f, cc, cid, fid, ccid, doc);
     }
 
     static async Task<Site> Open(string page)
     {
         var site = new Site();
-        await site.SignIn();
+        await site.SignIn("reports12", "reports12");
         await site.Get(page);
         return site;
     }
@@ -82,7 +92,7 @@ public class AccountReportsTests
     {
         var l = MakeLedger("08");
         string spare = "حساب فارغ " + Guid.NewGuid().ToString("N")[..6];
-        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values (1,'{spare}',123,0)");
+        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{spare}',123,get_acc_no(123,{Comp}))");
         var site = await Open("pages/report_accounts.aspx");
         string grid = Uc + "account_list1$ASPxGridView1";
         string Key(string name) => Site.Sql($"select id||';'||id_no from customers where name='{name}'");
@@ -181,7 +191,7 @@ public class AccountReportsTests
         Assert.Equal(l.Sales + "|100|0", Cells(site.Html, l.Sales));
         Assert.DoesNotContain(l.Customer, site.Html);
         Assert.Contains("صافي الربح  : 100", site.Html);
-        Assert.Equal("100", Site.Sql($"select get_accounts_total_report(1,'{Y}-05-01','{Y}-05-31')"));
+        Assert.Equal("100", Site.Sql($"select get_accounts_total_report({Comp},'{Y}-05-01','{Y}-05-31')"));
     }
 
     [Fact]
@@ -207,6 +217,7 @@ public class AccountReportsTests
         var l = MakeLedger("07");
         var site = await Open("pages/report_costs.aspx");
         string grid = Uc + "cost_list1$ASPxGridView1";
+        await site.PostBack(grid, "refresh", new() { [Uc + "cost_list1$ASPxComboBox1"] = Comp.ToString() });
         Assert.EndsWith(l.Cc + "|0|0|0|40|-40|-40", Cells(site.Html, l.Cc));
         // a used cost centre stays
         await site.PostBack(grid, "delete|" + Site.Sql($"select id||';'||id_no from cc_customers where name='{l.Cc}'"));
