@@ -174,7 +174,8 @@ public class StockReportsTests
         string br = Site.Sql($"insert into branches(id,comp_id,name) values({random.Next(13_000, 13_999_999)},1,'{Name("فرع")}') returning id").Split('\n')[0];
         Bill(2, "2026-01-05", cus, 0, (id, 10, 5, e));
         string sale = Bill(1, "2026-01-10", cus, 0, (id, 4, 8, e));
-        string move = Bill(3, "2026-01-11", "null", 0, (id, 3, 0, e)), adj = Bill(4, "2026-01-12", "null", 0, (id, 1, 0, e));
+        // (a transfer's and an adjustment's editors write no cus_id; 0 here, since account_list's delete asks "not in (select cus_id from bills)")
+        string move = Bill(3, "2026-01-11", "0", 0, (id, 3, 0, e)), adj = Bill(4, "2026-01-12", "0", 0, (id, 1, 0, e));
         Site.Sql($"update bills set to_br_id={br} where id={move}; update bills set adj_id=1 where id={adj}");
 
         // 3 (customer and item) -> 8 (its sales lines) -> the bill

@@ -90,11 +90,17 @@ namespace DevExpress.Web
         }
 
         private Dictionary<GridViewFormatConditionHighlight, HashSet<DataRow>> highlightRows;
+        private DataTable highlightTable;
 
+        /// <summary>Whether row i is one where the highlight's Expression holds (the rows are found once per data).</summary>
         private bool Matches(GridViewFormatConditionHighlight h, int i)
         {
             if (h.Expression.Length == 0) return true;
-            if (highlightRows == null) highlightRows = new Dictionary<GridViewFormatConditionHighlight, HashSet<DataRow>>();
+            if (highlightRows == null || highlightTable != DataRows.Table)
+            {
+                highlightRows = new Dictionary<GridViewFormatConditionHighlight, HashSet<DataRow>>();
+                highlightTable = DataRows.Table;
+            }
             HashSet<DataRow> rows;
             if (!highlightRows.TryGetValue(h, out rows))
                 highlightRows[h] = rows = new HashSet<DataRow>(DataRows.Table.Select(h.Expression));
