@@ -291,4 +291,24 @@ public class StockReportsTests
         Assert.Equal("-25", (await Row(site, Grid, bankName)).cells[4]);
         Assert.Equal("فارق العملة  : -25", Footer(site.Html).Trim());
     }
+
+    [Fact]
+    public async Task Returns_take_back_their_quantity_sales_and_cost_in_the_profit_and_the_balance()
+    {
+        string a = Name("صنف"), cus = Customer(Name("عميل")), id = Item(a);
+        Bill(2, "2026-01-05", cus, 0, (id, 10, 5, null));
+        string sale = Bill(1, "2026-01-10", cus, 0, (id, 4, 8, null)), back = Bill(1, "2026-01-12", cus, 1, (id, 1, 8, null));
+        Bill(2, "2026-01-13", cus, 1, (id, 2, 5, null));
+
+        // 4 sold and 1 back: 3 for 24 at a cost of 15, profit 9; 10 - 4 + 1 - 2 left
+        var site = await OpenReport("id=1&name=r", a);
+        Assert.Equal(new[] { "3", "24", "15", "9", "5" }, (await Row(site, Grid, a)).cells[2..]);
+        await Open(site, a);
+        Assert.Equal(new[] { "-1", "8", "5", "-3" }, (await Row(site, Grid, back)).cells[2..]);
+        Assert.Contains("9", Footer(site.Html));
+
+        site = await Open("pages/report_items_balance.aspx");
+        await Calc(site, Balances, B, a);
+        Assert.Equal(new[] { "0", "11", "6", "5", "5", "25", "15" }, (await Row(site, B, a)).cells[3..]);
+    }
 }
