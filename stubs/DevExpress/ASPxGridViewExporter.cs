@@ -242,6 +242,8 @@ namespace DevExpress.Web
                 for (int c = 0; c < columns.Count; c++) values[c] = grid.GetCellText(columns[c], i, rows[i][columns[c].FieldName]);
                 table.Rows.Add(values);
             }
+            // the grid's footer (its totals) as the last row
+            if (grid.TotalSummary.Count > 0) table.Rows.Add(columns.ConvertAll(c => (object)grid.FooterText(c)).ToArray());
             return table;
         }
     }

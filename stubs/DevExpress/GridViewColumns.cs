@@ -82,10 +82,23 @@ namespace DevExpress.Web
             set { ViewState["Width"] = value; }
         }
 
+        /// <summary>Content of the column's footer cell (see ASPxGridView.FindFooterCellTemplateControl).</summary>
+        [Browsable(false), PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridViewFooterCellTemplateContainer))]
+        public ITemplate FooterTemplate { get; set; }
+
         /// <summary>The header text: Caption, else the field name, else Name.</summary>
         internal virtual string GetDisplayCaption()
         {
             return Caption.Length > 0 ? Caption : Name;
+        }
+
+        private GridViewColumnCollection columns;
+
+        /// <summary>The columns under this one (a GridViewBandColumn shows them in its place).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public GridViewColumnCollection Columns
+        {
+            get { return columns ?? (columns = new GridViewColumnCollection(null) { Band = this }); }
         }
 
         internal void SetDirty() { viewState.SetDirty(true); }
@@ -437,7 +450,34 @@ namespace DevExpress.Web
     }
 
     /// <summary>
-    /// The grid's Columns. Indexed by position or by Name / FieldName / Caption (first match, null if none).
+    /// A band over the grid's columns: its Caption is a title row above the column headers. Markup:
+    /// &lt;dx:GridViewBandColumn Name="title" Caption="..." /&gt; beside the data columns, or with its own &lt;Columns&gt;
+    /// (made by markup or by code on each request, not kept in view state), which the grid shows in its place.
+    /// </summary>
+    [ParseChildren(true)]
+    public class GridViewBandColumn : GridViewColumn
+    {
+    }
+
+    /// <summary>A summary of a grid (TotalSummary, GroupSummary). Markup: &lt;dx:ASPxSummaryItem FieldName="cr" SummaryType="Custom" /&gt;.</summary>
+    public class ASPxSummaryItem
+    {
+        public ASPxSummaryItem() { FieldName = ""; ShowInColumn = ""; DisplayFormat = ""; Tag = ""; }
+        public ASPxSummaryItem(string fieldName, DevExpress.Data.SummaryItemType summaryType) : this() { FieldName = fieldName; SummaryType = summaryType; }
+        public string FieldName { get; set; }
+        public DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        /// <summary>The column (FieldName or Name) whose footer cell shows the total summary; FieldName when empty.</summary>
+        public string ShowInColumn { get; set; }
+        /// <summary>A format with {0} for the value.</summary>
+        public string DisplayFormat { get; set; }
+        public string Tag { get; set; }
+    }
+
+    public class ASPxSummaryItemCollection : System.Collections.ObjectModel.Collection<ASPxSummaryItem> { }
+
+    /// <summary>
+    /// The grid's Columns. Indexed by position or by Name / FieldName / Caption (first match, null if none; the columns of
+    /// bands are searched after the collection's own).
     /// View state: once the collection is changed by code after Init (Add, Remove, Clear), it saves every column with
     /// its type, and rebuilds them on the next request; otherwise each markup column saves only what code changed.
     /// Column types are saved by their index in KnownTypes (add new column types there), else by type name.
@@ -453,14 +493,20 @@ namespace DevExpress.Web
             typeof(GridViewDataCheckColumn),
             typeof(GridViewDataComboBoxColumn),
             typeof(GridViewCommandColumn),
+            typeof(GridViewBandColumn),
         };
 
         private bool tracking;
         private bool saveAll;
 
-        internal GridViewColumnCollection(ASPxGridView grid) { Grid = grid; }
+        private readonly ASPxGridView grid;
 
-        internal ASPxGridView Grid { get; private set; }
+        internal GridViewColumnCollection(ASPxGridView grid) { this.grid = grid; }
+
+        internal ASPxGridView Grid { get { return grid ?? (Band == null ? null : Band.Grid); } }
+
+        /// <summary>The band whose columns these are (null for the grid's own).</summary>
+        internal GridViewColumn Band { get; set; }
 
         public GridViewColumn this[int index]
         {
@@ -479,6 +525,12 @@ namespace DevExpress.Web
                     if (dc != null && dc.FieldName == nameOrFieldName) return c;
                 }
                 foreach (GridViewColumn c in this) if (c.Caption == nameOrFieldName) return c;
+                foreach (GridViewColumn c in this)
+                {
+                    var band = c as GridViewBandColumn;
+                    GridViewColumn found = band == null ? null : band.Columns[nameOrFieldName];
+                    if (found != null) return found;
+                }
                 return null;
             }
         }

@@ -143,7 +143,7 @@ public partial class userControls_cost_list : mohaseb.ControlBase
         string delete_query = string.Format(@"delete from cc_customers where id>0 and id={0} and id_no={1}  
 and comp_id={2} and id not in (select cc_cus_id from cc_transactions)
                 and id not in (select cc_t_cus_id from cc_transactions) 
-                and id not in (select cus_id from bills)
+                and id not in (select cus_id from bills where cus_id is not null)
 ", Convert.ToInt64(e.Keys["id"]), Convert.ToInt64(e.Keys["id_no"]), Convert.ToInt64(Session["comp_id"]));
        
         int result = fun.ExecuteTransaction(new string[] { delete_query });
