@@ -33,6 +33,14 @@ namespace DevExpress.Web
             set { ViewState["AutoPostBack"] = value; }
         }
 
+        /// <summary>Kept for the code (doc_in sets it false); the stand-in's button posts as AutoPostBack says.</summary>
+        [DefaultValue(true)]
+        public bool UseSubmitBehavior
+        {
+            get { object o = ViewState["UseSubmitBehavior"]; return o == null || (bool)o; }
+            set { ViewState["UseSubmitBehavior"] = value; }
+        }
+
         public event EventHandler Click
         {
             add { Events.AddHandler(EventClick, value); }

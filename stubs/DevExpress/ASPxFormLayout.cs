@@ -80,6 +80,32 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { nested.Attach(owner); }
 
+        /// <summary>The first editor (or hyperlink) among the item's controls takes the row's FieldName value.</summary>
+        internal void Bind(System.Data.DataRow row)
+        {
+            if (FieldName.Length == 0 || !row.Table.Columns.Contains(FieldName)) return;
+            object value = row[FieldName] is DBNull ? null : row[FieldName];
+            foreach (LayoutItemNestedControlContainer c in nested)
+            {
+                Control target = FindBindable(c);
+                var link = target as ASPxHyperLink;
+                if (link != null) link.Text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                else if (target != null) ((ASPxEditBase)target).Value = value;
+                if (target != null) return;
+            }
+        }
+
+        private static Control FindBindable(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is ASPxEditBase || c is ASPxHyperLink) return c;
+                Control inner = FindBindable(c);
+                if (inner != null) return inner;
+            }
+            return null;
+        }
+
         internal override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxflCaption");
@@ -100,6 +126,27 @@ namespace DevExpress.Web
         public LayoutItemBase this[int index] { get { return (LayoutItemBase)List[index]; } }
 
         public void Add(LayoutItemBase item) { List.Add(item); }
+
+        internal LayoutItemBase Find(string name)
+        {
+            foreach (LayoutItemBase item in List)
+            {
+                if (item.Name == name) return item;
+                var group = item as LayoutGroup;
+                LayoutItemBase inner = group == null ? null : group.Items.Find(name);
+                if (inner != null) return inner;
+            }
+            return null;
+        }
+
+        internal void Bind(System.Data.DataRow row)
+        {
+            foreach (LayoutItemBase item in List)
+            {
+                if (item is LayoutItem) ((LayoutItem)item).Bind(row);
+                else if (item is LayoutGroup) ((LayoutGroup)item).Items.Bind(row);
+            }
+        }
 
         internal void Attach(ASPxFormLayout layout)
         {
@@ -197,11 +244,51 @@ namespace DevExpress.Web
             }
         }
 
+        [DefaultValue(""), IDReferenceProperty(typeof(System.Web.UI.DataSourceControl))]
+        public string DataSourceID
+        {
+            get { return (string)ViewState["DataSourceID"] ?? ""; }
+            set { ViewState["DataSourceID"] = value; }
+        }
+
+        private readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
+
+        /// <summary>The item or group of that Name (nested groups searched too), or null.</summary>
+        public LayoutItemBase FindItemOrGroupByName(string name) { return Items.Find(name); }
+
+        /// <summary>Raises DataBinding, then the items with a FieldName show the first row of DataSourceID (left as they are when there is none).</summary>
+        public override void DataBind()
+        {
+            base.DataBind();
+            if (DataSourceID.Length == 0) return;
+            System.Data.DataTable table = DataSourceHelper.ToTable(DataSourceHelper.Select(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), ""), "");
+            if (table != null && table.Rows.Count > 0) Items.Bind(table.Rows[0]);
+        }
+
         protected override string ClientTypeName { get { return "formlayout"; } }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
             Items.Render(writer, ColCount);
         }
+    }
+
+    public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }
+
+    /// <summary>Kept for the code; the stand-in's layout does not adapt to the window.</summary>
+    public class FormLayoutAdaptivitySettings
+    {
+        [DefaultValue(FormLayoutAdaptivityMode.Off)]
+        public FormLayoutAdaptivityMode AdaptivityMode { get; set; }
+    }
+
+    /// <summary>Arguments of LayoutItemDataBound (doc_in's handler is empty).</summary>
+    public class LayoutItemDataBoundEventArgs : EventArgs
+    {
+        public LayoutItemDataBoundEventArgs(LayoutItem item) { LayoutItem = item; }
+        public LayoutItem LayoutItem { get; private set; }
     }
 }

@@ -173,6 +173,49 @@ namespace DevExpress.Web
             set { ViewState["AutoGenerateColumns"] = value; }
         }
 
+        private readonly ASPxSummaryItemCollection totalSummary = new ASPxSummaryItemCollection();
+
+        /// <summary>The totals shown in the footer (see ASPxSummaryItem).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public ASPxSummaryItemCollection TotalSummary { get { return totalSummary; } }
+
+        /// <summary>The item's total over all rows: Count of rows, or Sum of FieldName (0 with no rows).</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            DataView view = DataRows;
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return view.Count;
+            decimal sum = 0;
+            if (view.Table.Columns.Contains(item.FieldName))
+                foreach (DataRowView row in view)
+                    if (!(row[item.FieldName] is DBNull)) sum += Convert.ToDecimal(row[item.FieldName], CultureInfo.InvariantCulture);
+            return sum;
+        }
+
+        // ----- grouping (docs_list's ApplyGroup): the stand-in shows a group as rows sorted by its column -----
+
+        public void BeginUpdate() { }
+
+        public void EndUpdate() { }
+
+        public void ExpandAll() { }
+
+        public void ClearSort()
+        {
+            ViewState["SortField"] = null;
+            ViewState["SortDesc"] = null;
+            InvalidateData();
+        }
+
+        public int GroupBy(GridViewColumn column)
+        {
+            var dc = column as GridViewDataColumn;
+            if (dc == null) return -1;
+            ViewState["SortField"] = dc.FieldName;
+            ViewState["SortDesc"] = false;
+            InvalidateData();
+            return 0;
+        }
+
         // ----- state -----
 
         [DefaultValue(0)]
@@ -257,6 +300,7 @@ namespace DevExpress.Web
             InvalidateData();
             base.DataBind(); // raises DataBinding
             boundByDataBind = true;
+            batchSaved = true; // batch edit: the rows are read anew, posted edits are not shown again
             LoadData();
             rebindDetailRows = true;
         }

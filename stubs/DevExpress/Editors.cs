@@ -42,6 +42,22 @@ namespace DevExpress.Web
         public override string ToString() { return string.Empty; }
     }
 
+    /// <summary>An editor's Validation event (doc_in's amount): set IsValid / ErrorText.</summary>
+    public class ValidationEventArgs : EventArgs
+    {
+        public ValidationEventArgs(object value) { Value = value; IsValid = true; ErrorText = ""; }
+        public object Value { get; set; }
+        public bool IsValid { get; set; }
+        public string ErrorText { get; set; }
+    }
+
+    /// <summary>A button editor's ButtonClick (handlers exist in the code; the stand-in's editors have no buttons).</summary>
+    public class ButtonEditClickEventArgs : EventArgs
+    {
+        public ButtonEditClickEventArgs(int buttonIndex) { ButtonIndex = buttonIndex; }
+        public int ButtonIndex { get; private set; }
+    }
+
     /// <summary>Common base of the editors (the type of a grid's e.Editor).</summary>
     public abstract class ASPxEditBase : ASPxWebControl
     {

@@ -348,6 +348,10 @@ namespace DevExpress.Web
         [DefaultValue(IncrementalFilteringMode.None), NotifyParentProperty(true)]
         public IncrementalFilteringMode IncrementalFilteringMode { get; set; }
 
+        /// <summary>DropDown: a batch cell takes typed text too (the item's value when an item has that text, else the text).</summary>
+        [DefaultValue(DropDownStyle.DropDownList), NotifyParentProperty(true)]
+        public DropDownStyle DropDownStyle { get; set; }
+
         [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), NotifyParentProperty(true)]
         public ListEditItemCollection Items { get { return items ?? (items = new ListEditItemCollection()); } }
 
@@ -376,6 +380,8 @@ namespace DevExpress.Web
             return boundItems;
         }
     }
+
+    public enum DropDownStyle { DropDownList, DropDown }
 
     /// <summary>A column whose value is chosen from a list; cells show the item text for the value.</summary>
     public class GridViewDataComboBoxColumn : GridViewDataColumn

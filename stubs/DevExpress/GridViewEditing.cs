@@ -78,7 +78,8 @@ namespace DevExpress.Web
             switch (command)
             {
                 case "addnew":
-                    if (SettingsDataSecurity.AllowInsert) StartNewRow();
+                    if (SettingsDataSecurity.AllowInsert && IsBatchEditing) BatchNewRowCount++;
+                    else if (SettingsDataSecurity.AllowInsert) StartNewRow();
                     break;
                 case "startedit":
                     if (SettingsDataSecurity.AllowEdit) StartEdit(argument);
@@ -91,6 +92,8 @@ namespace DevExpress.Web
                     break;
                 case "canceledit":
                     CancelEdit();
+                    batchSaved = true; // batch: the posted edits are dropped
+                    BatchNewRowCount = 1;
                     break;
                 case "delete":
                     if (SettingsDataSecurity.AllowDelete) DeleteRow(argument);
@@ -227,16 +230,83 @@ namespace DevExpress.Web
             return UniqueID + "$batch$" + key + "$" + column.FieldName;
         }
 
+        /// <summary>Blank new rows shown under the data in batch mode ("addnew" adds one; a save goes back to one).</summary>
+        internal int BatchNewRowCount
+        {
+            get { object o = ViewState["BatchNew"]; return o == null ? 1 : (int)o; }
+            set { ViewState["BatchNew"] = value; }
+        }
+
+        private Dictionary<string, Dictionary<GridViewColumn, string>> batchErrors;
+        private bool batchSaved;
+
+        /// <summary>A batch cell's posted text, shown again while the edits are not saved (after an error or another postback).</summary>
+        internal string PostedBatchText(string name)
+        {
+            if (batchSaved || !Page.IsPostBack) return null;
+            string[] posted = Page.Request.Form.GetValues(name);
+            return posted == null || posted.Length == 0 ? null : posted[posted.Length - 1];
+        }
+
+        internal string GetBatchError(string key, GridViewColumn column)
+        {
+            Dictionary<GridViewColumn, string> errors;
+            string text;
+            return batchErrors != null && batchErrors.TryGetValue(key, out errors) && errors.TryGetValue(column, out text) ? text : null;
+        }
+
+        /// <summary>The first values of a new row (InitNewRow).</summary>
+        internal OrderedDictionary BatchInitValues()
+        {
+            var values = new OrderedDictionary();
+            if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(values));
+            return values;
+        }
+
+        private object BatchValue(GridViewDataColumn column, string text)
+        {
+            Type type = FieldType(column.FieldName);
+            var check = column as GridViewDataCheckColumn;
+            if (check != null) return check.PropertiesCheckEdit.ToValue(text == "1", type);
+            var combo = column as GridViewDataComboBoxColumn;
+            if (combo != null && combo.PropertiesComboBox.DropDownStyle == DropDownStyle.DropDown)
+            {
+                // typed text: the item's value when an item has that text, else the text itself
+                ListEditItem item = combo.PropertiesComboBox.GetItems(this).FindByText(text);
+                if (item != null) return DataSourceHelper.ConvertValue(item.Value, type);
+            }
+            return ToFieldValue(text, type);
+        }
+
+        private bool Validate(string key, bool isNew, OrderedDictionary keys, OrderedDictionary oldValues, OrderedDictionary newValues)
+        {
+            var validation = new ASPxDataValidationEventArgs(isNew, keys, oldValues, newValues);
+            if (RowValidating != null) RowValidating(this, validation);
+            if (!validation.HasErrors) return true;
+            if (batchErrors == null) batchErrors = new Dictionary<string, Dictionary<GridViewColumn, string>>();
+            batchErrors[key] = validation.Errors;
+            return false;
+        }
+
+        /// <summary>
+        /// Saves the page's batch edits: rows ticked for deletion (DeleteValues), changed rows (UpdateValues) and filled new
+        /// rows (InsertValues). RowValidating runs for each changed or new row first; when any has errors nothing is saved and
+        /// the rows show their messages with the posted values. Otherwise BatchUpdate; unless e.Handled, the data source does it.
+        /// </summary>
         private void SaveBatch()
         {
             var updates = new List<ASPxDataUpdateValues>();
+            var e = new ASPxDataBatchUpdateEventArgs(updates);
             NameValueCollection form = Page.Request.Form;
+            var deleted = new List<string>(form.GetValues(UniqueID + "$batchdel") ?? new string[0]);
+            bool valid = true;
             int start, end;
             GetPageRange(out start, out end);
             for (int i = start; i < end; i++)
             {
                 string key = GetRowKey(i);
                 if (key.Length == 0) continue;
+                if (deleted.Contains(key)) { e.DeleteValues.Add(new ASPxDataDeleteValues(GetRowKeys(i, key), GetRowFieldValues(i))); continue; }
                 var newValues = new OrderedDictionary();
                 bool changed = false;
                 foreach (GridViewDataColumn column in EditColumns)
@@ -245,18 +315,43 @@ namespace DevExpress.Web
                     if (posted == null || posted.Length == 0) continue;
                     string text = posted[posted.Length - 1];
                     object old = DataRows[i][column.FieldName];
-                    Type type = FieldType(column.FieldName);
                     var check = column as GridViewDataCheckColumn;
-                    object value = check != null ? check.PropertiesCheckEdit.ToValue(text == "1", type) : ToFieldValue(text, type);
+                    object value = BatchValue(column, text);
                     newValues[column.FieldName] = value;
                     if (check != null ? check.PropertiesCheckEdit.IsChecked(old) != (text == "1") : !ListEditItem.SameValue(old, value)) changed = true;
                 }
-                if (changed) updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
+                if (!changed) continue;
+                var u = new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues);
+                if (Validate(key, false, u.Keys, u.OldValues, u.NewValues)) updates.Add(u); else valid = false;
             }
-            var e = new ASPxDataBatchUpdateEventArgs(updates);
+            if (SettingsDataSecurity.AllowInsert)
+                for (int n = 0; n < BatchNewRowCount; n++)
+                {
+                    string key = "new" + n.ToString(CultureInfo.InvariantCulture);
+                    OrderedDictionary newValues = BatchInitValues();
+                    bool filled = false;
+                    foreach (GridViewDataColumn column in EditColumns)
+                    {
+                        string[] posted = form.GetValues(BatchFieldName(key, column));
+                        if (posted == null || posted.Length == 0) continue;
+                        string text = posted[posted.Length - 1];
+                        if (text != EditText(newValues[column.FieldName])) filled = true;
+                        newValues[column.FieldName] = BatchValue(column, text);
+                    }
+                    if (!filled) continue;
+                    if (Validate(key, true, new OrderedDictionary(), new OrderedDictionary(), newValues)) e.InsertValues.Add(new ASPxDataInsertValues(newValues));
+                    else valid = false;
+                }
+            if (!valid) return;
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
+            {
+                foreach (ASPxDataDeleteValues d in e.DeleteValues) EditableView("delete").Delete(d.Keys, d.Values, (a, ex) => false);
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
+                foreach (ASPxDataInsertValues ins in e.InsertValues) EditableView("insert").Insert(ins.NewValues, (a, ex) => false);
+            }
+            batchSaved = true;
+            BatchNewRowCount = 1;
             InvalidateData();
         }
 

@@ -178,6 +178,14 @@ namespace DevExpress.Web
 
 namespace DevExpress.Web.Data
 {
+    /// <summary>ParseValue (doc_in's handler is empty): a posted value of a field before it is used.</summary>
+    public class ASPxParseValueEventArgs : EventArgs
+    {
+        public ASPxParseValueEventArgs(string fieldName, object value) { FieldName = fieldName; Value = value; }
+        public string FieldName { get; private set; }
+        public object Value { get; set; }
+    }
+
     /// <summary>ToolbarItemClick arguments; Item is the clicked GridViewToolbarItem.</summary>
     public class ASPxGridViewToolbarItemClickEventArgs : ASPxGridToolbarItemClickEventArgs
     {

@@ -67,7 +67,10 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (count == 0 && !IsNewRowEditing)
+            if (IsBatchEditing && SettingsDataSecurity.AllowInsert)
+                for (int n = 0; n < BatchNewRowCount; n++) RenderBatchNewRow(writer, visibleColumns, "new" + n.ToString(CultureInfo.InvariantCulture));
+
+            if (count == 0 && !IsNewRowEditing && !(IsBatchEditing && SettingsDataSecurity.AllowInsert))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -77,18 +80,43 @@ namespace DevExpress.Web
                 writer.RenderEndTag();
                 writer.RenderEndTag();
             }
+            if (TotalSummary.Count > 0) RenderFooter(writer, visibleColumns);
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && count > 0)
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || SettingsDataSecurity.AllowInsert))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                if (SettingsDataSecurity.AllowInsert) RenderPostLink(writer, "dxgvCommand_New", "سطر جديد", "addnew", null);
                 RenderPostLink(writer, "dxgvCommand_Update", "حفظ التغييرات", "batchupdate", null);
                 RenderPostLink(writer, "dxgvCommand_Cancel", "إلغاء التغييرات", "canceledit", null);
                 writer.RenderEndTag();
             }
 
             if (pageCount > 1) RenderPager(writer, uid, page, pageCount);
+        }
+
+        /// <summary>The footer row: each total under its FieldName's column.</summary>
+        private void RenderFooter(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvFooter");
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                var dataColumn = column as GridViewDataColumn;
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                foreach (ASPxSummaryItem item in TotalSummary)
+                    if (dataColumn != null && item.FieldName == dataColumn.FieldName)
+                    {
+                        writer.AddAttribute("data-tag", item.Tag);
+                        writer.RenderBeginTag(HtmlTextWriterTag.B);
+                        writer.WriteEncodedText(EditPropertiesBase.Format(GetTotalSummaryValue(item), item.DisplayFormat));
+                        writer.RenderEndTag();
+                    }
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
         }
 
         private void RenderToolbars(HtmlTextWriter writer)
@@ -212,7 +240,22 @@ namespace DevExpress.Web
 
         private void RenderCommandLinks(HtmlTextWriter writer, GridViewCommandColumn column, int i, string key)
         {
-            if (IsBatchEditing) return;
+            if (IsBatchEditing)
+            {
+                // batch: a row ticked here is deleted with the next save
+                if (!column.ShowDeleteButton || !SettingsDataSecurity.AllowDelete) return;
+                writer.RenderBeginTag(HtmlTextWriterTag.Label);
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batchdel");
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, key);
+                if (PostedBatchText(UniqueID + "$batchdel") != null && Array.IndexOf(Page.Request.Form.GetValues(UniqueID + "$batchdel"), key) >= 0)
+                    writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.WriteEncodedText("حذف");
+                writer.RenderEndTag();
+                return;
+            }
             if (column.ShowNewButton && SettingsDataSecurity.AllowInsert)
                 RenderCommandLink(writer, column, ColumnCommandButtonType.New, i, "جديد", "addnew", null);
             if (column.ShowEditButton && SettingsDataSecurity.AllowEdit)
@@ -363,10 +406,44 @@ namespace DevExpress.Web
             return true;
         }
 
-        /// <summary>A batch-edit cell: an input named "&lt;grid UniqueID&gt;$batch$&lt;key&gt;$&lt;FieldName&gt;".</summary>
+        /// <summary>A blank new row of the batch editor (key "newN"), with the InitNewRow values.</summary>
+        private void RenderBatchNewRow(HtmlTextWriter writer, List<GridViewColumn> visibleColumns, string key)
+        {
+            System.Collections.Specialized.OrderedDictionary values = BatchInitValues();
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
+            writer.AddAttribute("data-key", key);
+            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+            foreach (GridViewColumn column in visibleColumns)
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                var dataColumn = column as GridViewDataColumn;
+                if (dataColumn != null && dataColumn.IsEditable) RenderBatchInput(writer, dataColumn, key, values[dataColumn.FieldName]);
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+
+        /// <summary>
+        /// A batch-edit cell: an input named "&lt;grid UniqueID&gt;$batch$&lt;key&gt;$&lt;FieldName&gt;" (after a postback that saved
+        /// nothing, it shows the posted text again), then the row's validation message for the column.
+        /// </summary>
         internal void RenderBatchInput(HtmlTextWriter writer, GridViewDataColumn column, string key, object value)
         {
             string name = BatchFieldName(key, column);
+            string posted = PostedBatchText(name);
+            if (posted != null && !(column is GridViewDataCheckColumn)) value = posted;
+            RenderBatchCell(writer, column, name, value);
+            string error = GetBatchError(key, column);
+            if (error == null) return;
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxeError");
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
+            writer.WriteEncodedText(error);
+            writer.RenderEndTag();
+        }
+
+        private void RenderBatchCell(HtmlTextWriter writer, GridViewDataColumn column, string name, object value)
+        {
             var check = column as GridViewDataCheckColumn;
             if (check != null)
             {
@@ -384,6 +461,23 @@ namespace DevExpress.Web
                 return;
             }
             var combo = column as GridViewDataComboBoxColumn;
+            if (combo != null && combo.PropertiesComboBox.DropDownStyle == DropDownStyle.DropDown)
+            {
+                // a text input that also takes a text no item has, with the items' texts offered
+                ListEditItemCollection items = combo.PropertiesComboBox.GetItems(this);
+                ListEditItem item = items.FindByValue(value);
+                string list = ClientID + "_DL_" + column.FieldName;
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, name);
+                writer.AddAttribute("list", list);
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, item != null ? item.Text : EditText(value));
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.AddAttribute(HtmlTextWriterAttribute.Id, list);
+                writer.RenderBeginTag("datalist");
+                foreach (ListEditItem i in items) { writer.AddAttribute(HtmlTextWriterAttribute.Value, i.Text); writer.RenderBeginTag(HtmlTextWriterTag.Option); writer.RenderEndTag(); }
+                writer.RenderEndTag();
+                return;
+            }
             if (combo != null)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Name, name);

@@ -121,4 +121,20 @@ namespace DevExpress.Web
 
         public override string ToString() { return string.Empty; }
     }
+
+    /// <summary>A total under a column: Sum (or Count) of FieldName over all rows. Markup: &lt;TotalSummary&gt;&lt;dx:ASPxSummaryItem FieldName="amount" SummaryType="Sum" Tag="C2_Sum" /&gt;.</summary>
+    public class ASPxSummaryItem
+    {
+        [DefaultValue("")] public string FieldName { get; set; } = "";
+        [DefaultValue(DevExpress.Data.SummaryItemType.None)] public DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        [DefaultValue("")] public string Tag { get; set; } = "";
+        [DefaultValue("")] public string DisplayFormat { get; set; } = "";
+    }
+
+    public class ASPxSummaryItemCollection : System.Collections.ObjectModel.Collection<ASPxSummaryItem> { }
+}
+
+namespace DevExpress.Data
+{
+    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
 }

@@ -1,0 +1,30 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+
+public partial class pages_add_open_tr : PageBase
+{
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            VerifyPermission(4); // criteria of the page is pages/add_open_tr
+            if (!pageView)
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+        }
+
+    }
+
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        Session["mobile"] = null;
+        if (Request.Browser.IsMobileDevice)
+        {
+            this.MasterPageFile = "~/Main2.Master";
+            Session["mobile"] = "1";
+        }
+    }
+}

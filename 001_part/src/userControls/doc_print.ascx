@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="userControls_doc_print" %>

@@ -1,0 +1,5 @@
+public partial class userControls_opening_list
+{
+    protected global::DevExpress.Web.ASPxGridView ASPxGridView1;
+    protected global::DevExpress.Web.ASPxGridViewExporter Exporter;
+}
