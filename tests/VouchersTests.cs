@@ -20,7 +20,7 @@ public class VouchersTests
 
     static string Account(string name) => Site.Sql($"insert into customers(comp_id,name,acc_p_id) values(1,'{name}',121) returning id").Split('\n')[0];
 
-    static string NextPid() => Site.Sql("select coalesce(max(p_id),0)+1000+floor(random()*1000000) from transactions");
+    static string NextPid() => Site.Sql("select coalesce(max(p_id),0)+1+floor(random()*1000) from transactions");
 
     // A posted document as the savers write it: its lines (account, amount, "in"), plus the fund's counter line for a voucher.
     static string Posted(int billId, int trType, string remarks, params (string acc, int amount, int sign)[] lines)

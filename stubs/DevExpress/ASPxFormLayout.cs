@@ -139,6 +139,15 @@ namespace DevExpress.Web
             return null;
         }
 
+        internal void Captions(System.Collections.Generic.List<string> captions)
+        {
+            foreach (LayoutItemBase item in List)
+            {
+                if (item.Name.Length > 0) { captions.Add(item.Name); captions.Add(item.Caption); }
+                if (item is LayoutGroup) ((LayoutGroup)item).Items.Captions(captions);
+            }
+        }
+
         internal void Bind(System.Data.DataRow row)
         {
             foreach (LayoutItemBase item in List)
@@ -266,6 +275,27 @@ namespace DevExpress.Web
             if (DataSourceID.Length == 0) return;
             System.Data.DataTable table = DataSourceHelper.ToTable(DataSourceHelper.Select(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), ""), "");
             if (table != null && table.Rows.Count > 0) Items.Bind(table.Rows[0]);
+        }
+
+        /// <summary>The captions of the named items and groups (code may change them) are kept in view state.</summary>
+        protected override object SaveViewState()
+        {
+            var captions = new System.Collections.Generic.List<string>();
+            Items.Captions(captions);
+            return new Pair(base.SaveViewState(), captions.ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            var pair = savedState as Pair;
+            if (pair == null) { base.LoadViewState(savedState); return; }
+            base.LoadViewState(pair.First);
+            var captions = (string[])pair.Second;
+            for (int i = 0; i + 1 < captions.Length; i += 2)
+            {
+                LayoutItemBase item = Items.Find(captions[i]);
+                if (item != null) item.Caption = captions[i + 1];
+            }
         }
 
         protected override string ClientTypeName { get { return "formlayout"; } }
