@@ -122,6 +122,19 @@ public class VouchersTests
     }
 
     [Fact]
+    public async Task The_rates_popup_lists_the_currencies_of_the_voucher_lines()
+    {
+        string curr = Unique("دولار"), a = Unique("عميل");
+        Account(a);
+        string cid = Site.Sql($"insert into currency(name,code_name) values('{curr}','USD') returning id").Split('\n')[0];
+        Site.Sql($"insert into currency_price(curr_id,f_date,price) values({cid},'2020-01-01',3.75)");
+        var site = await Page("pages/add_doc.aspx?t=5");
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "10", [DocGrid + "$batch$new0$curr_name"] = cid });
+        await site.PostBack(Doc + "add_curr_price_tr$ASPxCallbackPanel_add_curr", "-1", new() { [Doc + "add_curr_price_tr$hf_bill_id"] = "{\"cpVal\":\"-3\"}" });
+        Assert.Matches($"(?s){Regex.Escape(curr)}(?:(?!</tr>).)*3.75", site.Html);
+    }
+
+    [Fact]
     public async Task The_voucher_type_and_pay_type_switch_the_screen()
     {
         var site = await Page("pages/add_doc.aspx?t=5");
