@@ -55,7 +55,6 @@ public class VouchersTests
         var site = await Page("pages/add_doc.aspx?t=5");
         Assert.Contains("سند قبض", site.Html);
         Assert.Contains(">الصندوق</a>", site.Html);
-        string pid = Regex.Match(site.Html, "name=\"" + Regex.Escape(Doc) + "tr_id\" value=\"(\\d+)\"").Groups[1].Value;
         await site.PostBack(DocGrid, "addnew");
         var lines = new Dictionary<string, string>
         {
@@ -71,11 +70,11 @@ public class VouchersTests
         await site.PostBack(DocGrid, "batchupdate", lines);
         Assert.Equal("", Errors(site));
         Assert.Equal("150", Total(site, "C2_Sum"));
-        Assert.Equal($"{ida}:100:-1,{idb}:50:-1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where p_id={pid} and bill_id=-3 and tr_type=5"));
+        Assert.Equal($"{ida}:100:-1,{idb}:50:-1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where cus_id in ({ida},{idb}) and bill_id=-3 and tr_type=5"));
 
         await site.PostBack(DocCp, "1");
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);
-        Assert.Equal("0", Site.Sql($"select count(*) from transactions where p_id={pid}"));
+        Assert.Equal("0", Site.Sql($"select count(*) from transactions where cus_id in ({ida},{idb})"));
     }
 
     [Fact]
@@ -175,7 +174,7 @@ public class VouchersTests
         Assert.Equal(2, Keys(site).Split(',').Length);
         await site.PostBack(DocCp, "-1");
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);
-        Assert.Equal("3", Site.Sql($"select count(*) from transactions where p_id={pid}"));
+        Assert.Equal("3", Site.Sql($"select count(*) from transactions where p_id={pid} and remarks='{remarks}'"));
     }
 
     [Fact]
@@ -202,14 +201,15 @@ public class VouchersTests
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);
 
         site = await Page("pages/report_daily.aspx");
+        string c = Unique("مصروف"), d = Unique("دائن"), idc = Account(c), idd = Account(d);
         await site.PostBack(grid, "toolbar|New");
         Assert.EndsWith("add_daily.aspx", site.Url);
         Assert.Equal("", Keys(site));
         await site.PostBack(DailyGrid, "addnew");
         var lines = new Dictionary<string, string>
         {
-            [DailyGrid + "$batch$new0$cus_name"] = a, [DailyGrid + "$batch$new0$db_amount"] = "30", [DailyGrid + "$batch$new0$curr_name"] = "0",
-            [DailyGrid + "$batch$new1$cus_name"] = b, [DailyGrid + "$batch$new1$curr_name"] = "0",
+            [DailyGrid + "$batch$new0$cus_name"] = c, [DailyGrid + "$batch$new0$db_amount"] = "30", [DailyGrid + "$batch$new0$curr_name"] = "0",
+            [DailyGrid + "$batch$new1$cus_name"] = d, [DailyGrid + "$batch$new1$curr_name"] = "0",
         };
         await site.PostBack(DailyGrid, "batchupdate", lines);
         Assert.Equal("*Required", Errors(site));
@@ -217,11 +217,10 @@ public class VouchersTests
         await site.PostBack(DailyGrid, "batchupdate", lines);
         Assert.Equal("30", Total(site, "C1_Sum"));
         Assert.Equal("30", Total(site, "C2_Sum"));
-        string tr = Regex.Match(site.Html, "name=\"" + Regex.Escape(Daily) + "tr_id\" value=\"(\\d+)\"").Groups[1].Value;
-        Assert.Equal($"{ida}:30:-1,{idb}:30:1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where p_id={tr} and bill_id=-2"));
+        Assert.Equal($"{idc}:30:-1,{idd}:30:1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where cus_id in ({idc},{idd}) and bill_id=-2"));
         await site.PostBack(Daily + "ASPxCallbackPanel1", "1");
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);
-        Assert.Equal("0", Site.Sql($"select count(*) from transactions where p_id={tr}"));
+        Assert.Equal("0", Site.Sql($"select count(*) from transactions where cus_id in ({idc},{idd})"));
     }
 
     [Fact]
