@@ -146,6 +146,9 @@ public class VouchersTests
         Assert.Contains("رقم الشيك", site.Html);
         Assert.Contains(">البنك</a>", site.Html);
         Assert.Contains("ح/ البنك:-", site.Html);
+        await site.PostBack(DocCp, "14", new() { [Doc + "ASPxRadioButtonList3"] = "0" });
+        Assert.Contains(">الصندوق</a>", site.Html);
+        Assert.DoesNotContain("رقم الشيك", site.Html);
     }
 
     [Fact]

@@ -1055,7 +1055,7 @@ where p_id='{0}' and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
                             cheque_feature();
                             if (Session["doc_tr_id"] == null || Session["doc_tr_id"].ToString() == "")
                             {
-                                
+                                fund_name.Text = get_def_fund_name();
                                 ASPxFormLayout1.DataBind();
                                 reset_fields(true);
                                 set_doc_no(true);

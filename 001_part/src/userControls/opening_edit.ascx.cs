@@ -4,7 +4,7 @@ using DB;
 
 // The opening-balance (رصيد إفتتاحي) editor of add_open_tr.aspx, in doc_in's way: Session["opening_tr_id"] is "" for a new
 // balance or the line's id, Session["tr_row"] the list's row (id, b_id, cus_name, date_, cr_amount, db_amount, remarks,
-// curr_name, fund_name, cc_name). A balance is one line of transactions with bill_id -1: the account (cus_id), its
+// curr_name, fund_name, cc_name; the statements' rows have no cc_name). A balance is one line of transactions with bill_id -1: the account (cus_id), its
 // counter account (t_cus_id, cash_id), out = amount, "in" = 1 credit / -1 debit, as opening_list reads it.
 public partial class userControls_opening_edit : mohaseb.ControlBase
 {
@@ -19,7 +19,7 @@ public partial class userControls_opening_edit : mohaseb.ControlBase
         {
             object[] row = Session["tr_row"] as object[];
             string id = Session["opening_tr_id"] == null ? "" : Session["opening_tr_id"].ToString();
-            if (id.Length > 0 && row != null && row.Length >= 10)
+            if (id.Length > 0 && row != null && row.Length >= 9)
             {
                 tr_id.Text = id;
                 cus_name.Value = Convert.ToInt32(row[1]);
@@ -29,7 +29,7 @@ public partial class userControls_opening_edit : mohaseb.ControlBase
                 remarks.Text = Convert.ToString(row[6]);
                 curr.Text = Convert.ToString(row[7]);
                 fund_name.Text = Convert.ToString(row[8]);
-                cc_cus_id.Text = Convert.ToString(row[9]);
+                if (row.Length > 9) cc_cus_id.Text = Convert.ToString(row[9]);
             }
             else
             {
