@@ -25,8 +25,11 @@
 //   insert            save the new-row form the same way: RowValidating, RowInserting, data source Insert, RowInserted.
 //   canceledit        close the form without saving.
 //   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
-//   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
-//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
+//   batchupdate       (SettingsEditing Mode="Batch") save the page's batch edits: rows ticked for deletion (DeleteValues), changed
+//                     rows (UpdateValues) and filled new rows (InsertValues); RowValidating runs for each changed or new row
+//                     and any error cancels the save (messages under the cells, posted values shown again); then
+//                     BatchUpdate; unless e.Handled, the data source's Delete / Update / Insert for each.
+//                     addnew in batch mode adds a blank new row (with a command column that shows New).
 //   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
 // Posted fields:
 //   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
@@ -34,7 +37,8 @@
 //   <grid UniqueID>$<FieldName>   the edited row's value of that field (the editors of the edit form / inline row;
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
-//                                 when checked, "1": the last value counts).
+//                                 when checked, "1": the last value counts); new rows have the keys new0, new1, ...
+//   <grid UniqueID>$batchdel      batch mode: the key of a row ticked for deletion (one value per row).
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
 // UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.

@@ -78,7 +78,7 @@ namespace DevExpress.Web
             switch (command)
             {
                 case "addnew":
-                    if (SettingsDataSecurity.AllowInsert && IsBatchEditing) BatchNewRowCount++;
+                    if (IsBatchInsert) BatchNewRowCount++;
                     else if (SettingsDataSecurity.AllowInsert) StartNewRow();
                     break;
                 case "startedit":
@@ -230,6 +230,21 @@ namespace DevExpress.Web
             return UniqueID + "$batch$" + key + "$" + column.FieldName;
         }
 
+        /// <summary>Batch mode with new rows: inserts allowed and a command column showing New.</summary>
+        internal bool IsBatchInsert
+        {
+            get
+            {
+                if (!IsBatchEditing || !SettingsDataSecurity.AllowInsert) return false;
+                foreach (GridViewColumn c in Columns)
+                {
+                    var command = c as GridViewCommandColumn;
+                    if (command != null && (command.ShowNewButtonInHeader || command.ShowNewButton)) return true;
+                }
+                return false;
+            }
+        }
+
         /// <summary>Blank new rows shown under the data in batch mode ("addnew" adds one; a save goes back to one).</summary>
         internal int BatchNewRowCount
         {
@@ -324,7 +339,7 @@ namespace DevExpress.Web
                 var u = new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues);
                 if (Validate(key, false, u.Keys, u.OldValues, u.NewValues)) updates.Add(u); else valid = false;
             }
-            if (SettingsDataSecurity.AllowInsert)
+            if (IsBatchInsert)
                 for (int n = 0; n < BatchNewRowCount; n++)
                 {
                     string key = "new" + n.ToString(CultureInfo.InvariantCulture);

@@ -67,10 +67,10 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowInsert)
+            if (IsBatchInsert)
                 for (int n = 0; n < BatchNewRowCount; n++) RenderBatchNewRow(writer, visibleColumns, "new" + n.ToString(CultureInfo.InvariantCulture));
 
-            if (count == 0 && !IsNewRowEditing && !(IsBatchEditing && SettingsDataSecurity.AllowInsert))
+            if (count == 0 && !IsNewRowEditing && !IsBatchInsert)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -83,11 +83,10 @@ namespace DevExpress.Web
             if (TotalSummary.Count > 0) RenderFooter(writer, visibleColumns);
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || SettingsDataSecurity.AllowInsert))
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || IsBatchInsert))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
-                if (SettingsDataSecurity.AllowInsert) RenderPostLink(writer, "dxgvCommand_New", "سطر جديد", "addnew", null);
                 RenderPostLink(writer, "dxgvCommand_Update", "حفظ التغييرات", "batchupdate", null);
                 RenderPostLink(writer, "dxgvCommand_Cancel", "إلغاء التغييرات", "canceledit", null);
                 writer.RenderEndTag();
@@ -171,7 +170,7 @@ namespace DevExpress.Web
                 if (sortable && dataColumn.FieldName == SortFieldName)
                     writer.Write(SortDescending ? " &#9660;" : " &#9650;");
                 var command = column as GridViewCommandColumn;
-                if (command != null && command.ShowNewButtonInHeader && SettingsDataSecurity.AllowInsert && !IsBatchEditing)
+                if (command != null && command.ShowNewButtonInHeader && SettingsDataSecurity.AllowInsert)
                     RenderPostLink(writer, "dxgvCommand_New", "جديد", "addnew", null);
                 writer.RenderEndTag();
             }

@@ -86,7 +86,7 @@
                   <SettingsPager Mode="ShowAllRecords" />
                   <SettingsDataSecurity AllowInsert="True" AllowEdit="True" AllowDelete="True" />
                   <Columns>
-                    <dx:GridViewCommandColumn ShowDeleteButton="True" />
+                    <dx:GridViewCommandColumn ShowNewButtonInHeader="True" ShowDeleteButton="True" />
                     <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
                       <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
                     </dx:GridViewDataComboBoxColumn>
