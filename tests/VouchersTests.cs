@@ -100,7 +100,7 @@ public class VouchersTests
     }
 
     [Fact]
-    public async Task An_unknown_account_opens_the_new_account_popup_and_a_currency_without_rate_the_rate_popup()
+    public async Task An_unknown_account_is_added_from_its_popup_and_a_currency_without_rate_opens_the_rate_popup()
     {
         string name = Unique("حساب جديد");
         var site = await Page("pages/add_doc.aspx?t=5");
@@ -110,6 +110,10 @@ public class VouchersTests
         await site.PostBack(DocCp, name);
         Assert.Matches("id=\"[^\"]*ASPxPopupControl2\"(?![^>]*display:none)", site.Html);
         Assert.Contains($"name=\"ctl00$MainContent$doc_in1$add_account$acc_name_add\" value=\"{name}\"", site.Html);
+        await site.PostBack(Doc + "add_account$ASPxCallbackPanel2", "1", new() { [Doc + "add_account$acc_parent_add"] = "121" });
+        await site.PostBack(DocGrid, "batchupdate"); // the typed line, kept meanwhile, now finds its account
+        Assert.Equal("10", Total(site, "C2_Sum"));
+        Assert.Equal("1", Site.Sql($"select count(*) from customers where name='{name}' and acc_p_id=121"));
 
         string curr = Unique("عملة");
         string cid = Site.Sql($"insert into currency(name,code_name) values('{curr}','X') returning id").Split('\n')[0];

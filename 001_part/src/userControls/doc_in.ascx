@@ -75,39 +75,35 @@
               </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
             </Items>
           </dx:LayoutGroup>
-          <dx:LayoutGroup Name="form_accounts" Caption="من حسابات:">
-            <Items>
-              <dx:LayoutItem Caption=""><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
-                <dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="grid_doc" DataSourceID="SqlDataSource_gv" KeyFieldName="id"
-                    AutoGenerateColumns="False" OnBatchUpdate="ASPxGridView1_BatchUpdate" OnRowValidating="ASPxGridView1_RowValidating"
-                    OnInitNewRow="ASPxGridView1_InitNewRow" OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText">
-                  <ClientSideEvents EndCallback="doc_grid_end" />
-                  <SettingsEditing Mode="Batch" />
-                  <SettingsPager Mode="ShowAllRecords" />
-                  <SettingsDataSecurity AllowInsert="True" AllowEdit="True" AllowDelete="True" />
-                  <Columns>
-                    <dx:GridViewCommandColumn ShowNewButtonInHeader="True" ShowDeleteButton="True" />
-                    <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
-                      <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
-                    </dx:GridViewDataComboBoxColumn>
-                    <dx:GridViewDataSpinEditColumn FieldName="amount" Caption="المبلغ" />
-                    <dx:GridViewDataComboBoxColumn FieldName="curr_name" Caption="العملة">
-                      <PropertiesComboBox DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" ValueType="System.Int32" />
-                    </dx:GridViewDataComboBoxColumn>
-                    <dx:GridViewDataTextColumn FieldName="remarks" Caption="البيان" />
-                    <dx:GridViewDataComboBoxColumn FieldName="cc_cus_id" Caption="مركز التكلفة" Visible="False">
-                      <PropertiesComboBox DataSourceID="SqlDataSource_cc" TextField="name" ValueField="id" ValueType="System.Int32" />
-                    </dx:GridViewDataComboBoxColumn>
-                    <dx:GridViewDataTextColumn FieldName="cheque_no" Caption="رقم الشيك" Visible="False" />
-                    <dx:GridViewDataDateColumn FieldName="cheque_date" Caption="تاريخ الشيك" Visible="False" />
-                  </Columns>
-                  <TotalSummary><dx:ASPxSummaryItem FieldName="amount" SummaryType="Sum" Tag="C2_Sum" /></TotalSummary>
-                </dx:ASPxGridView>
-              </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
-            </Items>
-          </dx:LayoutGroup>
+          <dx:LayoutGroup Name="form_accounts" Caption="من حسابات:" />
         </Items>
       </dx:ASPxFormLayout>
+      <%-- the lines are outside the layout: its DataBind() does not reach the grid's unsaved lines --%>
+      <dx:ASPxGridView ID="ASPxGridView1" runat="server" ClientInstanceName="grid_doc" DataSourceID="SqlDataSource_gv" KeyFieldName="id"
+          AutoGenerateColumns="False" OnBatchUpdate="ASPxGridView1_BatchUpdate" OnRowValidating="ASPxGridView1_RowValidating"
+          OnInitNewRow="ASPxGridView1_InitNewRow" OnCustomColumnDisplayText="ASPxGridView1_CustomColumnDisplayText">
+        <ClientSideEvents EndCallback="doc_grid_end" />
+        <SettingsEditing Mode="Batch" />
+        <SettingsPager Mode="ShowAllRecords" />
+        <SettingsDataSecurity AllowInsert="True" AllowEdit="True" AllowDelete="True" />
+        <Columns>
+          <dx:GridViewCommandColumn ShowNewButtonInHeader="True" ShowDeleteButton="True" />
+          <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
+            <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
+          </dx:GridViewDataComboBoxColumn>
+          <dx:GridViewDataSpinEditColumn FieldName="amount" Caption="المبلغ" />
+          <dx:GridViewDataComboBoxColumn FieldName="curr_name" Caption="العملة">
+            <PropertiesComboBox DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" ValueType="System.Int32" />
+          </dx:GridViewDataComboBoxColumn>
+          <dx:GridViewDataTextColumn FieldName="remarks" Caption="البيان" />
+          <dx:GridViewDataComboBoxColumn FieldName="cc_cus_id" Caption="مركز التكلفة" Visible="False">
+            <PropertiesComboBox DataSourceID="SqlDataSource_cc" TextField="name" ValueField="id" ValueType="System.Int32" />
+          </dx:GridViewDataComboBoxColumn>
+          <dx:GridViewDataTextColumn FieldName="cheque_no" Caption="رقم الشيك" Visible="False" />
+          <dx:GridViewDataDateColumn FieldName="cheque_date" Caption="تاريخ الشيك" Visible="False" />
+        </Columns>
+        <TotalSummary><dx:ASPxSummaryItem FieldName="amount" SummaryType="Sum" Tag="C2_Sum" /></TotalSummary>
+      </dx:ASPxGridView>
       <dx:ASPxButton ID="btn_add" runat="server" Text="حفظ" AutoPostBack="false">
         <ClientSideEvents Click="function(s,e){ doc_save('1'); }" />
       </dx:ASPxButton>
