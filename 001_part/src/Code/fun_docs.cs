@@ -10,13 +10,13 @@ namespace DB
         // The next document number (p_id): one sequence over all posted lines, so a p_id names one document.
         public string doc_tr_id2
         {
-            get { return scalar("select coalesce(max(p_id),0)+1 from transactions"); }
+            get { return docs_scalar("select coalesce(max(p_id),0)+1 from transactions"); }
         }
 
         // Another posted voucher of this type and fund already has this reference number.
         public int get_doc_tr_id_check3(string doc_ref_no, int tr_type, string tr_id, string fund_name, string comp_id)
         {
-            return int.Parse(scalar(@"select count(*) from transactions where bill_id=-3 and comp_id=? and tr_type=? and p_ref_no::text=?
+            return int.Parse(docs_scalar(@"select count(*) from transactions where bill_id=-3 and comp_id=? and tr_type=? and p_ref_no::text=?
                 and p_id::text<>? and cash_id=(select id from customers where name=? and comp_id=?)",
                 int.Parse(comp_id), tr_type, doc_ref_no, tr_id, fund_name, int.Parse(comp_id)) ?? "0");
         }
@@ -24,13 +24,13 @@ namespace DB
         // A new document's number (p_id) was taken by a document posted meanwhile.
         public int get_doc_tr_id_check2(string doc_ref_no, int tr_type, string tr_id, string comp_id)
         {
-            return int.Parse(scalar("select count(*) from transactions where p_id::text=? and comp_id=?", tr_id, int.Parse(comp_id)) ?? "0");
+            return int.Parse(docs_scalar("select count(*) from transactions where p_id::text=? and comp_id=?", tr_id, int.Parse(comp_id)) ?? "0");
         }
 
         // The account's balance in that currency: its lines' amounts signed by "in".
         public double get_account_bal(string name, string comp_id, string curr_id)
         {
-            return double.Parse(scalar(@"select coalesce(sum(""in""*out),0) from transactions where comp_id=? and curr_id=?
+            return double.Parse(docs_scalar(@"select coalesce(sum(""in""*out),0) from transactions where comp_id=? and curr_id=?
                 and cus_id=(select id from customers where name=? and comp_id=?)", int.Parse(comp_id), int.Parse(curr_id), name, int.Parse(comp_id)) ?? "0",
                 CultureInfo.InvariantCulture);
         }
@@ -38,7 +38,7 @@ namespace DB
         // The total of the lines being written for this document in this session.
         public double get_doc_account_pending(string session_id, string user_id, string tr_id, string comp_id)
         {
-            return double.Parse(scalar("select coalesce(sum(out),0) from tr_p_temps where session_id=? and user_id=? and p_id::text=?",
+            return double.Parse(docs_scalar("select coalesce(sum(out),0) from tr_p_temps where session_id=? and user_id=? and p_id::text=?",
                 session_id, int.Parse(user_id), tr_id) ?? "0", CultureInfo.InvariantCulture);
         }
 
@@ -80,7 +80,7 @@ namespace DB
             }
         }
 
-        string scalar(string sql, params object[] values)
+        string docs_scalar(string sql, params object[] values)
         {
             DataTable dt = get_table(sql, values);
             return dt == null || dt.Rows.Count == 0 ? null : Convert.ToString(dt.Rows[0][0], CultureInfo.InvariantCulture);
