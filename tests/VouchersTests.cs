@@ -34,11 +34,12 @@ public class VouchersTests
         return pid;
     }
 
-    static string Errors(Site site) => string.Join("|", Regex.Matches(site.Html, "class=\"dxeError\">([^<]*)<").Select(m => m.Groups[1].Value));
+    // The messages of a batch save that was refused (the grid's row error), or of the editors.
+    static string Errors(Site site) => string.Join("|", Regex.Matches(site.Html, "class=\"(?:dxgvRowError|dxeError)\">([^<]*)<").Select(m => m.Groups[1].Value.Trim()));
 
     static string Total(Site site, string tag) => Regex.Match(site.Html, $"data-tag=\"{tag}\">([^<]*)<").Groups[1].Value;
 
-    static string Keys(Site site) => string.Join(",", Regex.Matches(site.Html, "<tr class=\"dxgvDataRow[^\"]*\" data-vi=\"\\d+\" data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value));
+    static string Keys(Site site) => string.Join(",", Regex.Matches(site.Html, "<tr class=\"dxgvDataRow[^\"]*\" data-vi=\"\\d+\" data-key=\"(\\d+)\"").Select(m => m.Groups[1].Value.Trim()));
 
     static async Task<string> ListRow(Site site, string grid, string key)
     {
@@ -55,14 +56,13 @@ public class VouchersTests
         var site = await Page("pages/add_doc.aspx?t=5");
         Assert.Contains("سند قبض", site.Html);
         Assert.Contains(">الصندوق</a>", site.Html);
-        await site.PostBack(DocGrid, "addnew");
         var lines = new Dictionary<string, string>
         {
             [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "100", [DocGrid + "$batch$new0$curr_name"] = "0",
             [DocGrid + "$batch$new1$cus_name"] = b, [DocGrid + "$batch$new1$amount"] = "", [DocGrid + "$batch$new1$curr_name"] = "0",
         };
         await site.PostBack(DocGrid, "batchupdate", lines);
-        Assert.Equal("*Required", Errors(site));
+        Assert.Equal("المبلغ: *Required", Errors(site));
         Assert.Equal("", Keys(site));
         Assert.Contains($"value=\"{b}\"", site.Html); // the typed line is shown again
 
@@ -86,7 +86,7 @@ public class VouchersTests
         Assert.Contains("إلى حسابات:", site.Html);
         var line = new Dictionary<string, string> { [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "999999999", [DocGrid + "$batch$new0$curr_name"] = "0" };
         await site.PostBack(DocGrid, "batchupdate", line);
-        Assert.StartsWith("رصيد الصندوق المتبقي:", Errors(site));
+        Assert.StartsWith("المبلغ: رصيد الصندوق المتبقي:", Errors(site));
 
         site = await Page("pages/add_doc.aspx?t=5");
         line[DocGrid + "$batch$new0$amount"] = "0.5";
@@ -95,7 +95,7 @@ public class VouchersTests
         Assert.Matches("^\\d+$", key);
         await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + $"$batch${key}$amount"] = "0.25", [DocGrid + $"$batch${key}$cus_name"] = a, [DocGrid + $"$batch${key}$curr_name"] = "0" });
         Assert.Equal("0.25", Site.Sql($"select out::float from tr_p_temps where no_={key}"));
-        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batchdel"] = key });
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$delete"] = key });
         Assert.Equal("0", Site.Sql($"select count(*) from tr_p_temps where no_={key}"));
     }
 
@@ -105,13 +105,13 @@ public class VouchersTests
         string name = Unique("حساب جديد");
         var site = await Page("pages/add_doc.aspx?t=5");
         await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = name, [DocGrid + "$batch$new0$amount"] = "10", [DocGrid + "$batch$new0$curr_name"] = "0" });
-        Assert.Equal(name + ":Not found", Errors(site));
+        Assert.Equal("الحساب: " + name + ":Not found", Errors(site));
         Assert.Contains("\"cpAddAccount\":true", site.Html);
         await site.PostBack(DocCp, name);
         Assert.Matches("id=\"[^\"]*ASPxPopupControl2\"(?![^>]*display:none)", site.Html);
         Assert.Contains($"name=\"ctl00$MainContent$doc_in1$add_account$acc_name_add\" value=\"{name}\"", site.Html);
         await site.PostBack(Doc + "add_account$ASPxCallbackPanel2", "1", new() { [Doc + "add_account$acc_parent_add"] = "121" });
-        await site.PostBack(DocGrid, "batchupdate"); // the typed line, kept meanwhile, now finds its account
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = name, [DocGrid + "$batch$new0$amount"] = "10", [DocGrid + "$batch$new0$curr_name"] = "0" });
         Assert.Equal("10", Total(site, "C2_Sum"));
         Assert.Equal("1", Site.Sql($"select count(*) from customers where name='{name}' and acc_p_id=121"));
 
@@ -212,14 +212,13 @@ public class VouchersTests
         await site.PostBack(grid, "toolbar|New");
         Assert.EndsWith("add_daily.aspx", site.Url);
         Assert.Equal("", Keys(site));
-        await site.PostBack(DailyGrid, "addnew");
         var lines = new Dictionary<string, string>
         {
             [DailyGrid + "$batch$new0$cus_name"] = c, [DailyGrid + "$batch$new0$db_amount"] = "30", [DailyGrid + "$batch$new0$curr_name"] = "0",
             [DailyGrid + "$batch$new1$cus_name"] = d, [DailyGrid + "$batch$new1$curr_name"] = "0",
         };
         await site.PostBack(DailyGrid, "batchupdate", lines);
-        Assert.Equal("*Required", Errors(site));
+        Assert.Equal("مدين: *Required", Errors(site));
         lines[DailyGrid + "$batch$new1$cr_amount"] = "30";
         await site.PostBack(DailyGrid, "batchupdate", lines);
         Assert.Equal("30", Total(site, "C1_Sum"));

@@ -19,6 +19,7 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.ComponentModel;
 using System.Globalization;
 using System.Web.UI;
@@ -41,7 +42,27 @@ namespace DevExpress.Web
         internal abstract void Attach(ASPxFormLayout owner);
 
         internal abstract void Render(HtmlTextWriter writer);
+
+        internal virtual System.Collections.Generic.IEnumerable<LayoutItemBase> All() { yield return this; }
     }
+
+    /// <summary>LayoutItemDataBound: an item with a FieldName got its value from the layout's data (DataSourceID, first row).</summary>
+    public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }
+
+    public class FormLayoutAdaptivitySettings
+    {
+        [DefaultValue(FormLayoutAdaptivityMode.Off)]
+        public FormLayoutAdaptivityMode AdaptivityMode { get; set; }
+    }
+
+    public class LayoutItemDataBoundEventArgs : EventArgs
+    {
+        public LayoutItemDataBoundEventArgs(LayoutItem item, object value) { LayoutItem = item; NestedControlValue = value; }
+        public LayoutItem LayoutItem { get; private set; }
+        public object NestedControlValue { get; private set; }
+    }
+
+    public delegate void LayoutItemDataBoundEventHandler(object sender, LayoutItemDataBoundEventArgs e);
 
     /// <summary>Holds the controls of a layout item; renders its children only.</summary>
     public class LayoutItemNestedControlContainer : PanelContent
@@ -80,29 +101,11 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { nested.Attach(owner); }
 
-        /// <summary>The first editor (or hyperlink) among the item's controls takes the row's FieldName value.</summary>
-        internal void Bind(System.Data.DataRow row)
+        /// <summary>The item's first control (its editor).</summary>
+        public Control GetNestedControl()
         {
-            if (FieldName.Length == 0 || !row.Table.Columns.Contains(FieldName)) return;
-            object value = row[FieldName] is DBNull ? null : row[FieldName];
             foreach (LayoutItemNestedControlContainer c in nested)
-            {
-                Control target = FindBindable(c);
-                var link = target as ASPxHyperLink;
-                if (link != null) link.Text = Convert.ToString(value, CultureInfo.InvariantCulture);
-                else if (target != null) ((ASPxEditBase)target).Value = value;
-                if (target != null) return;
-            }
-        }
-
-        private static Control FindBindable(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is ASPxEditBase || c is ASPxHyperLink) return c;
-                Control inner = FindBindable(c);
-                if (inner != null) return inner;
-            }
+                foreach (Control child in c.Controls) if (!(child is LiteralControl)) return child;
             return null;
         }
 
@@ -126,36 +129,6 @@ namespace DevExpress.Web
         public LayoutItemBase this[int index] { get { return (LayoutItemBase)List[index]; } }
 
         public void Add(LayoutItemBase item) { List.Add(item); }
-
-        internal LayoutItemBase Find(string name)
-        {
-            foreach (LayoutItemBase item in List)
-            {
-                if (item.Name == name) return item;
-                var group = item as LayoutGroup;
-                LayoutItemBase inner = group == null ? null : group.Items.Find(name);
-                if (inner != null) return inner;
-            }
-            return null;
-        }
-
-        internal void Captions(System.Collections.Generic.List<string> captions)
-        {
-            foreach (LayoutItemBase item in List)
-            {
-                if (item.Name.Length > 0) { captions.Add(item.Name); captions.Add(item.Caption); }
-                if (item is LayoutGroup) ((LayoutGroup)item).Items.Captions(captions);
-            }
-        }
-
-        internal void Bind(System.Data.DataRow row)
-        {
-            foreach (LayoutItemBase item in List)
-            {
-                if (item is LayoutItem) ((LayoutItem)item).Bind(row);
-                else if (item is LayoutGroup) ((LayoutGroup)item).Items.Bind(row);
-            }
-        }
 
         internal void Attach(ASPxFormLayout layout)
         {
@@ -210,6 +183,12 @@ namespace DevExpress.Web
 
         internal override void Attach(ASPxFormLayout owner) { items.Attach(owner); }
 
+        internal override System.Collections.Generic.IEnumerable<LayoutItemBase> All()
+        {
+            yield return this;
+            foreach (LayoutItemBase item in items) foreach (LayoutItemBase i in item.All()) yield return i;
+        }
+
         internal override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxflGroup");
@@ -228,6 +207,11 @@ namespace DevExpress.Web
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxFormLayout : ASPxWebControl
     {
+        private readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
+
         private LayoutItemCollection items;
 
         public ASPxFormLayout() : base(HtmlTextWriterTag.Div) { }
@@ -253,35 +237,48 @@ namespace DevExpress.Web
             }
         }
 
-        [DefaultValue(""), IDReferenceProperty(typeof(System.Web.UI.DataSourceControl))]
+        [DefaultValue("")]
         public string DataSourceID
         {
             get { return (string)ViewState["DataSourceID"] ?? ""; }
             set { ViewState["DataSourceID"] = value; }
         }
 
-        private readonly FormLayoutAdaptivitySettings settingsAdaptivity = new FormLayoutAdaptivitySettings();
+        public event LayoutItemDataBoundEventHandler LayoutItemDataBound;
 
-        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-        public FormLayoutAdaptivitySettings SettingsAdaptivity { get { return settingsAdaptivity; } }
-
-        /// <summary>The item or group of that Name (nested groups searched too), or null.</summary>
-        public LayoutItemBase FindItemOrGroupByName(string name) { return Items.Find(name); }
-
-        /// <summary>Raises DataBinding, then the items with a FieldName show the first row of DataSourceID (left as they are when there is none).</summary>
-        public override void DataBind()
+        public LayoutItemBase FindItemOrGroupByName(string name)
         {
-            base.DataBind();
+            foreach (LayoutItemBase item in Items) foreach (LayoutItemBase i in item.All()) if (i.Name == name) return i;
+            return null;
+        }
+
+        /// <summary>DataBind: each item with a FieldName sets its editor's Value (a hyperlink's Text) from the data's first row,
+        /// then LayoutItemDataBound is raised; without a row nothing changes.</summary>
+        protected override void OnDataBinding(EventArgs e)
+        {
+            base.OnDataBinding(e);
             if (DataSourceID.Length == 0) return;
-            System.Data.DataTable table = DataSourceHelper.ToTable(DataSourceHelper.Select(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), ""), "");
-            if (table != null && table.Rows.Count > 0) Items.Bind(table.Rows[0]);
+            DataTable t = DataSourceHelper.ToTable(DataSourceHelper.FindDataSource(this, DataSourceID, "ASPxFormLayout"), null);
+            if (t == null || t.Rows.Count == 0) return;
+            foreach (LayoutItemBase b in Items)
+                foreach (LayoutItemBase i in b.All())
+                {
+                    var item = i as LayoutItem;
+                    if (item == null || item.FieldName.Length == 0) continue;
+                    object value = t.Columns.Contains(item.FieldName) ? t.Rows[0][item.FieldName] : null;
+                    if (value is DBNull) value = null;
+                    Control c = item.GetNestedControl();
+                    if (c is ASPxEditBase) ((ASPxEditBase)c).Value = value;
+                    else if (c is ASPxHyperLink) ((ASPxHyperLink)c).Text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                    if (LayoutItemDataBound != null) LayoutItemDataBound(this, new LayoutItemDataBoundEventArgs(item, value));
+                }
         }
 
         /// <summary>The captions of the named items and groups (code may change them) are kept in view state.</summary>
         protected override object SaveViewState()
         {
             var captions = new System.Collections.Generic.List<string>();
-            Items.Captions(captions);
+            foreach (LayoutItemBase b in Items) foreach (LayoutItemBase i in b.All()) if (i.Name.Length > 0) { captions.Add(i.Name); captions.Add(i.Caption); }
             return new Pair(base.SaveViewState(), captions.ToArray());
         }
 
@@ -293,7 +290,7 @@ namespace DevExpress.Web
             var captions = (string[])pair.Second;
             for (int i = 0; i + 1 < captions.Length; i += 2)
             {
-                LayoutItemBase item = Items.Find(captions[i]);
+                LayoutItemBase item = FindItemOrGroupByName(captions[i]);
                 if (item != null) item.Caption = captions[i + 1];
             }
         }
@@ -304,21 +301,5 @@ namespace DevExpress.Web
         {
             Items.Render(writer, ColCount);
         }
-    }
-
-    public enum FormLayoutAdaptivityMode { Off, SingleColumnWindowLimit }
-
-    /// <summary>Kept for the code; the stand-in's layout does not adapt to the window.</summary>
-    public class FormLayoutAdaptivitySettings
-    {
-        [DefaultValue(FormLayoutAdaptivityMode.Off)]
-        public FormLayoutAdaptivityMode AdaptivityMode { get; set; }
-    }
-
-    /// <summary>Arguments of LayoutItemDataBound (doc_in's handler is empty).</summary>
-    public class LayoutItemDataBoundEventArgs : EventArgs
-    {
-        public LayoutItemDataBoundEventArgs(LayoutItem item) { LayoutItem = item; }
-        public LayoutItem LayoutItem { get; private set; }
     }
 }

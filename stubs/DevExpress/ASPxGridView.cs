@@ -25,11 +25,8 @@
 //   insert            save the new-row form the same way: RowValidating, RowInserting, data source Insert, RowInserted.
 //   canceledit        close the form without saving.
 //   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
-//   batchupdate       (SettingsEditing Mode="Batch") save the page's batch edits: rows ticked for deletion (DeleteValues), changed
-//                     rows (UpdateValues) and filled new rows (InsertValues); RowValidating runs for each changed or new row
-//                     and any error cancels the save (messages under the cells, posted values shown again); then
-//                     BatchUpdate; unless e.Handled, the data source's Delete / Update / Insert for each.
-//                     addnew in batch mode adds a blank new row (with a command column that shows New).
+//   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
+//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
 //   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
 // Posted fields:
 //   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
@@ -37,8 +34,7 @@
 //   <grid UniqueID>$<FieldName>   the edited row's value of that field (the editors of the edit form / inline row;
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
-//                                 when checked, "1": the last value counts); new rows have the keys new0, new1, ...
-//   <grid UniqueID>$batchdel      batch mode: the key of a row ticked for deletion (one value per row).
+//                                 when checked, "1": the last value counts).
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
 // UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.
@@ -140,6 +136,23 @@ namespace DevExpress.Web
             get { return settingsDataSecurity ?? (settingsDataSecurity = new ASPxGridViewDataSecuritySettings(ViewState)); }
         }
 
+        private readonly System.Collections.ObjectModel.Collection<ASPxSummaryItem> totalSummary = new System.Collections.ObjectModel.Collection<ASPxSummaryItem>();
+
+        /// <summary>Totals over all rows (markup: &lt;TotalSummary&gt;&lt;dx:ASPxSummaryItem FieldName="x" SummaryType="Sum" Tag="t" /&gt;).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
+        public System.Collections.ObjectModel.Collection<ASPxSummaryItem> TotalSummary { get { return totalSummary; } }
+
+        /// <summary>A total over all rows: Sum (0 without rows) or Count.</summary>
+        public object GetTotalSummaryValue(ASPxSummaryItem item)
+        {
+            DataView view = DataRows;
+            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return view.Count;
+            decimal sum = 0;
+            if (view.Table.Columns.Contains(item.FieldName))
+                foreach (DataRowView r in view) if (!(r[item.FieldName] is DBNull)) sum += Convert.ToDecimal(r[item.FieldName], CultureInfo.InvariantCulture);
+            return sum;
+        }
+
         [DefaultValue(""), IDReferenceProperty(typeof(DataSourceControl))]
         public string DataSourceID
         {
@@ -175,49 +188,6 @@ namespace DevExpress.Web
         {
             get { object o = ViewState["AutoGenerateColumns"]; return o == null || (bool)o; }
             set { ViewState["AutoGenerateColumns"] = value; }
-        }
-
-        private readonly ASPxSummaryItemCollection totalSummary = new ASPxSummaryItemCollection();
-
-        /// <summary>The totals shown in the footer (see ASPxSummaryItem).</summary>
-        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), MergableProperty(false)]
-        public ASPxSummaryItemCollection TotalSummary { get { return totalSummary; } }
-
-        /// <summary>The item's total over all rows: Count of rows, or Sum of FieldName (0 with no rows).</summary>
-        public object GetTotalSummaryValue(ASPxSummaryItem item)
-        {
-            DataView view = DataRows;
-            if (item.SummaryType == DevExpress.Data.SummaryItemType.Count) return view.Count;
-            decimal sum = 0;
-            if (view.Table.Columns.Contains(item.FieldName))
-                foreach (DataRowView row in view)
-                    if (!(row[item.FieldName] is DBNull)) sum += Convert.ToDecimal(row[item.FieldName], CultureInfo.InvariantCulture);
-            return sum;
-        }
-
-        // ----- grouping (docs_list's ApplyGroup): the stand-in shows a group as rows sorted by its column -----
-
-        public void BeginUpdate() { }
-
-        public void EndUpdate() { }
-
-        public void ExpandAll() { }
-
-        public void ClearSort()
-        {
-            ViewState["SortField"] = null;
-            ViewState["SortDesc"] = null;
-            InvalidateData();
-        }
-
-        public int GroupBy(GridViewColumn column)
-        {
-            var dc = column as GridViewDataColumn;
-            if (dc == null) return -1;
-            ViewState["SortField"] = dc.FieldName;
-            ViewState["SortDesc"] = false;
-            InvalidateData();
-            return 0;
         }
 
         // ----- state -----
@@ -304,7 +274,6 @@ namespace DevExpress.Web
             InvalidateData();
             base.DataBind(); // raises DataBinding
             boundByDataBind = true;
-            batchSaved = true; // batch edit: the rows are read anew, posted edits are not shown again
             LoadData();
             rebindDetailRows = true;
         }
@@ -706,5 +675,63 @@ namespace DevExpress.Web
             foreach (var kv in list) ordered.Add(kv.Value);
             return ordered;
         }
+
+        /// <summary>Changes made between BeginUpdate and EndUpdate apply at once here.</summary>
+        public void BeginUpdate() { }
+
+        public void EndUpdate() { }
+
+        public void ClearSort()
+        {
+            ViewState["SortField"] = null;
+            ViewState["SortDesc"] = null;
+            InvalidateData();
+        }
+
+        /// <summary>Groups by the column: its rows come together (sorted by it); returns the column's group index.</summary>
+        public int GroupBy(GridViewColumn column)
+        {
+            var data = column as GridViewDataColumn;
+            if (data == null) return -1;
+            ViewState["SortField"] = data.FieldName;
+            ViewState["SortDesc"] = false;
+            InvalidateData();
+            return 0;
+        }
+
+        /// <summary>Group rows are always shown expanded.</summary>
+        public void ExpandAll() { }
     }
+
+    public class ASPxSummaryItem
+    {
+        public string FieldName { get; set; } = "";
+        public DevExpress.Data.SummaryItemType SummaryType { get; set; }
+        public string Tag { get; set; } = "";
+
+        /// <summary>The column (FieldName) whose footer cell shows this total; none: not shown.</summary>
+        public string ShowInColumn { get; set; } = "";
+    }
+
+    /// <summary>A custom button of a command column (declared by the editors; rendered by none).</summary>
+    public class GridViewCommandColumnCustomButton
+    {
+        [DefaultValue("")]
+        public string ID { get; set; } = "";
+
+        [DefaultValue("")]
+        public string Text { get; set; } = "";
+    }
+
+    public class ASPxGridViewCustomButtonEventArgs : EventArgs
+    {
+        public ASPxGridViewCustomButtonEventArgs(GridViewCommandColumnCustomButton button, int visibleIndex) { Button = button; VisibleIndex = visibleIndex; }
+        public GridViewCommandColumnCustomButton Button { get; private set; }
+        public int VisibleIndex { get; private set; }
+    }
+}
+
+namespace DevExpress.Data
+{
+    public enum SummaryItemType { Sum, Count }
 }

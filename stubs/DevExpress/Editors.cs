@@ -42,22 +42,6 @@ namespace DevExpress.Web
         public override string ToString() { return string.Empty; }
     }
 
-    /// <summary>An editor's Validation event (doc_in's amount): set IsValid / ErrorText.</summary>
-    public class ValidationEventArgs : EventArgs
-    {
-        public ValidationEventArgs(object value) { Value = value; IsValid = true; ErrorText = ""; }
-        public object Value { get; set; }
-        public bool IsValid { get; set; }
-        public string ErrorText { get; set; }
-    }
-
-    /// <summary>A button editor's ButtonClick (handlers exist in the code; the stand-in's editors have no buttons).</summary>
-    public class ButtonEditClickEventArgs : EventArgs
-    {
-        public ButtonEditClickEventArgs(int buttonIndex) { ButtonIndex = buttonIndex; }
-        public int ButtonIndex { get; private set; }
-    }
-
     /// <summary>Common base of the editors (the type of a grid's e.Editor).</summary>
     public abstract class ASPxEditBase : ASPxWebControl
     {
@@ -223,6 +207,22 @@ namespace DevExpress.Web
         }
 
         protected override string InputType { get { return Password ? "password" : "text"; } }
+    }
+
+    /// <summary>Text box with buttons; here a text box (the buttons' ButtonClick is not raised).</summary>
+    public class ASPxButtonEdit : ASPxTextBox { }
+
+    public class ButtonEditClickEventArgs : EventArgs
+    {
+        public int ButtonIndex { get; set; }
+    }
+
+    /// <summary>An editor's Validation: IsValid / ErrorText.</summary>
+    public class ValidationEventArgs : EventArgs
+    {
+        public object Value { get; set; }
+        public bool IsValid { get; set; } = true;
+        public string ErrorText { get; set; } = "";
     }
 
     public enum SpinEditNumberType

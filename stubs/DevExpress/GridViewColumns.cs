@@ -348,7 +348,7 @@ namespace DevExpress.Web
         [DefaultValue(IncrementalFilteringMode.None), NotifyParentProperty(true)]
         public IncrementalFilteringMode IncrementalFilteringMode { get; set; }
 
-        /// <summary>DropDown: a batch cell takes typed text too (the item's value when an item has that text, else the text).</summary>
+        /// <summary>DropDown: a batch cell takes typed text too (see ASPxGridView.BatchText).</summary>
         [DefaultValue(DropDownStyle.DropDownList), NotifyParentProperty(true)]
         public DropDownStyle DropDownStyle { get; set; }
 

@@ -62,6 +62,12 @@ namespace DevExpress.Web
         /// <summary>The command that saves what is being edited.</summary>
         internal string SaveCommand { get { return IsBatchEditing ? "batchupdate" : IsNewRowEditing ? "insert" : "update"; } }
 
+        /// <summary>Saves what is being edited (the edit form, the new row, or the batch changes), as the Update link does.</summary>
+        public void UpdateEdit()
+        {
+            RaiseEditCommand(SaveCommand, EditingKey ?? "");
+        }
+
         /// <summary>Closes the edit form (or new row) without saving.</summary>
         public void CancelEdit()
         {
@@ -78,8 +84,7 @@ namespace DevExpress.Web
             switch (command)
             {
                 case "addnew":
-                    if (IsBatchInsert) BatchNewRowCount++;
-                    else if (SettingsDataSecurity.AllowInsert) StartNewRow();
+                    if (SettingsDataSecurity.AllowInsert) StartNewRow();
                     break;
                 case "startedit":
                     if (SettingsDataSecurity.AllowEdit) StartEdit(argument);
@@ -92,8 +97,6 @@ namespace DevExpress.Web
                     break;
                 case "canceledit":
                     CancelEdit();
-                    batchSaved = true; // batch: the posted edits are dropped
-                    BatchNewRowCount = 1;
                     break;
                 case "delete":
                     if (SettingsDataSecurity.AllowDelete) DeleteRow(argument);
@@ -230,91 +233,57 @@ namespace DevExpress.Web
             return UniqueID + "$batch$" + key + "$" + column.FieldName;
         }
 
-        /// <summary>Batch mode with new rows: inserts allowed and a command column showing New.</summary>
-        internal bool IsBatchInsert
-        {
-            get
-            {
-                if (!IsBatchEditing || !SettingsDataSecurity.AllowInsert) return false;
-                foreach (GridViewColumn c in Columns)
-                {
-                    var command = c as GridViewCommandColumn;
-                    if (command != null && (command.ShowNewButtonInHeader || command.ShowNewButton)) return true;
-                }
-                return false;
-            }
-        }
-
-        /// <summary>Blank new rows shown under the data in batch mode ("addnew" adds one; a save goes back to one).</summary>
-        internal int BatchNewRowCount
-        {
-            get { object o = ViewState["BatchNew"]; return o == null ? 1 : (int)o; }
-            set { ViewState["BatchNew"] = value; }
-        }
-
-        private Dictionary<string, Dictionary<GridViewColumn, string>> batchErrors;
-        private bool batchSaved;
-
-        /// <summary>A batch cell's posted text, shown again while the edits are not saved (after an error or another postback).</summary>
-        internal string PostedBatchText(string name)
-        {
-            if (batchSaved || !Page.IsPostBack) return null;
-            string[] posted = Page.Request.Form.GetValues(name);
-            return posted == null || posted.Length == 0 ? null : posted[posted.Length - 1];
-        }
-
-        internal string GetBatchError(string key, GridViewColumn column)
-        {
-            Dictionary<GridViewColumn, string> errors;
-            string text;
-            return batchErrors != null && batchErrors.TryGetValue(key, out errors) && errors.TryGetValue(column, out text) ? text : null;
-        }
-
-        /// <summary>The first values of a new row (InitNewRow).</summary>
-        internal OrderedDictionary BatchInitValues()
+        /// <summary>Values of a batch new row: InitNewRow's, then those posted as "&lt;UniqueID&gt;$batch$&lt;newKey&gt;$&lt;FieldName&gt;".</summary>
+        internal OrderedDictionary BatchNewValues(string newKey)
         {
             var values = new OrderedDictionary();
             if (InitNewRow != null) InitNewRow(this, new ASPxDataInitNewRowEventArgs(values));
+            if (newKey == null) return values;
+            foreach (GridViewDataColumn column in BatchNewColumns)
+            {
+                string[] posted = Page.Request.Form.GetValues(BatchFieldName(newKey, column));
+                if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(BatchText(column, posted[posted.Length - 1]), FieldType(column.FieldName));
+                else if (!values.Contains(column.FieldName)) values[column.FieldName] = null;
+            }
             return values;
         }
 
-        private object BatchValue(GridViewDataColumn column, string text)
+        /// <summary>A batch cell's posted text; a DropDown combo's typed text is its item's value when an item has that text.</summary>
+        private string BatchText(GridViewDataColumn column, string text)
         {
-            Type type = FieldType(column.FieldName);
-            var check = column as GridViewDataCheckColumn;
-            if (check != null) return check.PropertiesCheckEdit.ToValue(text == "1", type);
             var combo = column as GridViewDataComboBoxColumn;
-            if (combo != null && combo.PropertiesComboBox.DropDownStyle == DropDownStyle.DropDown)
-            {
-                // typed text: the item's value when an item has that text, else the text itself
-                ListEditItem item = combo.PropertiesComboBox.GetItems(this).FindByText(text);
-                if (item != null) return DataSourceHelper.ConvertValue(item.Value, type);
-            }
-            return ToFieldValue(text, type);
+            if (combo == null || combo.PropertiesComboBox.DropDownStyle != DropDownStyle.DropDown) return text;
+            ListEditItem item = combo.PropertiesComboBox.GetItems(this).FindByText(text);
+            return item == null ? text : EditText(item.Value);
         }
 
-        private bool Validate(string key, bool isNew, OrderedDictionary keys, OrderedDictionary oldValues, OrderedDictionary newValues)
+        /// <summary>The cells of a batch new row: the editable columns and the shown read-only ones (their value may be set by the page's script).</summary>
+        internal IEnumerable<GridViewDataColumn> BatchNewColumns
         {
-            var validation = new ASPxDataValidationEventArgs(isNew, keys, oldValues, newValues);
-            if (RowValidating != null) RowValidating(this, validation);
-            if (!validation.HasErrors) return true;
-            if (batchErrors == null) batchErrors = new Dictionary<string, Dictionary<GridViewColumn, string>>();
-            batchErrors[key] = validation.Errors;
-            return false;
+            get
+            {
+                foreach (GridViewColumn c in Columns)
+                {
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && dc.FieldName.Length > 0 && dc.DataItemTemplate == null && (dc.IsEditable || dc.IsShown)) yield return dc;
+                }
+            }
         }
+
+        private OrderedDictionary batchFailedNew;
 
         /// <summary>
-        /// Saves the page's batch edits: rows ticked for deletion (DeleteValues), changed rows (UpdateValues) and filled new
-        /// rows (InsertValues). RowValidating runs for each changed or new row first; when any has errors nothing is saved and
-        /// the rows show their messages with the posted values. Otherwise BatchUpdate; unless e.Handled, the data source does it.
+        /// batchupdate: changed rows go to UpdateValues, rows whose "&lt;UniqueID&gt;$batch$delete" box is ticked to DeleteValues,
+        /// filled new rows ("&lt;UniqueID&gt;$batch$new&lt;N&gt;$&lt;FieldName&gt;") to InsertValues. RowValidating is raised for each
+        /// inserted and updated row first; a row with errors saves nothing (the errors show, a new row keeps its values).
+        /// Unless BatchUpdate sets Handled, the updates go through RowUpdating and the data source.
         /// </summary>
         private void SaveBatch()
         {
             var updates = new List<ASPxDataUpdateValues>();
             var e = new ASPxDataBatchUpdateEventArgs(updates);
             NameValueCollection form = Page.Request.Form;
-            var deleted = new List<string>(form.GetValues(UniqueID + "$batchdel") ?? new string[0]);
-            bool valid = true;
+            var deleted = new List<string>(form.GetValues(UniqueID + "$batch$delete") ?? new string[0]);
             int start, end;
             GetPageRange(out start, out end);
             for (int i = start; i < end; i++)
@@ -330,44 +299,62 @@ namespace DevExpress.Web
                     if (posted == null || posted.Length == 0) continue;
                     string text = posted[posted.Length - 1];
                     object old = DataRows[i][column.FieldName];
+                    Type type = FieldType(column.FieldName);
                     var check = column as GridViewDataCheckColumn;
-                    object value = BatchValue(column, text);
+                    object value = check != null ? check.PropertiesCheckEdit.ToValue(text == "1", type) : ToFieldValue(BatchText(column, text), type);
                     newValues[column.FieldName] = value;
                     if (check != null ? check.PropertiesCheckEdit.IsChecked(old) != (text == "1") : !ListEditItem.SameValue(old, value)) changed = true;
                 }
                 if (!changed) continue;
-                var u = new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues);
-                if (Validate(key, false, u.Keys, u.OldValues, u.NewValues)) updates.Add(u); else valid = false;
-            }
-            if (IsBatchInsert)
-                for (int n = 0; n < BatchNewRowCount; n++)
+                // the row's other columns (read-only ones too) keep their values
+                foreach (GridViewColumn c in Columns)
                 {
-                    string key = "new" + n.ToString(CultureInfo.InvariantCulture);
-                    OrderedDictionary newValues = BatchInitValues();
-                    bool filled = false;
-                    foreach (GridViewDataColumn column in EditColumns)
-                    {
-                        string[] posted = form.GetValues(BatchFieldName(key, column));
-                        if (posted == null || posted.Length == 0) continue;
-                        string text = posted[posted.Length - 1];
-                        if (text != EditText(newValues[column.FieldName])) filled = true;
-                        newValues[column.FieldName] = BatchValue(column, text);
-                    }
-                    if (!filled) continue;
-                    if (Validate(key, true, new OrderedDictionary(), new OrderedDictionary(), newValues)) e.InsertValues.Add(new ASPxDataInsertValues(newValues));
-                    else valid = false;
+                    var dc = c as GridViewDataColumn;
+                    if (dc != null && !newValues.Contains(dc.FieldName) && DataRows.Table.Columns.Contains(dc.FieldName))
+                        newValues[dc.FieldName] = DataRows[i][dc.FieldName] is DBNull ? null : DataRows[i][dc.FieldName];
                 }
-            if (!valid) return;
+                updates.Add(new ASPxDataUpdateValues(GetRowKeys(i, key), GetRowFieldValues(i), newValues));
+            }
+            var newKeys = new List<string>();
+            string prefix = UniqueID + "$batch$new";
+            OrderedDictionary defaults = null;
+            foreach (string name in form.AllKeys)
+            {
+                if (name == null || !name.StartsWith(prefix, StringComparison.Ordinal) || form[name].Length == 0) continue;
+                string[] parts = name.Substring(UniqueID.Length + 7).Split('$');
+                // a field left as InitNewRow gave it does not make a new row
+                defaults = defaults ?? BatchNewValues(null);
+                if (parts.Length > 1 && defaults.Contains(parts[1]) && Convert.ToString(defaults[parts[1]], CultureInfo.InvariantCulture) == form[name]) continue;
+                string newKey = parts[0];
+                if (!newKeys.Contains(newKey)) newKeys.Add(newKey);
+            }
+            foreach (string newKey in newKeys)
+            {
+                OrderedDictionary values = BatchNewValues(newKey);
+                var validation = new ASPxDataValidationEventArgs(true, new OrderedDictionary(), new OrderedDictionary(), values);
+                if (RowValidating != null) RowValidating(this, validation);
+                if (validation.HasErrors) { BatchFailed(validation); batchFailedNew = values; return; }
+                e.InsertValues.Add(new ASPxDataInsertValues(values));
+            }
+            foreach (ASPxDataUpdateValues u in updates)
+            {
+                var validation = new ASPxDataValidationEventArgs(false, u.Keys, u.OldValues, u.NewValues);
+                if (RowValidating != null) RowValidating(this, validation);
+                if (validation.HasErrors) { BatchFailed(validation); return; }
+            }
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
-            {
-                foreach (ASPxDataDeleteValues d in e.DeleteValues) EditableView("delete").Delete(d.Keys, d.Values, (a, ex) => false);
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
-                foreach (ASPxDataInsertValues ins in e.InsertValues) EditableView("insert").Insert(ins.NewValues, (a, ex) => false);
-            }
-            batchSaved = true;
-            BatchNewRowCount = 1;
             InvalidateData();
+        }
+
+        private void BatchFailed(ASPxDataValidationEventArgs validation)
+        {
+            validationErrors = validation.Errors;
+            var text = new List<string>();
+            foreach (KeyValuePair<GridViewColumn, string> kv in validation.Errors) text.Add(kv.Key.GetDisplayCaption() + ": " + kv.Value);
+            if (validation.RowError.Length > 0) text.Add(validation.RowError);
+            rowError = string.Join("; ", text);
         }
 
         // ----- editors -----

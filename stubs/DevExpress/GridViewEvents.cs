@@ -178,11 +178,9 @@ namespace DevExpress.Web
 
 namespace DevExpress.Web.Data
 {
-    /// <summary>ParseValue (doc_in's handler is empty): a posted value of a field before it is used.</summary>
     public class ASPxParseValueEventArgs : EventArgs
     {
-        public ASPxParseValueEventArgs(string fieldName, object value) { FieldName = fieldName; Value = value; }
-        public string FieldName { get; private set; }
+        public string FieldName { get; set; }
         public object Value { get; set; }
     }
 

@@ -67,10 +67,24 @@ namespace DevExpress.Web
                 if (ShowDetailColumn && IsExpanded(key)) RenderDetailRow(writer, key, span);
             }
 
-            if (IsBatchInsert)
-                for (int n = 0; n < BatchNewRowCount; n++) RenderBatchNewRow(writer, visibleColumns, "new" + n.ToString(CultureInfo.InvariantCulture));
-
-            if (count == 0 && !IsNewRowEditing && !IsBatchInsert)
+            bool batchNew = IsBatchEditing && SettingsDataSecurity.AllowInsert;
+            if (batchNew)
+            {
+                // the batch new row: "<UniqueID>$batch$new0$<FieldName>"
+                System.Collections.Specialized.OrderedDictionary values = batchFailedNew ?? BatchNewValues(null);
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
+                writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+                if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
+                foreach (GridViewColumn column in visibleColumns)
+                {
+                    writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                    var dataColumn = column as GridViewDataColumn;
+                    if (dataColumn != null && new List<GridViewDataColumn>(BatchNewColumns).Contains(dataColumn)) RenderBatchInput(writer, dataColumn, "new0", values[dataColumn.FieldName]);
+                    writer.RenderEndTag();
+                }
+                writer.RenderEndTag();
+            }
+            if (count == 0 && !IsNewRowEditing && !batchNew)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvEmptyDataRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -80,13 +94,14 @@ namespace DevExpress.Web
                 writer.RenderEndTag();
                 writer.RenderEndTag();
             }
-            if (TotalSummary.Count > 0) RenderFooter(writer, visibleColumns);
+            RenderFooter(writer, visibleColumns);
             writer.RenderEndTag(); // table
 
-            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || IsBatchInsert))
+            if (IsBatchEditing && SettingsDataSecurity.AllowEdit && (count > 0 || batchNew))
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchButtons");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                if (RowError.Length > 0) { writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvRowError"); writer.RenderBeginTag(HtmlTextWriterTag.Div); writer.WriteEncodedText(RowError); writer.RenderEndTag(); }
                 RenderPostLink(writer, "dxgvCommand_Update", "حفظ التغييرات", "batchupdate", null);
                 RenderPostLink(writer, "dxgvCommand_Cancel", "إلغاء التغييرات", "canceledit", null);
                 writer.RenderEndTag();
@@ -95,22 +110,25 @@ namespace DevExpress.Web
             if (pageCount > 1) RenderPager(writer, uid, page, pageCount);
         }
 
-        /// <summary>The footer row: each total under its FieldName's column.</summary>
+        /// <summary>The footer row, when a total names the column it shows in (ShowInColumn): each total under its column.</summary>
         private void RenderFooter(HtmlTextWriter writer, List<GridViewColumn> visibleColumns)
         {
+            bool any = false;
+            foreach (ASPxSummaryItem item in TotalSummary) any |= item.ShowInColumn.Length > 0;
+            if (!any) return;
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvFooter");
             writer.RenderBeginTag(HtmlTextWriterTag.Tr);
             if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
             foreach (GridViewColumn column in visibleColumns)
             {
-                var dataColumn = column as GridViewDataColumn;
                 writer.RenderBeginTag(HtmlTextWriterTag.Td);
+                var dataColumn = column as GridViewDataColumn;
                 foreach (ASPxSummaryItem item in TotalSummary)
-                    if (dataColumn != null && item.FieldName == dataColumn.FieldName)
+                    if (dataColumn != null && item.ShowInColumn == dataColumn.FieldName)
                     {
                         writer.AddAttribute("data-tag", item.Tag);
                         writer.RenderBeginTag(HtmlTextWriterTag.B);
-                        writer.WriteEncodedText(EditPropertiesBase.Format(GetTotalSummaryValue(item), item.DisplayFormat));
+                        writer.WriteEncodedText(EditText(GetTotalSummaryValue(item)));
                         writer.RenderEndTag();
                     }
                 writer.RenderEndTag();
@@ -170,7 +188,7 @@ namespace DevExpress.Web
                 if (sortable && dataColumn.FieldName == SortFieldName)
                     writer.Write(SortDescending ? " &#9660;" : " &#9650;");
                 var command = column as GridViewCommandColumn;
-                if (command != null && command.ShowNewButtonInHeader && SettingsDataSecurity.AllowInsert)
+                if (command != null && command.ShowNewButtonInHeader && SettingsDataSecurity.AllowInsert && !IsBatchEditing)
                     RenderPostLink(writer, "dxgvCommand_New", "جديد", "addnew", null);
                 writer.RenderEndTag();
             }
@@ -241,14 +259,12 @@ namespace DevExpress.Web
         {
             if (IsBatchEditing)
             {
-                // batch: a row ticked here is deleted with the next save
+                // batch mode: a box that marks the row for deletion at the next batchupdate
                 if (!column.ShowDeleteButton || !SettingsDataSecurity.AllowDelete) return;
                 writer.RenderBeginTag(HtmlTextWriterTag.Label);
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
-                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batchdel");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$batch$delete");
                 writer.AddAttribute(HtmlTextWriterAttribute.Value, key);
-                if (PostedBatchText(UniqueID + "$batchdel") != null && Array.IndexOf(Page.Request.Form.GetValues(UniqueID + "$batchdel"), key) >= 0)
-                    writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
                 writer.RenderBeginTag(HtmlTextWriterTag.Input);
                 writer.RenderEndTag();
                 writer.WriteEncodedText("حذف");
@@ -405,44 +421,12 @@ namespace DevExpress.Web
             return true;
         }
 
-        /// <summary>A blank new row of the batch editor (key "newN"), with the InitNewRow values.</summary>
-        private void RenderBatchNewRow(HtmlTextWriter writer, List<GridViewColumn> visibleColumns, string key)
-        {
-            System.Collections.Specialized.OrderedDictionary values = BatchInitValues();
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
-            writer.AddAttribute("data-key", key);
-            writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-            if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
-            foreach (GridViewColumn column in visibleColumns)
-            {
-                writer.RenderBeginTag(HtmlTextWriterTag.Td);
-                var dataColumn = column as GridViewDataColumn;
-                if (dataColumn != null && dataColumn.IsEditable) RenderBatchInput(writer, dataColumn, key, values[dataColumn.FieldName]);
-                writer.RenderEndTag();
-            }
-            writer.RenderEndTag();
-        }
-
-        /// <summary>
-        /// A batch-edit cell: an input named "&lt;grid UniqueID&gt;$batch$&lt;key&gt;$&lt;FieldName&gt;" (after a postback that saved
-        /// nothing, it shows the posted text again), then the row's validation message for the column.
-        /// </summary>
+        /// <summary>A batch-edit cell: an input named "&lt;grid UniqueID&gt;$batch$&lt;key&gt;$&lt;FieldName&gt;".</summary>
         internal void RenderBatchInput(HtmlTextWriter writer, GridViewDataColumn column, string key, object value)
         {
             string name = BatchFieldName(key, column);
-            string posted = PostedBatchText(name);
-            if (posted != null && !(column is GridViewDataCheckColumn)) value = posted;
-            RenderBatchCell(writer, column, name, value);
-            string error = GetBatchError(key, column);
-            if (error == null) return;
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxeError");
-            writer.RenderBeginTag(HtmlTextWriterTag.Span);
-            writer.WriteEncodedText(error);
-            writer.RenderEndTag();
-        }
-
-        private void RenderBatchCell(HtmlTextWriter writer, GridViewDataColumn column, string name, object value)
-        {
+            writer.AddAttribute("data-field", column.FieldName);
+            if (column.ReadOnly) writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
             var check = column as GridViewDataCheckColumn;
             if (check != null)
             {
@@ -462,18 +446,18 @@ namespace DevExpress.Web
             var combo = column as GridViewDataComboBoxColumn;
             if (combo != null && combo.PropertiesComboBox.DropDownStyle == DropDownStyle.DropDown)
             {
-                // a text input that also takes a text no item has, with the items' texts offered
+                // a text input that takes an item's text or a text no item has; the items' texts are offered
                 ListEditItemCollection items = combo.PropertiesComboBox.GetItems(this);
-                ListEditItem item = items.FindByValue(value);
+                ListEditItem found = items.FindByValue(value);
                 string list = ClientID + "_DL_" + column.FieldName;
                 writer.AddAttribute(HtmlTextWriterAttribute.Name, name);
                 writer.AddAttribute("list", list);
-                writer.AddAttribute(HtmlTextWriterAttribute.Value, item != null ? item.Text : EditText(value));
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, found != null ? found.Text : EditText(value));
                 writer.RenderBeginTag(HtmlTextWriterTag.Input);
                 writer.RenderEndTag();
                 writer.AddAttribute(HtmlTextWriterAttribute.Id, list);
                 writer.RenderBeginTag("datalist");
-                foreach (ListEditItem i in items) { writer.AddAttribute(HtmlTextWriterAttribute.Value, i.Text); writer.RenderBeginTag(HtmlTextWriterTag.Option); writer.RenderEndTag(); }
+                foreach (ListEditItem item in items) { writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Text); writer.RenderBeginTag(HtmlTextWriterTag.Option); writer.RenderEndTag(); }
                 writer.RenderEndTag();
                 return;
             }

@@ -21,12 +21,6 @@ namespace DB
                 int.Parse(comp_id), tr_type, doc_ref_no, tr_id, fund_name, int.Parse(comp_id)) ?? "0");
         }
 
-        // A new document's number (p_id) was taken by a document posted meanwhile.
-        public int get_doc_tr_id_check2(string doc_ref_no, int tr_type, string tr_id, string comp_id)
-        {
-            return int.Parse(docs_scalar("select count(*) from transactions where p_id::text=? and comp_id=?", tr_id, int.Parse(comp_id)) ?? "0");
-        }
-
         // The account's balance in that currency: its lines' amounts signed by "in".
         public double get_account_bal(string name, string comp_id, string curr_id)
         {

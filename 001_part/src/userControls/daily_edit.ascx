@@ -8,7 +8,7 @@
     var next = sessionStorage.getItem('daily_next');
     sessionStorage.removeItem('daily_next');
     if (s.cpAddAccount) { cp_daily.PerformCallback(s.cpCusName); return; }
-    if (next && !s.GetMainElement().querySelector('.dxeError')) cp_daily.PerformCallback(next);
+    if (next && !s.GetMainElement().querySelector('.dxgvRowError')) cp_daily.PerformCallback(next);
   }
 </script>
 <dx:ASPxCallbackPanel ID="ASPxCallbackPanel1" runat="server" ClientInstanceName="cp_daily" OnCallback="ASPxCallbackPanel1_Callback">
@@ -46,7 +46,7 @@
         <SettingsPager Mode="ShowAllRecords" />
         <SettingsDataSecurity AllowInsert="True" AllowEdit="True" AllowDelete="True" />
         <Columns>
-          <dx:GridViewCommandColumn ShowNewButtonInHeader="True" ShowDeleteButton="True" />
+          <dx:GridViewCommandColumn ShowDeleteButton="True" />
           <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
             <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
           </dx:GridViewDataComboBoxColumn>
@@ -61,8 +61,8 @@
           </dx:GridViewDataComboBoxColumn>
         </Columns>
         <TotalSummary>
-          <dx:ASPxSummaryItem FieldName="db_amount" SummaryType="Sum" Tag="C1_Sum" />
-          <dx:ASPxSummaryItem FieldName="cr_amount" SummaryType="Sum" Tag="C2_Sum" />
+          <dx:ASPxSummaryItem FieldName="db_amount" SummaryType="Sum" Tag="C1_Sum" ShowInColumn="db_amount" />
+          <dx:ASPxSummaryItem FieldName="cr_amount" SummaryType="Sum" Tag="C2_Sum" ShowInColumn="cr_amount" />
         </TotalSummary>
       </dx:ASPxGridView>
       <dx:ASPxButton ID="btn_add" runat="server" Text="حفظ" AutoPostBack="false">

@@ -10,7 +10,7 @@
     var next = sessionStorage.getItem('doc_next');
     sessionStorage.removeItem('doc_next');
     if (s.cpAddAccount) { cp_doc.PerformCallback(s.cpCusName); return; }
-    if (next && !s.GetMainElement().querySelector('.dxeError')) cp_doc.PerformCallback(next);
+    if (next && !s.GetMainElement().querySelector('.dxgvRowError')) cp_doc.PerformCallback(next);
   }
   function doc_cp_end(s, e) {
     if (s.cp_redirect2) window.location.href = s.cp_redirect_url2;
@@ -87,7 +87,7 @@
         <SettingsPager Mode="ShowAllRecords" />
         <SettingsDataSecurity AllowInsert="True" AllowEdit="True" AllowDelete="True" />
         <Columns>
-          <dx:GridViewCommandColumn ShowNewButtonInHeader="True" ShowDeleteButton="True" />
+          <dx:GridViewCommandColumn ShowDeleteButton="True" />
           <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
             <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
           </dx:GridViewDataComboBoxColumn>
@@ -102,7 +102,7 @@
           <dx:GridViewDataTextColumn FieldName="cheque_no" Caption="رقم الشيك" Visible="False" />
           <dx:GridViewDataDateColumn FieldName="cheque_date" Caption="تاريخ الشيك" Visible="False" />
         </Columns>
-        <TotalSummary><dx:ASPxSummaryItem FieldName="amount" SummaryType="Sum" Tag="C2_Sum" /></TotalSummary>
+        <TotalSummary><dx:ASPxSummaryItem FieldName="amount" SummaryType="Sum" Tag="C2_Sum" ShowInColumn="amount" /></TotalSummary>
       </dx:ASPxGridView>
       <dx:ASPxButton ID="btn_add" runat="server" Text="حفظ" AutoPostBack="false">
         <ClientSideEvents Click="function(s,e){ doc_save('1'); }" />
