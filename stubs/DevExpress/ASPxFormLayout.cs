@@ -274,6 +274,27 @@ namespace DevExpress.Web
                 }
         }
 
+        /// <summary>The captions of the named items and groups (code may change them) are kept in view state.</summary>
+        protected override object SaveViewState()
+        {
+            var captions = new System.Collections.Generic.List<string>();
+            foreach (LayoutItemBase b in Items) foreach (LayoutItemBase i in b.All()) if (i.Name.Length > 0) { captions.Add(i.Name); captions.Add(i.Caption); }
+            return new Pair(base.SaveViewState(), captions.ToArray());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            var pair = savedState as Pair;
+            if (pair == null) { base.LoadViewState(savedState); return; }
+            base.LoadViewState(pair.First);
+            var captions = (string[])pair.Second;
+            for (int i = 0; i + 1 < captions.Length; i += 2)
+            {
+                LayoutItemBase item = FindItemOrGroupByName(captions[i]);
+                if (item != null) item.Caption = captions[i + 1];
+            }
+        }
+
         protected override string ClientTypeName { get { return "formlayout"; } }
 
         protected override void RenderContents(HtmlTextWriter writer)

@@ -242,10 +242,19 @@ namespace DevExpress.Web
             foreach (GridViewDataColumn column in BatchNewColumns)
             {
                 string[] posted = Page.Request.Form.GetValues(BatchFieldName(newKey, column));
-                if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(posted[posted.Length - 1], FieldType(column.FieldName));
+                if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(BatchText(column, posted[posted.Length - 1]), FieldType(column.FieldName));
                 else if (!values.Contains(column.FieldName)) values[column.FieldName] = null;
             }
             return values;
+        }
+
+        /// <summary>A batch cell's posted text; a DropDown combo's typed text is its item's value when an item has that text.</summary>
+        private string BatchText(GridViewDataColumn column, string text)
+        {
+            var combo = column as GridViewDataComboBoxColumn;
+            if (combo == null || combo.PropertiesComboBox.DropDownStyle != DropDownStyle.DropDown) return text;
+            ListEditItem item = combo.PropertiesComboBox.GetItems(this).FindByText(text);
+            return item == null ? text : EditText(item.Value);
         }
 
         /// <summary>The cells of a batch new row: the editable columns and the shown read-only ones (their value may be set by the page's script).</summary>
@@ -292,7 +301,7 @@ namespace DevExpress.Web
                     object old = DataRows[i][column.FieldName];
                     Type type = FieldType(column.FieldName);
                     var check = column as GridViewDataCheckColumn;
-                    object value = check != null ? check.PropertiesCheckEdit.ToValue(text == "1", type) : ToFieldValue(text, type);
+                    object value = check != null ? check.PropertiesCheckEdit.ToValue(text == "1", type) : ToFieldValue(BatchText(column, text), type);
                     newValues[column.FieldName] = value;
                     if (check != null ? check.PropertiesCheckEdit.IsChecked(old) != (text == "1") : !ListEditItem.SameValue(old, value)) changed = true;
                 }

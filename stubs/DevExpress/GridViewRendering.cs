@@ -155,7 +155,12 @@ namespace DevExpress.Web
                 {
                     string target = item.ShowInColumn.Length > 0 ? item.ShowInColumn : item.FieldName;
                     if (target == column.Name || (dataColumn != null && target == dataColumn.FieldName))
+                    {
+                        writer.AddAttribute("data-tag", item.Tag);
+                        writer.RenderBeginTag(HtmlTextWriterTag.Span);
                         writer.WriteEncodedText(SummaryText(item, CalcSummary(item, 0, DataRows.Count - 1, false), false, -1));
+                        writer.RenderEndTag();
+                    }
                 }
                 writer.RenderEndTag();
             }
@@ -474,6 +479,23 @@ namespace DevExpress.Web
                 return;
             }
             var combo = column as GridViewDataComboBoxColumn;
+            if (combo != null && combo.PropertiesComboBox.DropDownStyle == DropDownStyle.DropDown)
+            {
+                // a text input that takes an item's text or a text no item has; the items' texts are offered
+                ListEditItemCollection items = combo.PropertiesComboBox.GetItems(this);
+                ListEditItem found = items.FindByValue(value);
+                string list = ClientID + "_DL_" + column.FieldName;
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, name);
+                writer.AddAttribute("list", list);
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, found != null ? found.Text : EditText(value));
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.AddAttribute(HtmlTextWriterAttribute.Id, list);
+                writer.RenderBeginTag("datalist");
+                foreach (ListEditItem item in items) { writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Text); writer.RenderBeginTag(HtmlTextWriterTag.Option); writer.RenderEndTag(); }
+                writer.RenderEndTag();
+                return;
+            }
             if (combo != null)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Name, name);
