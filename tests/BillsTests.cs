@@ -4,6 +4,8 @@ using System.Text.RegularExpressions;
 // Sales and purchase bills through the site: the editor's lines, the list, the A4 print, the receipt, the thermal JSON, VAT mode.
 // Bills are written straight into bills / bill_transactions (saving one needs a licence). The tests that change print or VAT
 // settings (sys_conf 10, 18) are in this one class, so they run one after another, and each puts the setting back.
+// Mono fills its list of printers once, unguarded: the classes whose pages reach the printers run one after another.
+[Collection("printers")]
 public class BillsTests
 {
     const string Editor = "ctl00$MainContent$bill_edit1$";

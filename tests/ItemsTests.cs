@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 // Items, barcode labels, units, prices and the Excel imports, through the running site.
+[Collection("printers")]
 public class ItemsTests
 {
     const string Items = "ctl00$MainContent$items1$ASPxGridView1";

@@ -2,6 +2,7 @@
 using System.Net;
 using System.Reflection;
 
+[Collection("printers")]
 public class SettingsTests
 {
     const string Cur = "ctl00$MainContent$currency1$", Set = "ctl00$MainContent$setting_others1$", Roles = "ctl00$MainContent$roles2_1$";

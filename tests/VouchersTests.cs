@@ -56,6 +56,8 @@ public class VouchersTests
         var site = await Page("pages/add_doc.aspx?t=5");
         Assert.Contains("سند قبض", site.Html);
         Assert.Contains(">الصندوق</a>", site.Html);
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$amount"] = "25" });
+        Assert.Equal("الحساب: *Required", Errors(site)); // a line without an account
         var lines = new Dictionary<string, string>
         {
             [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "100", [DocGrid + "$batch$new0$curr_name"] = "0",

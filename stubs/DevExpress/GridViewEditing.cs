@@ -242,7 +242,8 @@ namespace DevExpress.Web
             foreach (GridViewDataColumn column in BatchNewColumns)
             {
                 string[] posted = Page.Request.Form.GetValues(BatchFieldName(newKey, column));
-                if (posted != null && posted.Length > 0) values[column.FieldName] = ToFieldValue(BatchText(column, posted[posted.Length - 1]), FieldType(column.FieldName));
+                // an empty cell is null, as the real grid gives it
+                if (posted != null && posted.Length > 0) values[column.FieldName] = posted[posted.Length - 1].Length == 0 ? null : ToFieldValue(BatchText(column, posted[posted.Length - 1]), FieldType(column.FieldName));
                 else if (!values.Contains(column.FieldName)) values[column.FieldName] = null;
             }
             return values;
@@ -271,6 +272,7 @@ namespace DevExpress.Web
         }
 
         private OrderedDictionary batchFailedNew;
+        private bool batchSaved;   // a saved new row starts again empty; on other postbacks it keeps what was typed
 
         /// <summary>
         /// batchupdate: changed rows go to UpdateValues, rows whose "&lt;UniqueID&gt;$batch$delete" box is ticked to DeleteValues,
@@ -345,6 +347,7 @@ namespace DevExpress.Web
             if (BatchUpdate != null) BatchUpdate(this, e);
             if (!e.Handled)
                 foreach (ASPxDataUpdateValues u in updates) UpdateRow(u.Keys, u.OldValues, u.NewValues);
+            batchSaved = true;
             InvalidateData();
         }
 

@@ -75,7 +75,7 @@ namespace DevExpress.Web
             if (batchNew)
             {
                 // the batch new row: "<UniqueID>$batch$new0$<FieldName>"
-                System.Collections.Specialized.OrderedDictionary values = batchFailedNew ?? BatchNewValues(null);
+                System.Collections.Specialized.OrderedDictionary values = batchFailedNew ?? BatchNewValues(batchSaved || !Page.IsPostBack ? null : "new0");
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "dxgvBatchNewRow");
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
                 if (ShowDetailColumn) { writer.RenderBeginTag(HtmlTextWriterTag.Td); writer.RenderEndTag(); }
