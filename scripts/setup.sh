@@ -1,6 +1,6 @@
 #!/bin/bash
 # Installs what is missing and prepares PostgreSQL, the ODBC DSN and a CUPS queue.
-# Idempotent; run as root. Env: PRINTER_NAME (default receipt), DB_NAME (default mohaseb).
+# Idempotent; run as root. Env: PRINTER_NAME (default receipt), DB_NAME (default mohaseb), DB_FRESH=1 (make the database anew).
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 export DEBIAN_FRONTEND=noninteractive LANG=C.UTF-8 LC_ALL=C.UTF-8
@@ -36,8 +36,8 @@ fi
 # The database is made anew when the schema files changed since it was loaded (their hash is its comment).
 HASH=$(cat "$DB_DIR"/*.sql 2>/dev/null | md5sum | cut -c1-32)
 if [ -n "$(psql_admin -c "select 1 from pg_database where datname='$DB'")" ] \
-   && [ "$(psql_admin -c "select shobj_description(oid,'pg_database') from pg_database where datname='$DB'")" != "$HASH" ]; then
-  echo "setup: the schema changed; making database $DB anew"
+   && { [ "${DB_FRESH:-}" = 1 ] || [ "$(psql_admin -c "select shobj_description(oid,'pg_database') from pg_database where datname='$DB'")" != "$HASH" ]; }; then
+  echo "setup: the schema changed (or DB_FRESH=1); making database $DB anew"
   psql_admin -c "drop database $DB with (force)"
 fi
 if [ -z "$(psql_admin -c "select 1 from pg_database where datname='$DB'")" ]; then

@@ -76,6 +76,7 @@ namespace DevExpress.Web
             ViewState["NewValues"] = null;
             validationErrors = null;
             rowError = null;
+            batchSaved = true;   // the batch new row starts again empty
             RemoveEditors();
         }
 
