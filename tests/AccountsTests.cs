@@ -27,11 +27,13 @@ public class AccountsTests
         var site = await Open("pages/add_account_tree.aspx");
         string grid = Chart + "ASPxGridView1", name = Name("عميل");
         Assert.Contains("الأصول المتداولة", site.Html);
-        string next = Site.Sql("select get_acc_no(123,1)");
+        long before = long.Parse(Site.Sql("select get_acc_no(123,1)"));
 
         await site.PostBack(grid, "toolbar|New");
         await site.PostBack(grid, "custom|123|1", Form(grid, ("acc_type", "1"), ("parent_id", "123"), ("acc_name", name)));
-        Assert.Matches("name=\"" + System.Text.RegularExpressions.Regex.Escape(grid) + "\\$acc_no\"[^>]*value=\"" + next + "\"", site.Html);
+        // the next number under 123 (other tests add accounts there at the same time)
+        string next = System.Text.RegularExpressions.Regex.Match(site.Html, "name=\"" + System.Text.RegularExpressions.Regex.Escape(grid) + "\\$acc_no\"[^>]*value=\"(\\d+)\"").Groups[1].Value;
+        Assert.InRange(long.Parse(next), before, long.Parse(Site.Sql("select get_acc_no(123,1)")));
 
         await site.PostBack(grid, "insert", Form(grid, ("acc_type", "1"), ("parent_id", "123"), ("acc_name", name), ("acc_no", next),
             ("phone", "0550000001"), ("address", "جدة"), ("email", "a@b.example"), ("vat_no", "300000000000013")));
