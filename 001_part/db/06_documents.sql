@@ -59,6 +59,7 @@ begin
     order by item_id, coalesce(date_,'1900-01-01'), tr_type<>0, bill_id
   loop
     foreach br in array case when r.tr_type=3 then array[r.br_id, r.to_br_id] else array[r.br_id] end loop
+      continue when br is null;   -- a document without its branch moves no stock
       select n_q, n_t, n_u into s_q, s_t, avg_ from calc_state where item_id=r.item_id and br_id=br;
       if not found then
         s_q := 0; s_t := 0;
