@@ -25,8 +25,9 @@
 //   insert            save the new-row form the same way: RowValidating, RowInserting, data source Insert, RowInserted.
 //   canceledit        close the form without saving.
 //   delete|key        RowDeleting (Keys, Values); unless e.Cancel, the data source's Delete, then RowDeleted.
-//   batchupdate       (SettingsEditing Mode="Batch") save the changed rows of the page: BatchUpdate (UpdateValues);
-//                     unless e.Handled, RowUpdating and the data source's Update for each changed row.
+//   batchupdate       (SettingsEditing Mode="Batch") save the changed, new and deleted rows of the page: RowValidating for
+//                     each new and changed row (an error saves nothing), then BatchUpdate (UpdateValues, InsertValues,
+//                     DeleteValues); unless e.Handled, RowUpdating and the data source's Update for each changed row.
 //   detail|key        expand, or collapse, the detail row of that row; raises DetailRowExpandedChanged.
 // Posted fields:
 //   <grid UniqueID>               the focused row's visible index (hidden input written by the grid, kept by the client
@@ -35,6 +36,9 @@
 //                                 check boxes post "1" when checked; dates yyyy-MM-dd; numbers invariant).
 //   <grid UniqueID>$batch$<key>$<FieldName>   batch mode: the value of that row's field (check cells post "0" then,
 //                                 when checked, "1": the last value counts).
+//   <grid UniqueID>$batch$new<N>$<FieldName>  batch mode: new row N (the grid shows new0); empty cells are null, and a row
+//                                 whose fields are empty or as InitNewRow gave them is left out.
+//   <grid UniqueID>$batch$delete  batch mode: the key of a row to delete (one value a row).
 // Client object (ClientInstanceName): PerformCallback, Refresh, GotoPage, SortBy, GetFocusedRowIndex,
 // SetFocusedRowIndex, GetRowKey, GetVisibleRowsOnPage, AddNewRow, StartEditRow(visibleIndex), StartEditRowByKey(key),
 // UpdateEdit, CancelEdit, DeleteRow(visibleIndex), DeleteRowByKey(key), IsEditing, IsNewRowEditing.
