@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.Odbc;
 using System.Globalization;
 
 namespace DB
@@ -16,23 +15,8 @@ namespace DB
         {
             DateTime d;
             object day = DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? (object)d.ToString("yyyy-MM-dd") : DBNull.Value;
-            try
-            {
-                using (OdbcConnection conn = open())
-                using (OdbcCommand cmd = new OdbcCommand("select create_inv_check_view(?,?,?,cast(? as date))", conn))
-                {
-                    cmd.Parameters.AddWithValue("br", int.Parse(br_id));
-                    cmd.Parameters.AddWithValue("f", int.Parse(f_bill_no));
-                    cmd.Parameters.AddWithValue("t", int.Parse(t_bill_no));
-                    cmd.Parameters.AddWithValue("d", day);
-                    return Convert.ToInt32(cmd.ExecuteScalar());
-                }
-            }
-            catch (Exception ex)
-            {
-                insert_log(ex.Message);
-                return 0;
-            }
+            DataTable dt = get_table("select create_inv_check_view(?,?,?,cast(? as date))", int.Parse(br_id), int.Parse(f_bill_no), int.Parse(t_bill_no), day);
+            return dt == null || dt.Rows.Count == 0 ? 0 : Convert.ToInt32(dt.Rows[0][0]);
         }
 
         // How many items of the branch's check view have a difference matching cond (" <0 ", " >0 "); sets bill_tr_id.

@@ -16,24 +16,23 @@ namespace DB
         // Another posted voucher of this type and fund already has this reference number.
         public int get_doc_tr_id_check3(string doc_ref_no, int tr_type, string tr_id, string fund_name, string comp_id)
         {
-            return int.Parse(docs_scalar(@"select count(*) from transactions where bill_id=-3 and comp_id=? and tr_type=? and p_ref_no::text=?
+            return (int)number(@"select count(*) from transactions where bill_id=-3 and comp_id=? and tr_type=? and p_ref_no::text=?
                 and p_id::text<>? and cash_id=(select id from customers where name=? and comp_id=?)",
-                int.Parse(comp_id), tr_type, doc_ref_no, tr_id, fund_name, int.Parse(comp_id)) ?? "0");
+                int.Parse(comp_id), tr_type, doc_ref_no, tr_id, fund_name, int.Parse(comp_id));
         }
 
         // The account's balance in that currency: its lines' amounts signed by "in".
         public double get_account_bal(string name, string comp_id, string curr_id)
         {
-            return double.Parse(docs_scalar(@"select coalesce(sum(""in""*out),0) from transactions where comp_id=? and curr_id=?
-                and cus_id=(select id from customers where name=? and comp_id=?)", int.Parse(comp_id), int.Parse(curr_id), name, int.Parse(comp_id)) ?? "0",
-                CultureInfo.InvariantCulture);
+            return number(@"select coalesce(sum(""in""*out),0) from transactions where comp_id=? and curr_id=?
+                and cus_id=(select id from customers where name=? and comp_id=?)", int.Parse(comp_id), int.Parse(curr_id), name, int.Parse(comp_id));
         }
 
         // The total of the lines being written for this document in this session.
         public double get_doc_account_pending(string session_id, string user_id, string tr_id, string comp_id)
         {
-            return double.Parse(docs_scalar("select coalesce(sum(out),0) from tr_p_temps where session_id=? and user_id=? and p_id::text=?",
-                session_id, int.Parse(user_id), tr_id) ?? "0", CultureInfo.InvariantCulture);
+            return number("select coalesce(sum(out),0) from tr_p_temps where session_id=? and user_id=? and p_id::text=?",
+                session_id, int.Parse(user_id), tr_id);
         }
 
         // The foreign currencies the lines being written use (bill_id -3 vouchers, -2 journal entries).
@@ -48,9 +47,8 @@ namespace DB
         {
             try
             {
-                using (var conn = new System.Data.Odbc.OdbcConnection(conn_string ?? default_conn_string))
+                using (var conn = open())
                 {
-                    conn.Open();
                     var tr = conn.BeginTransaction();
                     int n = 0;
                     try
