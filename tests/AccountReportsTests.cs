@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 
-// Account and cost-centre reports through the running site, on ledger lines written straight into transactions with the
-// columns the voucher and bill saves write: a sale of 100 on credit to a customer and a receipt of 40 into a fund.
+// Account and cost-centre reports through the running site, on documents written straight into their tables with the
+// columns the bill and voucher saves write: a sale of 100 on credit to a customer (the bill posts itself) and a receipt of 40 into a fund.
 // They run in a company of their own (1200), signed in as its administrator, so no other screen's lists see their accounts.
 public class AccountReportsTests
 {
@@ -11,7 +11,23 @@ public class AccountReportsTests
     {
         Site.Sql($@"insert into companies (id,name) values ({Comp},'شركة التقارير') on conflict do nothing;
             insert into branches (id,comp_id,name) values ({Comp},{Comp},'فرع التقارير') on conflict do nothing;
-            insert into users (name,password,comp_id,br_id,role_id,all_br) values ('reports12','reports12',{Comp},{Comp},0,1) on conflict do nothing");
+            insert into users (name,password,comp_id,br_id,role_id,all_br) values ('reports12','reports12',{Comp},{Comp},0,1) on conflict do nothing;
+            insert into customers (id,comp_id,name,acc_p_id,acc_no) select id,{Comp},name,acc_p_id,acc_no from customers where comp_id=1 and id in (-4,-5,-6) on conflict do nothing");
+    }
+
+    static string NewItem() => Site.Sql($"insert into items (name,comp_id,o_br_id,unit_id,item_type_id) values ('صنف {Guid.NewGuid():N}',{Comp},{Comp},0,0) returning id").Split('\n')[0];
+
+    // A bill as the editor's save writes it: its header and one line of the item (tr_type 1 sale, 2 purchase).
+    static int Bill(int tr_type, int bill_type, int party, int fund, string date, string item, decimal qty, decimal price, decimal tax = 0, int is_back = 0, string cc = "null", string remarks = "")
+    {
+        int id = Random.Shared.Next(100000, int.MaxValue);
+        string col = tr_type == 2 ? "cost_price" : "sls_u_price";
+        Site.Sql($@"insert into bills(id,tr_type,date_,due_date,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,bill_type,bill_no2,remarks,curr_id,br_id,
+            cash_id,is_back,bill_no,comp_id,user_id,r_user_id,param2,cc_cus_id,time_) values({id},{tr_type},'{date}','{date}',{qty * price + tax},1,0,{tax},{party},2,{bill_type},{id % 100000},'{remarks}',0,{Comp},
+            {fund},{is_back},0,{Comp},0,0,'',{cc},'10:00:00');
+            insert into bill_transactions(bill_id,item_id,item_type_id,qty,qty_t,qty_pr,{col},curr_id,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val)
+            values ({id},{item},0,{qty},{qty},{qty},{price},0,0,1,0,-1,{tax},1,0)");
+        return id;
     }
 
     const string Uc = "ctl00$MainContent$";
@@ -19,23 +35,29 @@ public class AccountReportsTests
     static readonly int Y = Random.Shared.Next(2100, 3000);
 
     // One test's accounts and lines, in a month of its own ({Y}-MM).
-    record Ledger(string Month, string Customer, string Sales, string Fund, string Cc, int CustomerId, int FundId, int CcId, int DocNo);
+    record Ledger(string Month, string Customer, string Fund, string Cc, int CustomerId, int FundId, int CcId, int DocNo);
+    const string Sales = "حساب المبيعات";
 
     static Ledger MakeLedger(string month)
     {
         string tag = Guid.NewGuid().ToString("N")[..6];
-        string c = "عميل " + tag, s = "مبيعات " + tag, f = "صندوق " + tag, cc = "مركز " + tag;
-        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{c}',123,get_acc_no(123,{Comp})),({Comp},'{s}',41,get_acc_no(41,{Comp})),({Comp},'{f}',121,get_acc_no(121,{Comp}))");
+        string c = "عميل " + tag, f = "صندوق " + tag, cc = "مركز " + tag;
+        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{c}',123,get_acc_no(123,{Comp})),({Comp},'{f}',121,get_acc_no(121,{Comp}))");
         Site.Sql($"insert into cc_customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{cc}',1,get_acc_no_cc(1,{Comp}))");
         int id(string table, string name) => int.Parse(Site.Sql($"select id from {table} where name='{name}' and comp_id={Comp}"));
-        int cid = id("customers", c), sid = id("customers", s), fid = id("customers", f), ccid = id("cc_customers", cc);
+        int cid = id("customers", c), fid = id("customers", f), ccid = id("cc_customers", cc);
+        Bill(1, 2, cid, fid, $"{Y}-{month}-10", NewItem(), 2, 50, remarks: "فاتورة آجلة");
+        return new Ledger(month, c, f, cc, cid, fid, ccid, Receipt(cid, fid, $"{Y}-{month}-20", 40, ccid));
+    }
+
+    // A receipt voucher as doc_in's save writes it: the account's line credited (with its cost centre), the fund's debited.
+    static int Receipt(int account, int fund, string date, int amount, int cc)
+    {
         int doc = Random.Shared.Next(100000, 999999);
-        string d = $"'{Y}-{month}-";
         Site.Sql($@"insert into transactions (p_id,p_amount,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,tr_type,cash_id,date_,p_date,comp_id,remarks,user_id,r_user_id,cc_cus_id)
-            values ({doc},100,{cid},{sid},100,1,0,0,{doc},1,{fid},{d}10',{d}10',{Comp},'فاتورة آجلة',0,0,null),
-                   ({doc},40,{cid},0,40,-1,0,0,-3,5,{fid},{d}20',{d}20',{Comp},'قبض',0,0,{ccid}),
-                   ({doc},40,{fid},0,40,1,0,0,-3,5,{fid},{d}20',{d}20',{Comp},'سند قبض#{doc}',0,0,null)");
-        return new Ledger(month, c, s, f, cc, cid, fid, ccid, doc);
+            values ({doc},{amount},{account},0,{amount},-1,0,0,-3,5,{fund},'{date}','{date}',{Comp},'قبض',0,0,{cc}),
+                   ({doc},{amount},{fund},0,{amount},1,0,0,-3,5,{fund},'{date}','{date}',{Comp},'سند قبض#{doc}',0,0,null)");
+        return doc;
     }
 
     static async Task<Site> Open(string page)
@@ -78,7 +100,6 @@ public class AccountReportsTests
         await site.PostBack(grid, "toolbar|Refresh", new() { [from] = $"{Y}-01-15", [to] = $"{Y}-01-31" });
         Assert.Contains($"من تاريخ {Y}-01-15 إلى تاريخ {Y}-01-31", site.Html);
         Assert.EndsWith(l.Customer + "|100|0|0|40|-40|60", Cells(site.Html, l.Customer));
-        Assert.EndsWith(l.Sales + "|0|100|0|0|0|-100", Cells(site.Html, l.Sales));
 
         await site.PostBack(grid, "toolbar|Edit", new() { [grid] = Row(site.Html, l.Customer).ToString() });
         Assert.EndsWith("pages/report_customer_details.aspx", site.Url);
@@ -153,7 +174,7 @@ public class AccountReportsTests
         string uc = Uc + "trail_balance1$", grid = uc + "ASPxGridView1";
         await site.PostBack(grid, "toolbar|Refresh", new() { [uc + "f_date"] = $"{Y}-04-01", [uc + "t_date"] = $"{Y}-04-30" });
         Assert.Equal(l.Customer + "|60|0|60|0", Cells(site.Html, l.Customer));
-        Assert.Equal(l.Sales + "|0|100|0|100", Cells(site.Html, l.Sales));
+        Assert.Equal(Sales + "|0|100|0|100", Cells(site.Html, Sales));
         Assert.Equal("العملاء|60|0|60|0", Cells(site.Html, "العملاء"));
         Assert.Contains("الفارق 0", site.Html);
 
@@ -188,7 +209,7 @@ public class AccountReportsTests
         await Calculate(site, uc + "cpCalc");
         await site.PostBack(grid, "toolbar|Refresh", new() { [uc + "f_date"] = $"{Y}-05-01", [uc + "t_date"] = $"{Y}-05-31" });
         Assert.Contains($"تقرير قائمة الدخل  :  من تاريخ {Y}-05-01 إلى تاريخ {Y}-05-31", site.Html);
-        Assert.Equal(l.Sales + "|100|0", Cells(site.Html, l.Sales));
+        Assert.Equal(Sales + "|100|0", Cells(site.Html, Sales));
         Assert.DoesNotContain(l.Customer, site.Html);
         Assert.Contains("صافي الربح  : 100", site.Html);
         Assert.Equal("100", Site.Sql($"select get_accounts_total_report({Comp},'{Y}-05-01','{Y}-05-31')"));
@@ -209,6 +230,67 @@ public class AccountReportsTests
         Assert.Contains("أرباح/خسائر (غير مرحلة) 100", text);
         Assert.Contains("إجمالي الأصول: 100 ", text);
         Assert.Contains("إجمالي الخصوم وحقوق الملكية: 100 ", text);
+    }
+
+    // A purchase of 10 × 5 on credit, a credit sale of 4 × 8 and a receipt of 20: the bills reach the statements, the
+    // income statement (closing stock 30 → profit 12) and the balance sheet, which balances.
+    [Fact]
+    public async Task Sales_and_purchases_post_to_the_statements_the_income_statement_and_the_balance_sheet()
+    {
+        string tag = Guid.NewGuid().ToString("N")[..6], c = "عميل " + tag, sup = "مورد " + tag, f = "صندوق " + tag;
+        Site.Sql($"insert into customers (comp_id,name,acc_p_id,acc_no) values ({Comp},'{c}',123,get_acc_no(123,{Comp})),({Comp},'{sup}',221,get_acc_no(221,{Comp})),({Comp},'{f}',121,get_acc_no(121,{Comp}))");
+        int id(string name) => int.Parse(Site.Sql($"select id from customers where name='{name}' and comp_id={Comp}"));
+        string item = NewItem();
+        int purchase = Bill(2, 2, id(sup), id(f), $"{Y}-09-05", item, 10, 5, remarks: "شراء " + tag), sale = Bill(1, 2, id(c), id(f), $"{Y}-09-06", item, 4, 8, remarks: "بيع " + tag);
+        Receipt(id(c), id(f), $"{Y}-09-07", 20, 0);
+
+        var site = await Open($"pages/report_customer_details.aspx?id={id(c)}&name=x");
+        string grid = Uc + "customer_details_list1$ASPxGridView1";
+        Assert.EndsWith("|32|0|32", Cells(site.Html, "بيع " + tag));
+        Assert.EndsWith("|0|20|12", Cells(site.Html, ">قبض<"));
+        Assert.Contains("( مدين 12  )", site.Html);
+        await site.PostBack(grid, "custom|1", new() { [grid] = Row(site.Html, "بيع " + tag).ToString() });
+        Assert.EndsWith("pages/add_bill.aspx?t=1", site.Url);
+        Assert.Contains($"value=\"{sale}\"", site.Html);
+        await site.Get($"pages/report_customer_details.aspx?id={id(sup)}&name=x");
+        Assert.EndsWith("|0|50|-50", Cells(site.Html, "شراء " + tag));
+        await site.PostBack(grid, "custom|1", new() { [grid] = Row(site.Html, "شراء " + tag).ToString() });
+        Assert.Contains($"value=\"{purchase}\"", site.Html);
+
+        site = await Open("pages/report_total_accounts.aspx");
+        string uc = Uc + "total_accounts1$";
+        await Calculate(site, uc + "cpCalc");
+        await site.PostBack(uc + "ASPxGridView1", "toolbar|Refresh", new() { [uc + "f_date"] = $"{Y}-09-01", [uc + "t_date"] = $"{Y}-09-30" });
+        Assert.Equal(Sales + "|32|0", Cells(site.Html, Sales));
+        Assert.Equal("حساب المشتريات|0|50", Cells(site.Html, "حساب المشتريات"));
+        Assert.Contains("صافي الربح  : 12", site.Html);
+
+        site = await Open("pages/report_balance_sheet.aspx");
+        uc = Uc + "balance_sheet1$";
+        await site.PostBack(uc + "ASPxCallbackPanel1", "100", new() { [uc + "f_date"] = $"{Y}-09-01", [uc + "t_date"] = $"{Y}-09-30" });
+        string text = Text(site.Html);
+        Assert.Contains("أرباح/خسائر (غير مرحلة) 12", text);
+        Assert.Contains("إجمالي الأصول: 62 ", text);
+        Assert.Contains("إجمالي الخصوم وحقوق الملكية: 62 ", text);
+    }
+
+    // A cash sale of 20 + VAT 3 with a cost centre, and a sale return of 8 on credit: the fund, VAT and the centre take their sides.
+    [Fact]
+    public async Task A_cash_sale_moves_the_fund_its_tax_the_vat_account_its_cost_centre_and_a_return_goes_back()
+    {
+        var l = MakeLedger("10");
+        Bill(1, 1, l.CustomerId, l.FundId, $"{Y}-11-03", NewItem(), 2, 10, tax: 3, cc: l.CcId.ToString());
+        Bill(1, 2, l.CustomerId, l.FundId, $"{Y}-11-04", NewItem(), 1, 8, is_back: 1);
+        var site = await Open("pages/report_trail_balance.aspx");
+        string uc = Uc + "trail_balance1$";
+        await site.PostBack(uc + "ASPxGridView1", "toolbar|Refresh", new() { [uc + "f_date"] = $"{Y}-11-01", [uc + "t_date"] = $"{Y}-11-30" });
+        Assert.Equal(l.Fund + "|23|0|23|0", Cells(site.Html, l.Fund));
+        Assert.Equal(l.Customer + "|0|8|0|8", Cells(site.Html, l.Customer));
+        Assert.Equal(Sales + "|0|12|0|12", Cells(site.Html, Sales));
+        Assert.Equal("ضريبة القيمة المضافة|0|3|0|3", Cells(site.Html, "ضريبة القيمة المضافة"));
+        Assert.Contains("الفارق 0", site.Html);
+        await site.Get($"pages/report_cost_details.aspx?id={l.CcId}&name=x");
+        Assert.EndsWith(Sales + "|0|20|-60", Cells(site.Html, Sales));
     }
 
     [Fact]
