@@ -191,7 +191,7 @@ public class VouchersTests
     {
         string a = Unique("مصروف"), b = Unique("دائن"), remarks = Unique("قيد");
         string ida = Account(a), idb = Account(b);
-        string pid = Posted(-2, -2, remarks, (ida, 80, -1), (idb, 80, 1));
+        string pid = Posted(-2, -2, remarks, (ida, 80, 1), (idb, 80, -1));
         var site = await Page("pages/report_daily.aspx");
         const string grid = "ctl00$MainContent$daily_list1$ASPxGridView1";
         string vi = await ListRow(site, grid, pid);
@@ -216,19 +216,39 @@ public class VouchersTests
         Assert.Equal("", Keys(site));
         var lines = new Dictionary<string, string>
         {
-            [DailyGrid + "$batch$new0$cus_name"] = c, [DailyGrid + "$batch$new0$db_amount"] = "30", [DailyGrid + "$batch$new0$curr_name"] = "0",
+            [DailyGrid + "$batch$new0$cus_name"] = c, [DailyGrid + "$batch$new0$cr_amount"] = "30", [DailyGrid + "$batch$new0$curr_name"] = "0",
             [DailyGrid + "$batch$new1$cus_name"] = d, [DailyGrid + "$batch$new1$curr_name"] = "0",
         };
         await site.PostBack(DailyGrid, "batchupdate", lines);
-        Assert.Equal("مدين: *Required", Errors(site));
-        lines[DailyGrid + "$batch$new1$cr_amount"] = "30";
+        Assert.Equal("دائن: *Required", Errors(site));
+        lines[DailyGrid + "$batch$new1$db_amount"] = "30";
         await site.PostBack(DailyGrid, "batchupdate", lines);
         Assert.Equal("30", Total(site, "C1_Sum"));
         Assert.Equal("30", Total(site, "C2_Sum"));
-        Assert.Equal($"{idc}:30:-1,{idd}:30:1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where cus_id in ({idc},{idd}) and bill_id=-2"));
+        Assert.Equal($"{idc}:30:1,{idd}:30:-1", Site.Sql($"select string_agg(cus_id||':'||out::int||':'||in_,',' order by no_) from tr_p_temps where cus_id in ({idc},{idd}) and bill_id=-2"));
         await site.PostBack(Daily + "ASPxCallbackPanel1", "1");
         Assert.EndsWith("/pages/contact_us.aspx", site.Url);
         Assert.Equal("0", Site.Sql($"select count(*) from transactions where cus_id in ({idc},{idd})"));
+    }
+
+    // A journal entry of 200 under مدين to E and 200 under دائن to F, and opening balances of 500 under مدين to A and 320.75
+    // under دائن to B against R, as the saves write them: each statement shows the side it was typed on, the opening list too.
+    [Fact]
+    public async Task Journal_entries_and_opening_balances_reach_the_statements_on_the_sides_they_were_typed()
+    {
+        string e = Account(Unique("مصروف")), f = Account(Unique("دائن")), a = Account(Unique("افتتاحي")), b = Account(Unique("افتتاحي")), r = Account(Unique("مقابل"));
+        Posted(-2, -2, Unique("قيد"), (e, 200, 1), (f, 200, -1));
+        foreach (var (acc, amount) in new[] { (a, "500"), (b, "-320.75") })
+            Site.Sql($"insert into transactions(p_id,p_amount,date_,p_date,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,tr_type,cash_id,user_id,r_user_id,comp_id) values({NextPid()},abs({amount}),'2026-01-01','2026-01-01',{acc},{r},{amount},1,0,0,-1,-1,{r},0,0,1)");
+        async Task<string> Balance(string acc) => Regex.Match((await Page($"pages/report_customer_details.aspx?id={acc}&name=x")).Html, "\\( (\\S+ \\S+)  \\)").Groups[1].Value;
+        Assert.Equal("مدين 200", await Balance(e));
+        Assert.Equal("دائن -200", await Balance(f));
+        Assert.Equal("مدين 500", await Balance(a));
+        Assert.Equal("دائن -320.75", await Balance(b));
+        Assert.Equal("دائن -179.25", await Balance(r));
+        var site = await Page("pages/report_opening.aspx");
+        Assert.Matches("<th[^>]*>مدين</th>\\s*<th[^>]*>دائن</th>", site.Html);
+        Assert.Matches($"(?s)<td[^>]*>{Regex.Escape(Site.Sql($"select name from customers where id={b}"))}</td>(?:(?!</tr>).)*<td[^>]*>0</td>\\s*<td[^>]*>320.75</td>", site.Html);
     }
 
     [Fact]

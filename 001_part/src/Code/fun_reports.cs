@@ -15,7 +15,7 @@ namespace DB
         public DataTable get_open_tr(string p_id, string comp_id)
         {
             return get_table(@"select a.id _id, a.cus_id b_id, coalesce(o.name,'') other_account, a.date_,
-  case when a.""in"">0 then a.out else 0 end cr, case when a.""in""<0 then a.out else 0 end db, coalesce(a.remarks,'') org_remarks,
+  greatest(a.out,0) cr, greatest(-a.out,0) db, coalesce(a.remarks,'') org_remarks,
   coalesce(c.name,'') curr_name, coalesce(f.name,'') fund_name
   from transactions a left join customers o on o.id=a.t_cus_id and o.comp_id=a.comp_id left join currency c on c.id=a.curr_id
   left join customers f on f.id=a.cash_id and f.comp_id=a.comp_id where a.id=?::int and a.comp_id=?::int and a.bill_id=-1", p_id, comp_id);

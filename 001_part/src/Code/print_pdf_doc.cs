@@ -22,8 +22,8 @@ public partial class print_pdf
         pairs.Add(new[] { "العملة", h[5].ToString() });
         if (h[3].ToString().Length > 0) pairs.Add(new[] { "البيان", h[3].ToString() });
 
-        // a voucher lists its accounts without the fund's counter line; a journal entry lists debit ("in" -1) and credit ("in" 1)
-        DataTable lines = db.get_table(@"select c.name, case when a.""in""<0 then a.out else 0 end, case when a.""in"">0 then a.out else 0 end,
+        // a voucher lists its accounts without the fund's counter line; a journal entry lists debit ("in" 1) and credit ("in" -1)
+        DataTable lines = db.get_table(@"select c.name, case when a.""in"">0 then a.out else 0 end, case when a.""in""<0 then a.out else 0 end,
             coalesce(cu.name,''), coalesce(a.remarks,'')
             from transactions a join customers c on c.id=a.cus_id and c.comp_id=a.comp_id left join currency cu on cu.id=a.curr_id
             where a.p_id=? and a.comp_id=? and a.bill_id=? and (a.bill_id<>-3 or a.cus_id<>a.cash_id) order by a.id",

@@ -50,8 +50,8 @@
           <dx:GridViewDataComboBoxColumn FieldName="cus_name" Caption="الحساب">
             <PropertiesComboBox DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id" ValueType="System.String" DropDownStyle="DropDown" />
           </dx:GridViewDataComboBoxColumn>
-          <dx:GridViewDataSpinEditColumn FieldName="db_amount" Caption="مدين" />
-          <dx:GridViewDataSpinEditColumn FieldName="cr_amount" Caption="دائن" />
+          <dx:GridViewDataSpinEditColumn FieldName="cr_amount" Caption="مدين" />
+          <dx:GridViewDataSpinEditColumn FieldName="db_amount" Caption="دائن" />
           <dx:GridViewDataComboBoxColumn FieldName="curr_name" Caption="العملة">
             <PropertiesComboBox DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" ValueType="System.Int32" />
           </dx:GridViewDataComboBoxColumn>

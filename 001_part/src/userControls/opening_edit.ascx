@@ -12,10 +12,10 @@
         <dx:ASPxDateEdit ID="date_" runat="server" />
       </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
       <dx:LayoutItem Caption="مدين"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
-        <dx:ASPxSpinEdit ID="db_amount" runat="server" />
+        <dx:ASPxSpinEdit ID="cr_amount" runat="server" />
       </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
       <dx:LayoutItem Caption="دائن"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
-        <dx:ASPxSpinEdit ID="cr_amount" runat="server" />
+        <dx:ASPxSpinEdit ID="db_amount" runat="server" />
       </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
       <dx:LayoutItem Caption="العملة"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer>
         <dx:ASPxComboBox ID="curr" runat="server" DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" ValueType="System.Int32" />

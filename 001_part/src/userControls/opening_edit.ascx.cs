@@ -5,7 +5,8 @@ using DB;
 // The opening-balance (رصيد إفتتاحي) editor of add_open_tr.aspx, in doc_in's way: Session["opening_tr_id"] is "" for a new
 // balance or the line's id, Session["tr_row"] the list's row (id, b_id, cus_name, date_, cr_amount, db_amount, remarks,
 // curr_name, fund_name, cc_name; the statements' rows have no cc_name). A balance is one line of transactions with bill_id -1: the account (cus_id), its
-// counter account (t_cus_id, cash_id), out = amount, "in" = 1 credit / -1 debit, as opening_list reads it.
+// counter account (t_cus_id, cash_id), "in" = 1 and out = the amount, negative for a credit (cr_amount debit, db_amount credit):
+// the account takes "in" * out and its counter the other side, as the reports read a line; opening_list reads the sign.
 public partial class userControls_opening_edit : mohaseb.ControlBase
 {
     string comp_id = "0";
@@ -92,7 +93,7 @@ public partial class userControls_opening_edit : mohaseb.ControlBase
             new object[] { @"insert into transactions(p_id,p_amount,date_,p_date,p_remarks,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,
     tr_type,cash_id,curr_price,p_curr_price,user_id,r_user_id,comp_id,cc_cus_id)
   values((select coalesce(max(p_id),0)+1 from transactions),?,?,?,?,?,?,?,?,?,?,-1,?,-1,?,get_curr_price(?,?),get_curr_price(?,?),?,?,?,?)",
-                amount, date_.Date, date_.Date, remarks.Text, cus_name.Value, fund_name.Value, amount, db_amount.Number > 0 ? -1 : 1, curr.Value, curr.Value,
+                amount, date_.Date, date_.Date, remarks.Text, cus_name.Value, fund_name.Value, db_amount.Number > 0 ? -amount : amount, 1, curr.Value, curr.Value,
                 remarks.Text, fund_name.Value, curr.Value, date_.Date, curr.Value, date_.Date, uid, uid, cid, cc_cus_id.Value });
         if (r > 0)
             ASPxWebControl.RedirectOnCallback("report_opening.aspx");

@@ -20,8 +20,8 @@
   <Columns>
     <dx:GridViewDataTextColumn FieldName="cus_name" Caption="الحساب" />
     <dx:GridViewDataDateColumn FieldName="date_" Caption="التاريخ" />
-    <dx:GridViewDataTextColumn FieldName="db_amount" Caption="مدين" />
-    <dx:GridViewDataTextColumn FieldName="cr_amount" Caption="دائن" />
+    <dx:GridViewDataTextColumn FieldName="cr_amount" Caption="مدين" />
+    <dx:GridViewDataTextColumn FieldName="db_amount" Caption="دائن" />
     <dx:GridViewDataTextColumn FieldName="curr_name" Caption="العملة" />
     <dx:GridViewDataTextColumn FieldName="fund_name" Caption="الحساب المقابل" />
     <dx:GridViewDataTextColumn FieldName="cc_name" Caption="مركز التكلفة" />
@@ -31,8 +31,7 @@
 <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" FileName="opening" />
 <asp:SqlDataSource ID="SqlDataSource1" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
   ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
-  SelectCommand="select a.id, a.cus_id b_id, c.name cus_name, a.date_, case when a.&quot;in&quot; = 1 then a.out else 0 end cr_amount,
-      case when a.&quot;in&quot; = 1 then 0 else a.out end db_amount, a.remarks, cu.name curr_name, f.name fund_name, cc.name cc_name
+  SelectCommand="select a.id, a.cus_id b_id, c.name cus_name, a.date_, greatest(a.out, 0) cr_amount, greatest(-a.out, 0) db_amount, a.remarks, cu.name curr_name, f.name fund_name, cc.name cc_name
     from transactions a join customers c on c.id = a.cus_id and c.comp_id = a.comp_id left join customers f on f.id = a.t_cus_id and f.comp_id = a.comp_id
     left join currency cu on cu.id = a.curr_id left join cc_customers cc on cc.id = a.cc_cus_id and cc.comp_id = a.comp_id
     where a.bill_id = -1 and a.comp_id = ? and check_user(a.r_user_id, ?) order by a.id desc"
