@@ -106,6 +106,15 @@ public class AccountReportsTests
         Assert.Matches($"<option value=\"{l.CustomerId}\" selected=\"selected\">\\s*{l.Customer}", site.Html);
         Assert.EndsWith("|100|0|100", Cells(site.Html, "فاتورة آجلة"));
         Assert.Contains("( مدين 60  )", site.Html);
+
+        // another account chosen in the list is the one shown, and printed
+        string uc = Uc + "customer_details_list1$";
+        await site.PostBack(uc + "ASPxCallbackPanel1", "100", new() { [uc + "cus_name"] = l.FundId.ToString() });
+        Assert.Contains("حركة حساب    " + l.Fund, site.Html);
+        Assert.DoesNotContain("فاتورة آجلة", site.Html);
+        Assert.EndsWith("|40|0|40", Cells(site.Html, "سند قبض#" + l.DocNo));
+        await site.PostBack(uc + "ASPxCallbackPanel1", "200", new() { [uc + "cus_name"] = l.FundId.ToString() });
+        Assert.Contains("\"cp_redirect_url\":\"print_account.aspx\"", site.Html);
     }
 
     [Fact]
@@ -297,6 +306,7 @@ public class AccountReportsTests
     public async Task Cost_centres_show_their_movement_statement_and_print()
     {
         var l = MakeLedger("07");
+        var other = MakeLedger("07");
         var site = await Open("pages/report_costs.aspx");
         string grid = Uc + "cost_list1$ASPxGridView1";
         await site.PostBack(grid, "refresh", new() { [Uc + "cost_list1$ASPxComboBox1"] = Comp.ToString() });
@@ -312,6 +322,10 @@ public class AccountReportsTests
         Assert.Contains("( دائن -40  )", site.Html);
 
         string uc = Uc + "cost_details_list1$";
+        // another cost centre chosen in the list is the one shown
+        await site.PostBack(uc + "ASPxCallbackPanel1", "100", new() { [uc + "cus_name"] = other.CcId.ToString() });
+        Assert.EndsWith(other.Customer + "|0|40|-40", Cells(site.Html, ">قبض<"));
+        Assert.DoesNotContain(l.Customer, site.Html);
         await site.PostBack(uc + "ASPxCallbackPanel1", "200", new() { [uc + "cus_name"] = l.CcId.ToString(), [uc + "f_date_"] = $"{Y}-07-01", [uc + "t_date"] = "" });
         Assert.Contains("\"cp_redirect_url\":\"print_cost.aspx\"", site.Html);
         Assert.StartsWith("%PDF", await site.Get("pages/print_cost.aspx"));

@@ -2,7 +2,7 @@
 <dx:ASPxCallbackPanel ID="ASPxCallbackPanel1" runat="server" ClientInstanceName="cp_details" OnCallback="ASPxCallbackPanel1_Callback">
   <PanelCollection>
     <dx:PanelContent>
-      <p>الحساب <dx:ASPxComboBox ID="cus_name" runat="server" OnLoad="cus_name_Load" DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id"
+      <p>الحساب <dx:ASPxComboBox ID="cus_name" runat="server" OnInit="cus_name_Load" DataSourceID="SqlDataSource_accounts" TextField="name" ValueField="id"
           OnSelectedIndexChanged="inp_cus_name__SelectedIndexChanged">
           <ClientSideEvents ValueChanged="function(s,e){ cp_details.PerformCallback('100'); }" />
         </dx:ASPxComboBox>
