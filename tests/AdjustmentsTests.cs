@@ -25,10 +25,10 @@ public class AdjustmentsTests
         return id;
     }
 
-    static async Task<Site> Open(string page)
+    static async Task<Site> Open(string page, string user = "admin")
     {
         var site = new Site();
-        await site.SignIn();
+        await site.SignIn(user, user);
         await site.Get(page);
         return site;
     }
@@ -151,6 +151,30 @@ public class AdjustmentsTests
         await site.Get("pages/report_inv.aspx");
         await site.PostBack(InvList, "toolbar|Post", new() { [InvList] = Row(site, remarks) });
         Assert.EndsWith("/pages/add_inv_check.aspx", site.Url);
+    }
+
+    // A company whose first branch is not branch 0: the check opens on that branch's count.
+    [Fact]
+    public async Task The_check_opens_on_the_first_branch_of_a_company_of_its_own()
+    {
+        Site.Sql(@"insert into companies (id,name) values (1300,'شركة الجرد') on conflict do nothing;
+            insert into branches (id,comp_id,name) values (1300,1300,'فرع الجرد') on conflict do nothing;
+            insert into users (name,password,comp_id,br_id,role_id,all_br) values ('inv13','inv13',1300,1300,0,1) on conflict do nothing");
+        string item(string name) => Site.Sql($"insert into items(name,comp_id,o_br_id,unit_id,item_type_id) values('{Unique(name)}',1300,1300,0,0) returning id").Split('\n')[0];
+        string a = item("أرز"), b = item("عدس");
+        string doc(string table, int tr_type, string lines) => Site.Sql($@"insert into {table}(id,tr_type,date_,amount,tran_status,bill_type,bill_no2,remarks,curr_id,br_id,bill_no,comp_id,user_id,r_user_id)
+            select coalesce(max(id),0)+1+floor(random()*1000)::int,{tr_type},'2025-04-01',0,2,1,1,'',0,1300,0,1300,0,0 from {table} returning id;
+            insert into {(table == "bills" ? "bill_transactions" : "bill_transactions2")}(bill_id,item_id,item_type_id,qty,qty_t,qty_pr,cost_price,curr_id,unit_id,u_val,base_unit)
+            select (select max(id) from {table} where comp_id=1300), i, 0, q, q, q, 2, 0, 0, 1, 0 from (values {lines}) l(i, q)").Split('\n')[0];
+        doc("bills", 2, $"({a},10),({b},5)");
+        string count = doc("bills2", 7, $"({a},8),({b},5)");
+
+        var site = await Open("pages/add_inv_check.aspx", "inv13");
+        Assert.Matches($"<option value=\"{count}\" selected", site.Html);
+        Assert.Matches($"(?s)data-key=\"{a}\".*?>8<.*?>10<.*?>-2<", site.Html);
+        Assert.DoesNotContain($"data-key=\"{b}\"", site.Html);
+        await site.PostBack(Check + "ASPxCallbackPanel1", "5");
+        Assert.StartsWith("%PDF", await site.Get("pages/print_inv_check.aspx"));
     }
 
     [Fact]

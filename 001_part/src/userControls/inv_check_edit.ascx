@@ -72,18 +72,20 @@
     <asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" DefaultValue="0" />
   </SelectParameters>
 </asp:SqlDataSource>
-<asp:SqlDataSource ID="SqlDataSource_f" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
+<asp:SqlDataSource ID="SqlDataSource_f" runat="server" CancelSelectOnNullParameter="False" ConnectionString="<%$ ConnectionStrings:connectionString %>"
   ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
-  SelectCommand="select id, bill_no2::text || ' - ' || coalesce(to_char(date_,'yyyy-mm-dd'),'') name from bills2 where tr_type = 7 and br_id = ? order by id">
+  SelectCommand="select id, bill_no2::text || ' - ' || coalesce(to_char(date_,'yyyy-mm-dd'),'') name from bills2 where tr_type = 7 and br_id = coalesce(?, (select min(id) from branches where comp_id = ?)) order by id">
   <SelectParameters>
-    <asp:ControlParameter Name="br_id" ControlID="br_name" PropertyName="Value" Type="Int32" DefaultValue="0" />
+    <asp:ControlParameter Name="br_id" ControlID="br_name" PropertyName="Value" Type="Int32" />
+    <asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" />
   </SelectParameters>
 </asp:SqlDataSource>
-<asp:SqlDataSource ID="SqlDataSource_t" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
+<asp:SqlDataSource ID="SqlDataSource_t" runat="server" CancelSelectOnNullParameter="False" ConnectionString="<%$ ConnectionStrings:connectionString %>"
   ProviderName="<%$ ConnectionStrings:connectionString.ProviderName %>"
-  SelectCommand="select id, bill_no2::text || ' - ' || coalesce(to_char(date_,'yyyy-mm-dd'),'') name from bills2 where tr_type = 7 and br_id = ? order by id desc">
+  SelectCommand="select id, bill_no2::text || ' - ' || coalesce(to_char(date_,'yyyy-mm-dd'),'') name from bills2 where tr_type = 7 and br_id = coalesce(?, (select min(id) from branches where comp_id = ?)) order by id desc">
   <SelectParameters>
-    <asp:ControlParameter Name="br_id" ControlID="br_name" PropertyName="Value" Type="Int32" DefaultValue="0" />
+    <asp:ControlParameter Name="br_id" ControlID="br_name" PropertyName="Value" Type="Int32" />
+    <asp:SessionParameter Name="comp_id" SessionField="comp_id" Type="Int32" />
   </SelectParameters>
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_units" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>"
