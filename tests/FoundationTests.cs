@@ -44,6 +44,9 @@ public class FoundationTests
         await site.SignIn();
         foreach (var page in new[] { "pages/logs.aspx", "pages/contact_us.aspx", "pages/under.aspx", "pages/add_account_tree.aspx", "pages/users.aspx" })
             Assert.Contains("href=\"" + page, site.Html);
+        // every page the menu links to opens (Get fails on an error page)
+        foreach (var page in System.Text.RegularExpressions.Regex.Matches(site.Html, "href=\"(pages/[^\"]+)\"").Select(m => System.Net.WebUtility.HtmlDecode(m.Groups[1].Value)).Distinct().ToList())
+            await site.Get(page);
         await site.Get("pages/logs.aspx");
         Assert.Contains("السجل", site.Html);
     }

@@ -167,6 +167,34 @@ public class StockReportsTests
         Assert.Equal(new[] { "4", "32", "20", "12", "-4" }, (await Row(site, Grid, a)).cells[2..]);
     }
 
+    // A range holding items A and B only (a year of its own): sorting keeps it, and the drill-down opens the row chosen in it.
+    [Fact]
+    public async Task A_date_range_stays_through_sorting_and_the_drill_down()
+    {
+        int y = random.Next(2100, 3000);
+        string a = Name("صنف"), b = Name("صنف"), cus = Customer(Name("عميل")), ida = Item(a), idb = Item(b), e = $"{y + 1}-01-01";
+        Bill(2, $"{y}-01-05", cus, 0, (ida, 7, 5, e), (idb, 9, 5, e));
+        string sale = Bill(1, $"{y}-01-10", cus, 0, (ida, 4, 8, e));
+        Bill(1, $"{y}-01-11", cus, 0, (idb, 2, 8, e));
+        var range = new Dictionary<string, string> { [Report + "f_date_"] = $"{y}-01-01", [Report + "t_date"] = $"{y}-01-31" };
+
+        var site = await OpenReport("id=1&name=r", a);
+        await site.PostBack(Grid, "toolbar|Refresh", range);
+        await site.PostBack(Grid, "sort|f3");
+        Assert.Equal(2, Regex.Matches(site.Html, "<tr[^>]*data-vi=").Count);
+        Assert.Contains($"r من تاريخ {y}-01-01 إلى تاريخ {y}-01-31", WebUtility.HtmlDecode(site.Html));
+        await Open(site, a);
+        Assert.Contains("report_other_template.aspx?id=2", site.Url);
+        Assert.Equal(new[] { sale, $"10/01/{y}", "4", "8", "5", "12" }, (await Row(site, Grid, sale)).cells);
+
+        site = await OpenReport("id=12&name=r", a);
+        await site.PostBack(Grid, "toolbar|Refresh", range);
+        await site.PostBack(Grid, "sort|f3");
+        await Open(site, a);
+        Assert.Contains("report_other_template.aspx?id=13", site.Url);
+        Assert.Equal(new[] { "7", "0", "7" }, (await Row(site, Grid, "مشتريات")).cells[4..]);
+    }
+
     [Fact]
     public async Task Customer_item_and_expiry_reports_drill_down_to_the_lines_and_open_their_documents()
     {

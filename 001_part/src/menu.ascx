@@ -40,7 +40,6 @@
     <a href="~/pages/add_inv_check.aspx" runat="server">مطابقة الجرد</a>
     <a href="~/pages/report_inv.aspx" runat="server">الجرد</a>
     <a href="~/pages/report_items_balance.aspx" runat="server">أرصدة الأصناف</a>
-    <a href="~/pages/report_items_details.aspx" runat="server">حركة الصنف</a>
   </details>
   <details><summary>التقارير</summary>
     <a href="~/pages/report_trail_balance.aspx" runat="server">ميزان المراجعة</a>

@@ -187,8 +187,8 @@ public partial class userControls_report_other_template : mohaseb.ControlBase
         // add_price_date_params and get_header all test for it.
         string f_d = "%";
         string t_d = "%";
-        // The editors are captured by their own Load handlers and can still be null when this runs
-        // from Page_Load. The bound then stays "%".
+        // The editors are captured by their own Init handlers (hooked in the markup), so they hold
+        // the posted dates when this runs from Page_Load. An empty editor leaves the bound "%".
         if (f_date_ != null && f_date_.Text.Length > 0)
             f_d = f_date_.Text;
         if (t_date_ != null && t_date_.Text.Length > 0)
