@@ -146,6 +146,14 @@ public class BillsTests
         fields[Editor + "h_item_id"] = "{\"cbVal\":\"-1\"}";
         await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
         Assert.Contains("\"cpPrice\":18", site.Html);
+
+        // a purchase line: the opening cost (2 a piece), then the cost of the last purchase (2.5 a piece)
+        site = await Open("pages/add_bill.aspx?t=2");
+        await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
+        Assert.Contains("\"cpPrice\":24", site.Html);
+        NewBill(2, a, NewItem(Unique("هيل")), Unique("شراء"));
+        await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
+        Assert.Contains("\"cpPrice\":30", site.Html);
     }
 
     [Fact]
