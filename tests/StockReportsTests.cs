@@ -238,10 +238,11 @@ public class StockReportsTests
         Assert.Contains("2", Footer(site.Html));
     }
 
-    // A posted line (bill_id: >0 a bill, -1 opening, -2 journal entry, -3 voucher), as the documents' saves write it.
+    // A posted line (bill_id: >0 a bill, -1 opening, -2 journal entry, -3 voucher), as the documents' saves write it, its rate
+    // set by hand (curr_mod 1), so a rate changed meanwhile by another test's currency screen leaves it.
     static void Line(string p_id, string date, string cus, decimal out_, int in_, int bill_id, int tr_type, string remarks, int curr = 0, decimal rate = 1) =>
-        Site.Sql($"insert into transactions(p_id,p_amount,date_,p_date,p_remarks,p_ref_no,cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,tr_type,curr_price,p_curr_price,comp_id,r_user_id,user_id,cash_id) " +
-            $"values({p_id},{out_},'{date}','{date}','{remarks}',{p_id},{cus},{out_},{in_},{curr},{curr},{bill_id},'{remarks}',{tr_type},{rate},{rate},1,0,0,-3)");
+        Site.Sql($"insert into transactions(p_id,p_amount,date_,p_date,p_remarks,p_ref_no,cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,tr_type,curr_price,p_curr_price,comp_id,r_user_id,user_id,cash_id,curr_mod) " +
+            $"values({p_id},{out_},'{date}','{date}','{remarks}',{p_id},{cus},{out_},{in_},{curr},{curr},{bill_id},'{remarks}',{tr_type},{rate},{rate},1,0,0,-3,1)");
 
     [Fact]
     public async Task Bills_entries_and_vouchers_are_listed_and_open_their_editors()
