@@ -44,7 +44,8 @@ public class FoundationTests
         await site.SignIn();
         foreach (var page in new[] { "pages/logs.aspx", "pages/contact_us.aspx", "pages/under.aspx", "pages/add_account_tree.aspx", "pages/users.aspx" })
             Assert.Contains("href=\"" + page, site.Html);
-        // every page the menu links to opens (Get fails on an error page)
+        // every page the menu links to opens (Get fails on an error page); مطابقة الجرد needs a stock count in the branch
+        Site.Sql("insert into bills2(id,tr_type,date_,amount,tran_status,bill_type,bill_no2,curr_id,br_id,bill_no,comp_id,user_id,r_user_id) select coalesce(max(id),0)+1+floor(random()*1000)::int,7,'2025-01-01',0,2,0,1,0,0,0,1,0,0 from bills2");
         foreach (var page in System.Text.RegularExpressions.Regex.Matches(site.Html, "href=\"(pages/[^\"]+)\"").Select(m => System.Net.WebUtility.HtmlDecode(m.Groups[1].Value)).Distinct().ToList())
             await site.Get(page);
         await site.Get("pages/logs.aspx");
