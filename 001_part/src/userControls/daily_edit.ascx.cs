@@ -6,8 +6,9 @@ using DevExpress.Web.Data;
 using DB;
 
 // The journal-entry (قيد يومية) editor of add_daily.aspx, in doc_in's way: Session["daily_tr_id"] is "" for a new entry
-// or the entry's p_id; its lines are written in tr_p_temps (bill_id -2; out = amount, in_ = -1 debit, 1 credit) and posted
-// to transactions with bill_id and tr_type -2, as daily_list, daily_print and the account statements read them.
+// or the entry's p_id; its lines are written in tr_p_temps (bill_id -2; out = amount, in_ = 1 for مدين (cr_amount), -1 for
+// دائن (db_amount)) and posted to transactions with bill_id and tr_type -2, as daily_list, daily_print and the account
+// statements read them.
 public partial class userControls_daily_edit : mohaseb.ControlBase
 {
     string comp_id = "0";
