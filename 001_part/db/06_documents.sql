@@ -20,6 +20,19 @@ create table bill_transactions2 (bill_id int, item_id int, item_type_id int, qty
   sls_u_price numeric default 0, curr_id int, remark text, unit_id int, u_val numeric, base_unit int, tax_id int, t_val numeric default 0,
   discount_id int, d_val numeric default 0, e_date date);
 
+-- The next id of bills or bills2 (t), handed out under a lock and past both the rows there and the ids already
+-- handed out, so two documents saved at the same time get two ids.
+create sequence bills_id_seq minvalue 0 start 0;
+create sequence bills2_id_seq minvalue 0 start 0;
+create function next_id(t text) returns int language plpgsql as $$
+declare n int;
+begin
+  perform pg_advisory_xact_lock(hashtext(t));
+  execute format('select greatest(coalesce(max(id),0), (select last_value from %I)) + 1 from %I', t || '_id_seq', t) into n;
+  perform setval(t || '_id_seq', n);
+  return n;
+end $$;
+
 -- Posted accounting lines (bill_id: >0 a bill, -1 opening balance, -2 journal entry, -3 voucher).
 create table transactions (id serial primary key, p_id numeric, p_amount numeric, date_ date, p_date date, p_remarks text, p_ref_no numeric,
   cus_id int, t_cus_id int default 0, out numeric, "in" numeric, curr_id int, p_curr_id int, bill_id int, remarks text, tr_type int, cash_id int,

@@ -22,7 +22,7 @@ namespace DB
         // How many items of the branch's check view have a difference matching cond (" <0 ", " >0 "); sets bill_tr_id.
         public int get_inv_check_cnt(string cond, string br_id)
         {
-            DataTable dt = get_table(string.Format("select count(*), (select coalesce(max(id),0)+1 from bills) from inv_check_v_{0} where round(diff_qty::numeric,7) {1} and br_id=?",
+            DataTable dt = get_table(string.Format("select count(*), next_id('bills') from inv_check_v_{0} where round(diff_qty::numeric,7) {1} and br_id=?",
                 int.Parse(br_id), cond), int.Parse(br_id));
             if (dt == null || dt.Rows.Count == 0) return 0;
             bill_tr_id = Convert.ToInt32(dt.Rows[0][1]);

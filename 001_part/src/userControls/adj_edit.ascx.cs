@@ -513,7 +513,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 return;
             }
 
-            vals[21] = db.excute_query("select COALESCE(max(id),0) +1  from bills ");
+            vals[21] = db.excute_query("select next_id('bills')");
             string sql = string.Format(@"insert into bills(id,tr_type,date_,amount,tran_status,
 adj_id,bill_type,bill_no2,remarks,curr_id,br_id,bill_no,comp_id,user_id,r_user_id) 
 values({21},{12},date('{4}'),{1}

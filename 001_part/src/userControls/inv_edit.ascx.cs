@@ -449,7 +449,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 redirect_login();
                 return;
             }
-            objs[21] = db.excute_query("select COALESCE(max(id),0) +1  from bills2 ");
+            objs[21] = db.excute_query("select next_id('bills2')");
 
             string sql1 = string.Format(@"insert into bills2(id,tr_type,date_,tran_status,amount,
 bill_type,bill_no2,remarks,curr_id,br_id,bill_no,comp_id,user_id) 

@@ -550,7 +550,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 return;
             }
 
-            objs[21] = d.excute_query("select COALESCE(max(id),0) +1  from bills ");
+            objs[21] = d.excute_query("select next_id('bills')");
 
             string ins_q =
             string.Format(@"insert into bills(id,tr_type,date_,amount,tran_status,

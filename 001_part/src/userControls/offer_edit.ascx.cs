@@ -421,7 +421,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 no = db.ExecuteTransaction(new string[] { sql_str, sql_str2, sql_str3 });
 
             } else {
-                arr[21] = db.excute_query(@"select COALESCE(max(id),0) +1  from bills2 ");
+                arr[21] = db.excute_query("select next_id('bills2')");
                 string sql_str = string.Format(@"insert into bills2(id,tr_type,date_,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,
 bill_type,bill_no2,remarks,curr_id,br_id,cash_id,is_back,bill_no,comp_id,user_id,param2)
 values({21},{12},date('{4}'),{1},{14},{15},{13}
