@@ -193,6 +193,29 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task A_user_whose_backup_right_is_taken_away_can_neither_restore_nor_back_up_from_the_page_left_open()
+    {
+        string rid = Returning($"insert into roles(name) values('دور {Uid()}') returning id"), user = "u" + Uid();
+        Site.Sql($"insert into role_privilege(role_id,page_priv_id) select {rid},id from page_privilege where page_id=23; insert into users(name,password,comp_id,br_id,role_id) values('{user}','pw',1,0,{rid})");
+        var site = new Site();
+        await site.SignIn(user, "pw");
+        await site.Get("pages/backup_db.aspx");
+        Assert.EndsWith("/pages/backup_db.aspx", site.Url);
+        Site.Sql($"delete from role_privilege where role_id={rid}");
+
+        var http = (HttpClient)typeof(Site).GetField("http", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
+        var upload = new MultipartFormDataContent();
+        foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(site.Html, "name=\"(__VIEWSTATE\\w*|__EVENTVALIDATION)\"[^>]*value=\"([^\"]*)\""))
+            upload.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+        upload.Add(new StringContent("ctl00$MainContent$backup_db1$ASPxUploadControl2"), "__EVENTTARGET");
+        upload.Add(new ByteArrayContent("not a backup"u8.ToArray()), "ctl00$MainContent$backup_db1$ASPxUploadControl2", "bad.backup");
+        var r = await http.PostAsync(site.Url, upload);
+        Assert.Contains("Account/Login.aspx?url=", r.RequestMessage.RequestUri.ToString());
+        await site.PostBack("ctl00$MainContent$backup_db1$btn_save");
+        Assert.Contains("Account/Login.aspx?url=", site.Url);
+    }
+
+    [Fact]
     public async Task The_upgrade_notice_shows_the_newest_notice_of_action_type_1()
     {
         string id = Uid();

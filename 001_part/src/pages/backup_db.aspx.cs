@@ -7,10 +7,8 @@ public partial class pages_backup_db : PageBase
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            VerifyPermission(23); ;
-            if (!pageAdd) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
-        }
+        // On every request: a backup click or a restore upload is a postback.
+        VerifyPermission(23); ;
+        if (!pageAdd) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
     }
 }
