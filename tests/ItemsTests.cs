@@ -170,6 +170,26 @@ public class ItemsTests
         Assert.Equal("123|0500|الرياض,221||", Site.Sql($"select string_agg(acc_p_id||'|'||coalesce(gsm,'')||'|'||coalesce(address,''),',' order by acc_p_id) from customers where name in ('{customer}','{supplier}')"));
     }
 
+    [Fact]
+    public async Task An_items_workbook_with_a_notes_column_after_the_nine_read_is_imported()
+    {
+        string tea = Unique("شاي");
+        var site = await Open("pages/excel_import.aspx");
+        await UploadWorkbook(site, "ctl00$MainContent$excel_import1$ASPxUploadControl2", new[] { tea, "مشروبات", "1", "2", "علبة", "", "12", "", "", "ملاحظة" });
+        Assert.EndsWith("/pages/items.aspx", await Send(site, "ctl00$MainContent$excel_import1$ASPxGridView1", "custom|1"));
+        Assert.Equal("1", Site.Sql($"select count(*) from items where name='{tea}'"));
+    }
+
+    [Fact]
+    public async Task An_accounts_workbook_with_a_notes_column_after_the_six_read_is_imported()
+    {
+        string customer = Unique("عميل");
+        var site = await Open("pages/excel_import_account.aspx");
+        await UploadWorkbook(site, "ctl00$MainContent$excel_import_account1$ASPxUploadControl2", new[] { customer, "123", "0500", "0", "0", "الرياض", "", "ملاحظة" });
+        Assert.EndsWith("/pages/add_account_tree.aspx", await Send(site, "ctl00$MainContent$excel_import_account1$ASPxGridView1", "custom|1"));
+        Assert.Equal("123|الرياض", Site.Sql($"select acc_p_id||'|'||address from customers where name='{customer}'"));
+    }
+
     // Posts the page's form as multipart with a workbook (a header row, then the rows) for the upload control.
     static Task UploadWorkbook(Site site, string upload, params string[][] rows) =>
         Send(site, upload, "upload", Workbook(new[] { new[] { "header" } }.Concat(rows).ToArray()));

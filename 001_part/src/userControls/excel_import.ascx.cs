@@ -77,46 +77,52 @@ public partial class userControls_excel_import : mohaseb.ControlBase
         Microsoft.Office.Interop.Excel.Application application = new Microsoft.Office.Interop.Excel.Application();
         if (application != null)
         {
-            Microsoft.Office.Interop.Excel.Workbook workbook = application.Workbooks.Open(file_name,
-                 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t",
-                 false, false, 0, true, 1, 0);
-            Microsoft.Office.Interop.Excel.Worksheet Worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Sheets[1];
-            Microsoft.Office.Interop.Excel.Range excelRange = Worksheet.UsedRange;
-            int rowCount = excelRange.Rows.Count;
-            int colCount = excelRange.Columns.Count;
-
-            DB.fun db = define_db();
-            db.excute_query_update_del("delete from excel_log where user_id=" + user_id);
-            for (int i = 2; i <= rowCount; i++)
+            Microsoft.Office.Interop.Excel.Workbook workbook = null;
+            try
             {
-                string[] sql_arr = new string[10];
-                sql_arr[2] = "0";
-                sql_arr[3] = "0";
+                workbook = application.Workbooks.Open(file_name,
+                     0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t",
+                     false, false, 0, true, 1, 0);
+                Microsoft.Office.Interop.Excel.Worksheet Worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Sheets[1];
+                Microsoft.Office.Interop.Excel.Range excelRange = Worksheet.UsedRange;
+                int rowCount = excelRange.Rows.Count;
+                int colCount = excelRange.Columns.Count;
 
-                sql_arr[9] = user_id;
-                for (int j = 1; j <= colCount; j++)
+                DB.fun db = define_db();
+                db.excute_query_update_del("delete from excel_log where user_id=" + user_id);
+                for (int i = 2; i <= rowCount; i++)
                 {
-                    Microsoft.Office.Interop.Excel.Range cell = Worksheet.Cells[i, j] as Microsoft.Office.Interop.Excel.Range;
-                    string cellval = (cell.get_Value(System.Reflection.Missing.Value) == null) ? "" : cell.get_Value(System.Reflection.Missing.Value).ToString().Trim();
+                    string[] sql_arr = new string[10];
+                    sql_arr[2] = "0";
+                    sql_arr[3] = "0";
+
+                    sql_arr[9] = user_id;
+                    for (int j = 1; j <= Math.Min(colCount, 9); j++) // f1..f9; slot 9 holds the user id
+                    {
+                        Microsoft.Office.Interop.Excel.Range cell = Worksheet.Cells[i, j] as Microsoft.Office.Interop.Excel.Range;
+                        string cellval = (cell.get_Value(System.Reflection.Missing.Value) == null) ? "" : cell.get_Value(System.Reflection.Missing.Value).ToString().Trim();
 
 
 
-                    sql_arr[j - 1] = cellval.Replace("'", "''");
+                        sql_arr[j - 1] = cellval.Replace("'", "''");
 
 
 
-                    ///// get value of cell 
+                        ///// get value of cell 
 
 
-                }
+                    }
 
-                string insert_rec = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,f7,f8,f9,user_id) values('{0}',
+                    string insert_rec = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,f7,f8,f9,user_id) values('{0}',
             '{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}')", sql_arr);
-                db.excute_query_update_del(insert_rec);
+                    db.excute_query_update_del(insert_rec);
+                }
             }
-            workbook.Close(Type.Missing, Type.Missing, Type.Missing);
-
-            application.Quit();
+            finally
+            {
+                if (workbook != null) workbook.Close(Type.Missing, Type.Missing, Type.Missing);
+                application.Quit();
+            }
         }
 
     }

@@ -62,37 +62,43 @@ public partial class userControls_excel_import_account : mohaseb.ControlBase {
         Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
         if (excelApp != null)
         {
-            Microsoft.Office.Interop.Excel.Workbook excelWorkBook = excelApp.Workbooks.Open(file_name, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
-            Microsoft.Office.Interop.Excel.Worksheet excelWorkSheet = (Microsoft.Office.Interop.Excel.Worksheet)excelWorkBook.Sheets[1];
-            Microsoft.Office.Interop.Excel.Range range = excelWorkSheet.UsedRange;
-            int rowCount = range.Rows.Count;
-            int colCount = range.Columns.Count;
-            DB.fun fun = define_db();
-            // insert new records in excel_log table only
-            // skip first row because it contain headers
-
-            fun.excute_query_update_del("delete from excel_log where user_id=" + user_id);
-            for (int i = 2; i <= rowCount; i++)
+            Microsoft.Office.Interop.Excel.Workbook excelWorkBook = null;
+            try
             {
-                string[] info = new string[7];
-                for (int j = 1; j <= colCount; j++)
+                excelWorkBook = excelApp.Workbooks.Open(file_name, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
+                Microsoft.Office.Interop.Excel.Worksheet excelWorkSheet = (Microsoft.Office.Interop.Excel.Worksheet)excelWorkBook.Sheets[1];
+                Microsoft.Office.Interop.Excel.Range range = excelWorkSheet.UsedRange;
+                int rowCount = range.Rows.Count;
+                int colCount = range.Columns.Count;
+                DB.fun fun = define_db();
+                // insert new records in excel_log table only
+                // skip first row because it contain headers
+
+                fun.excute_query_update_del("delete from excel_log where user_id=" + user_id);
+                for (int i = 2; i <= rowCount; i++)
                 {
-                    Microsoft.Office.Interop.Excel.Range cell = excelWorkSheet.Cells[i, j] as Microsoft.Office.Interop.Excel.Range;
-                    string value = cell.Value == null ? "" : ((Object)cell.Value).ToString().Trim();
+                    string[] info = new string[7];
+                    for (int j = 1; j <= Math.Min(colCount, 6); j++) // f1..f6; slot 6 holds the user id
+                    {
+                        Microsoft.Office.Interop.Excel.Range cell = excelWorkSheet.Cells[i, j] as Microsoft.Office.Interop.Excel.Range;
+                        string value = cell.Value == null ? "" : ((Object)cell.Value).ToString().Trim();
                     
-                    info[j - 1] = value.Replace("'", "''");
+                        info[j - 1] = value.Replace("'", "''");
 
-                }
-                info[3] = "0";info[4] = "0"; info[6] = user_id;
+                    }
+                    info[3] = "0";info[4] = "0"; info[6] = user_id;
 
 
-                string q = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values('{0}',
+                    string q = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,user_id) values('{0}',
             '{1}','{2}','{3}','{4}','{5}',{6})", info);
-                fun.excute_query_update_del(q);
+                    fun.excute_query_update_del(q);
+                }
             }
-
-            excelWorkBook.Close(null, null, null);
-            excelApp.Quit();
+            finally
+            {
+                if (excelWorkBook != null) excelWorkBook.Close(null, null, null);
+                excelApp.Quit();
+            }
         }
     }
     protected void ASPxGridView1_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)
