@@ -182,6 +182,6 @@ id as acc_id, name as acc_name, parent_id::text,
     }
     protected void ASPxGridView1_DetailRowExpandedChanged(object sender, ASPxGridViewDetailRowEventArgs e)
     {
-        (ASPxGridView1.FindDetailRowTemplateControl(ASPxGridView1.FindVisibleIndexByKeyValue(ASPxGridView1.GetMasterRowKeyValue()), "ASPxGridView2") as ASPxVerticalGrid).DataBind();
+        (ASPxGridView1.FindDetailRowTemplateControl(e.VisibleIndex, "ASPxGridView2") as ASPxVerticalGrid).DataBind();
     }
 }

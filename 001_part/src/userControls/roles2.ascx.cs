@@ -76,24 +76,23 @@ id as acc_id, name as acc_name, parent_id::text,
     {
         object[] data = { Convert.ToInt64(Keys["id"]), Convert.ToInt64(role_id), NewValues["p1"], NewValues["p2"], NewValues["p3"], NewValues["p4"] };
 
-        string[] queries = new string [2] ;
+        string[] queries = new string [8] ; // the four rights of the page, saved in one transaction
 
         for (int i = 1; i <= 4; i++)
         {
 
-            queries[0] = string.Format(@"delete from role_privilege where role_id={1} 
+            queries[2 * i - 2] = string.Format(@"delete from role_privilege where role_id={1} 
         and page_priv_id=(select id from page_privilege where page_id={0} and priv_id={2}) 
         and role_id<>0", data[0], data[1], i);
 
             if ((int)data[i + 1] == 1)
-                queries[1] = string.Format(@"insert into role_privilege(role_id,page_priv_id)
+                queries[2 * i - 1] = string.Format(@"insert into role_privilege(role_id,page_priv_id)
                 values({1} ,(select id from page_privilege where page_id={0} and priv_id={2}))", data[0], data[1], i);
-            else queries[1] = queries[0];
-
-
-            DB.fun fun = define_db();
-            fun.ExecuteTransaction(queries);
+            else queries[2 * i - 1] = queries[2 * i - 2];
         }
+
+        DB.fun fun = define_db();
+        fun.ExecuteTransaction(queries);
     }
     protected void ASPxGridView1_DataBinding(object sender, EventArgs e)
     {
@@ -162,7 +161,7 @@ id as acc_id, name as acc_name, parent_id::text,
     }
     protected void ASPxGridView1_DetailRowExpandedChanged(object sender, ASPxGridViewDetailRowEventArgs e)
     {
-        ASPxVerticalGrid detail=  ASPxGridView1.FindDetailRowTemplateControl(ASPxGridView1.FindVisibleIndexByKeyValue(ASPxGridView1.GetMasterRowKeyValue()), "ASPxGridView2") as ASPxVerticalGrid;
+        ASPxVerticalGrid detail=  ASPxGridView1.FindDetailRowTemplateControl(e.VisibleIndex, "ASPxGridView2") as ASPxVerticalGrid;
         detail.DataBind();
     }
 }
