@@ -95,7 +95,7 @@ public partial class userControls_add_curr_price_tr : mohaseb.ControlBase
         string bill_id = sql_number(hf_bill_id.Get("cpVal"));
         // If any key, the new price or the bill id is not numeric, the edit is dropped without
         // writing anything.
-        if (new_price == null || key_id == null || key_price == null || bill_id == null) return;
+        if (new_price == null || key_id == null || key_price == null || bill_id == null) { e.Cancel = true; return; }
         string session_id = Convert.ToString(Session["session_id"]).Replace("'", "''");
 
         // A currency can be either the line currency or the p_ currency, so both columns get
@@ -123,6 +123,7 @@ p_curr_price={new_price} where p_curr_id={key_id} and p_curr_price={key_price} a
 
             refresh_gv();
         }
+        else e.Cancel = true;
     }
 
 }
