@@ -145,6 +145,8 @@ public class AccountReportsTests
         // a period with nothing in it
         await site.PostBack(panel, "100", new() { [uc + "cus_name"] = l.CustomerId.ToString(), [uc + "f_date_"] = $"{Y}-03-01", [uc + "t_date"] = $"{Y}-03-31" });
         Assert.Contains("No data to display", site.Html);
+        await site.PostBack(grid, "toolbar|Edit"); // no row to open: the statement stays, with no error
+        Assert.DoesNotContain("\"callbackError\"", site.Html);
         // the receipt's period: its running balance still counts the sale before it
         await site.PostBack(panel, "100", new() { [uc + "cus_name"] = l.CustomerId.ToString(), [uc + "f_date_"] = $"{Y}-02-15", [uc + "t_date"] = "" });
         Assert.DoesNotContain("فاتورة آجلة", site.Html);
@@ -173,6 +175,8 @@ public class AccountReportsTests
         // a day the fund did not move
         await site.PostBack(grid, "custom|-1", new() { [uc + "ASPxComboBox1"] = l.FundId.ToString(), [uc + "ASPxCalendar1"] = $"{Y}-03-21" });
         Assert.Contains("No data to display", site.Html);
+        await site.PostBack(grid, "toolbar|Edit"); // no row to open: the cash box stays, with no error
+        Assert.DoesNotContain("\"callbackError\"", site.Html);
     }
 
     [Fact]

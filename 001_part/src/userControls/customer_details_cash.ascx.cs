@@ -100,7 +100,8 @@ public partial class userControls_customer_details_cash : mohaseb.ControlBase
 				string url = get_tr_url();
 
 
-				Response.Redirect(url);
+				if (url.Length > 0)
+					Response.Redirect(url);
 				break;
 		}
 
@@ -147,7 +148,10 @@ public partial class userControls_customer_details_cash : mohaseb.ControlBase
     {
 
         string url = "";
-        int bill_id = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "bill_id" }).ToString());
+        object row_bill_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "bill_id" });
+        if (row_bill_id == null)
+            return url;
+        int bill_id = int.Parse(row_bill_id.ToString());
         int tr_type = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "bill_tr_type" }).ToString());
 
         if (bill_id > 0)
@@ -213,7 +217,8 @@ public partial class userControls_customer_details_cash : mohaseb.ControlBase
             {
                 string url = get_tr_url();
 
-                ASPxWebControl.RedirectOnCallback(url);
+                if (url.Length > 0)
+                    ASPxWebControl.RedirectOnCallback(url);
 
             }
             else if (e.Parameters == "-1")

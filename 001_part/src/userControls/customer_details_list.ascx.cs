@@ -157,7 +157,8 @@ public partial class userControls_customer_details_list : mohaseb.ControlBase
                 break;
             case "Edit":
                 string add_form_url = get_tr_url();
-                Response.Redirect(add_form_url);
+                if (add_form_url.Length > 0)
+                    Response.Redirect(add_form_url);
 
                 break;
 
@@ -219,7 +220,10 @@ public partial class userControls_customer_details_list : mohaseb.ControlBase
     {
         string add_form_url = "";
 
-        int bill_id = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "bill_id").ToString());
+        object row_bill_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "bill_id");
+        if (row_bill_id == null)
+            return add_form_url;
+        int bill_id = int.Parse(row_bill_id.ToString());
         int bill_type = int.Parse(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "bill_tr_type").ToString());
 
         if (bill_id > 0 && (bill_type == 1 || bill_type == 2))
@@ -278,7 +282,8 @@ public partial class userControls_customer_details_list : mohaseb.ControlBase
         {
             string add_form_url = get_tr_url();
 
-            ASPxWebControl.RedirectOnCallback(add_form_url);
+            if (add_form_url.Length > 0)
+                ASPxWebControl.RedirectOnCallback(add_form_url);
 
 
         }
