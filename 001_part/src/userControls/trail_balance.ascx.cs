@@ -97,7 +97,10 @@ public partial class userControls_trail_balance : mohaseb.ControlBase
                 break;
             case "Edit":
 
-                Session["cus_details_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id")).ToString();
+                object row_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (row_id == null)
+                    return;
+                Session["cus_details_id"] = row_id.ToString();
                 Session["cus_details_name"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f1")).ToString();
 
                 if ((ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f5")).ToString() == "2")
