@@ -43,11 +43,14 @@ public partial class userControls_balance_sheet : ControlBase
    private void StartCalcInBackground()
 {
     var state = Jobs.GetOrAdd(JobKey, _ => new JobState());
-    if (state.Running) return;
+    lock (state)
+    {
+        if (state.Running) return;
 
-    state.Running = true;
-    state.Done = false;
-    state.Error = null;
+        state.Running = true;
+        state.Done = false;
+        state.Error = null;
+    }
 
     Task.Run(() =>
     {

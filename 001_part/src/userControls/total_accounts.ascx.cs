@@ -48,12 +48,15 @@ public partial class userControls_total_accounts : mohaseb.ControlBase
     private void StartCalcInBackground()
     {
         var state = Jobs.GetOrAdd(JobKey, _ => new JobState());
-        // The check and the set are separate steps, so two callbacks arriving at the same moment
-        // could both get past this test.
-        if (state.Running) return;
-        state.Running = true;
-        state.Done = false;
-        state.Error = null;
+        // The check and the set are one step under the lock, so of two callbacks arriving at the same
+        // moment only one gets past this test.
+        lock (state)
+        {
+            if (state.Running) return;
+            state.Running = true;
+            state.Done = false;
+            state.Error = null;
+        }
 
         // The job runs apart from the request. The client polls through cpCalc_Callback, which
         // reads Running, Done and Error from the shared state.
