@@ -71,6 +71,21 @@ public class AccountsTests
         Assert.Equal("الأصول|الصندوق", Site.Sql("select (select name from account_tree where id=1)||'|'||(select name from customers where id=-3 and comp_id=1)"));
     }
 
+    // q has eleven accounts, q1 to q11: under q1 the counted number, q1 then 1, is q11's, so the new account takes q1 then 2.
+    [Fact]
+    public async Task A_main_account_whose_counted_number_another_account_has_takes_the_next_free_number()
+    {
+        int q = Random.Shared.Next(10000, 99999);
+        Site.Sql($"insert into account_tree(id,name,parent_id) select ('{q}'||k)::int, 'حساب {q} '||k, {q} from generate_series(1,11) k");
+        var site = await Open("pages/add_account_tree.aspx");
+        string grid = Chart + "ASPxGridView1", name = Name("مصروفات");
+        await site.PostBack(grid, "toolbar|New");
+        await site.PostBack(grid, "custom|" + q + "1|0", Form(grid, ("acc_type", "0"), ("parent_id", q + "1")));
+        Assert.Contains("value=\"" + q + "12\"", site.Html);
+        await site.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name)));
+        Assert.Equal(q + "12", Site.Sql($"select id from account_tree where name='{name}'"));
+    }
+
     [Fact]
     public async Task The_chart_lists_the_sub_accounts_of_the_chosen_company_and_the_detail_row_its_children()
     {
@@ -151,6 +166,19 @@ public class AccountsTests
         await site.PostBack(grid, "addnew");
         await site.PostBack(grid, "insert", Form(grid, ("acc_type", "1"), ("parent_id", id), ("acc_name", centre)));
         Assert.Equal("1", Site.Sql($"select count(*) from cc_customers where name='{centre}'"));
+    }
+
+    // As in the chart: q has eleven groups, q1 to q11, and a new group under q1 takes q1 then 2, as q11 is taken.
+    [Fact]
+    public async Task A_cost_centre_group_whose_counted_number_another_group_has_takes_the_next_free_number()
+    {
+        int q = Random.Shared.Next(10000, 99999);
+        Site.Sql($"insert into cc_account_tree(id,name,parent_id,comp_id) select ('{q}'||k)::int, 'مجموعة {q} '||k, {q}, 1 from generate_series(1,11) k");
+        var site = await Open("pages/account_tree2_cc.aspx");
+        string grid = Cc + "ASPxGridView1", name = Name("مجموعة");
+        await site.PostBack(grid, "addnew");
+        await site.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name)));
+        Assert.Equal(q + "12", Site.Sql($"select id from cc_account_tree where name='{name}' and comp_id=1"));
     }
 
     [Fact]

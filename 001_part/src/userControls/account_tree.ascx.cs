@@ -52,6 +52,14 @@ public partial class userControls_account_tree : mohaseb.ControlBase
         return value == null ? "" : value.ToString().Replace("'", "''");
     }
 
+    // A new main account's number: the parent's number followed by its children's count + 1, or by the first larger
+    // count that no account has as its number yet (past nine children it can be another parent's child's number).
+    private static string new_account_id(int parent_id)
+    {
+        return "(select min(('" + parent_id + "'||k)::bigint) from (select count(*) c from account_tree where parent_id=" + parent_id + ") s,"
+            + " generate_series(s.c+1, s.c+1+(select count(*) from account_tree)) k where ('" + parent_id + "'||k)::bigint not in (select id from account_tree))";
+    }
+
     public static DataView GetData(int reportsTo, object comp_id)
     {
         SqlDataSource SqlDataSource = new SqlDataSource();
@@ -80,7 +88,7 @@ id as acc_id, name as acc_name, parent_id::text,
 
             DB.fun db = define_db();
             int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
-            string sql = "insert into account_tree(id,name,parent_id,p) values(('" + parent_id + "'||(select count(*)+1 from account_tree where parent_id=" + parent_id + "))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1)";
+            string sql = "insert into account_tree(id,name,parent_id,p) values(" + new_account_id(parent_id) + "::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1)";
 
             db.excute_query_update_del(sql);
 
@@ -132,11 +140,11 @@ id as acc_id, name as acc_name, parent_id::text,
 
             object[] param= { sql_text(e.NewValues["acc_name"]),
             sql_text(e.NewValues["phone"]), sql_text(e.NewValues["address"]), sql_text(e.NewValues["email"]), sql_text(e.NewValues["parent_id"]),acc_id,sql_text(e.NewValues["acc_no"]),
-            sql_text(e.NewValues["vat_no"]) };
+            sql_text(e.NewValues["vat_no"]), sql_text(ASPxComboBox1.Value) };
 
             string sql = string.Format(@"update customers set name='{0}',gsm='{1}',address='{2}',email='{3}'
 
-            ,acc_p_id='{4}',acc_no='{6}',vat_no='{7}' where id_no={5} and id>0", param);
+            ,acc_p_id='{4}',acc_no='{6}',vat_no='{7}' where id_no={5} and id>0 and comp_id='{8}'", param);
 
             db.excute_query_update_del(sql);
 
@@ -212,7 +220,7 @@ id as acc_id, name as acc_name, parent_id::text,
                 DB.fun db = define_db();
                     string sql_query = "";
                     if (arr_values[1]=="0")
-                        sql_query= "select '" + arr_values[0] + "'||count(*)+1 from account_tree where parent_id="+ arr_values[0];
+                        sql_query= "select " + new_account_id(parent_acc);
                     else
                     sql_query = "select get_acc_no(" + arr_values[0] + "," + comp_id + ")";
 

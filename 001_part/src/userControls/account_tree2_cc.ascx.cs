@@ -114,9 +114,13 @@ select a.id::text,  a.id::text order_id
             {
                 DB.fun fu = define_db();
                 int acc_p_id = int.Parse(e.NewValues["parent_id"].ToString());
-                String q1 = @"insert into cc_account_tree(id,name,parent_id,p,comp_id) values(('"
-                    +acc_p_id + @"'||(select count(*)+1 from cc_account_tree where comp_id=" +
-                    selected_comp_id() + " and parent_id=" + acc_p_id + "))::integer,'" + Convert.ToString(e.NewValues["acc_name"]).Replace("'", "''") + "',"
+                // the group's number: the parent's followed by its children's count + 1, or by the first larger count that no
+                // group of the company has as its number yet (past nine children it can be another parent's child's number)
+                String q1 = @"insert into cc_account_tree(id,name,parent_id,p,comp_id) values((select min(('"
+                    +acc_p_id + @"'||k)::bigint) from (select count(*) c from cc_account_tree where comp_id=" +
+                    selected_comp_id() + " and parent_id=" + acc_p_id + ") s, generate_series(s.c+1, s.c+1+(select count(*) from cc_account_tree where comp_id="
+                    + selected_comp_id() + ")) k where ('" + acc_p_id + "'||k)::bigint not in (select id from cc_account_tree where comp_id=" + selected_comp_id()
+                    + "))::integer,'" + Convert.ToString(e.NewValues["acc_name"]).Replace("'", "''") + "',"
                      +acc_p_id + ",1,'" + selected_comp_id() + "')";
 
                 fu.excute_query_update_del(q1);
@@ -176,7 +180,7 @@ select a.id::text,  a.id::text order_id
                     DB.fun fu = define_db();
                     int acc_p_id = int.Parse(e.NewValues["parent_id"].ToString());
                     String q1 = string.Format(@"update cc_customers set name='{0}'
-            ,acc_p_id='{4}' where id_no={5} and id>0", Convert.ToString(e.NewValues["acc_name"]).Replace("'", "''"), 0, 0, 0, acc_p_id, id);
+            ,acc_p_id='{4}' where id_no={5} and id>0 and comp_id={6}", Convert.ToString(e.NewValues["acc_name"]).Replace("'", "''"), 0, 0, 0, acc_p_id, id, selected_comp_id());
 
                     fu.excute_query_update_del(q1);
                     Session["cc_parent_id"] = e.NewValues["parent_id"];
