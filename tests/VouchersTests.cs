@@ -126,6 +126,30 @@ public class VouchersTests
         Assert.Matches("id=\"[^\"]*ASPxPopupControl_add_curr\"(?![^>]*display:none)", site.Html);
     }
 
+    // The popup for an unknown account leaves the voucher's lines and fields as they were.
+    [Fact]
+    public async Task An_unknown_account_typed_under_a_saved_line_keeps_that_line()
+    {
+        string a = Unique("عميل"), ida = Account(a), name = Unique("حساب جديد");
+        var site = await Page("pages/add_doc.aspx?t=5");
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "10", [DocGrid + "$batch$new0$curr_name"] = "0" });
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = name, [DocGrid + "$batch$new0$amount"] = "5", [DocGrid + "$batch$new0$curr_name"] = "0" });
+        await site.PostBack(DocCp, name);
+        Assert.Equal("1", Site.Sql($"select count(*) from tr_p_temps where cus_id={ida}"));
+    }
+
+    // The voucher screen's requests leave no database connection behind (their last statements name the session).
+    [Fact]
+    public async Task The_voucher_screen_keeps_no_database_connection_open_after_a_request()
+    {
+        string a = Unique("عميل"), ida = Account(a);
+        var site = await Page("pages/add_doc.aspx?t=5");
+        await site.PostBack(DocGrid, "batchupdate", new() { [DocGrid + "$batch$new0$cus_name"] = a, [DocGrid + "$batch$new0$amount"] = "10", [DocGrid + "$batch$new0$curr_name"] = "0" });
+        string sid = Site.Sql($"select session_id from tr_p_temps where cus_id={ida}");
+        await site.Get("pages/add_doc.aspx?t=5");
+        Assert.Equal("0", Site.Sql($"select count(*) from pg_stat_activity where pid<>pg_backend_pid() and query like '%{sid}%'"));
+    }
+
     [Fact]
     public async Task The_rates_popup_lists_the_currencies_of_the_voucher_lines()
     {
@@ -281,5 +305,19 @@ public class VouchersTests
         vi = await ListRow(site, grid, id);
         await site.PostBack(grid, "toolbar|Delete", new() { [grid] = vi });
         Assert.Equal("0", Site.Sql($"select count(*) from transactions where id={id}"));
+    }
+
+    // A company of its own has no opening balances: Edit finds no row and does nothing (no error).
+    [Fact]
+    public async Task Edit_on_an_empty_opening_list_does_nothing()
+    {
+        Site.Sql(@"insert into companies (id,name) values (1470,'شركة بلا أرصدة') on conflict do nothing;
+            insert into branches (id,comp_id,name) values (1470,1470,'فرع بلا أرصدة') on conflict do nothing;
+            insert into users (name,password,comp_id,br_id,role_id,all_br) values ('open1470','open1470',1470,1470,0,1) on conflict do nothing");
+        var site = new Site();
+        await site.SignIn("open1470", "open1470");
+        await site.Get("pages/report_opening.aspx");
+        await site.PostBack("ctl00$MainContent$opening_list1$ASPxGridView1", "toolbar|Edit");
+        Assert.DoesNotContain("\"callbackError\"", site.Html);
     }
 }

@@ -45,6 +45,13 @@ public partial class userControls_transactions_doc_in : mohaseb.ControlBase
 
     }
 
+    // the connection Page_Load opens serves this request only
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        if (conn != null)
+            conn.Close();
+    }
+
    
    
    
@@ -1075,7 +1082,7 @@ where p_id='{0}' and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
                             //after ensured no change in option fund id or year
                             if (is_number(e.Parameter.ToString()) == false && check_cus_exist(e.Parameter.ToString(), comp_id) == 0)
                             {
-                                if (ASPxRadioButtonList2.Value != Request.QueryString["t"])
+                                if (ASPxRadioButtonList2.Value.ToString() != Request.QueryString["t"])
                                 {
                                     ASPxFormLayout1.DataBind();
                                     reset_fields(true);
