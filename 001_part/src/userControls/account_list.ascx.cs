@@ -133,7 +133,9 @@ public partial class userControls_account_list : mohaseb.ControlBase
             case "Edit":
 
 
-                Session["cus_details_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["cus_details_id"] = id.ToString();
                 Session["cus_details_name"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "name").ToString();
 
 

@@ -41,11 +41,15 @@ public partial class userControls_daily_list : mohaseb.ControlBase
                 break;
             case "Edit":
 
-                Session["daily_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+                object p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+                if (p_id == null) return;
+                Session["daily_tr_id"] = p_id.ToString();
                 Response.Redirect("add_daily.aspx");
                 break;
             case "Print":
-                Session["daily_p_tr_id"] =        (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+                object print_p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+                if (print_p_id == null) return;
+                Session["daily_p_tr_id"] = print_p_id.ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_daily.aspx";
                 break;
@@ -57,7 +61,9 @@ public partial class userControls_daily_list : mohaseb.ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["daily_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+            object p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+            if (p_id == null) return;
+            Session["daily_tr_id"] = p_id.ToString();
 
             ASPxWebControl.RedirectOnCallback("add_daily.aspx");
         }

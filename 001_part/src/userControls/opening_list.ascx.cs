@@ -62,7 +62,9 @@ public partial class userControls_opening_list : ControlBase
             case "Edit":
                 
 
-                Session["opening_tr_id"] = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" }).ToString();
+                object id = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" });
+                if (id == null) return;
+                Session["opening_tr_id"] = id.ToString();
 
                 string[] names = new string[] { "id", "b_id", "cus_name", "date_",
                             "cr_amount", "db_amount", "remarks", "curr_name", "fund_name", "cc_name"};
@@ -74,7 +76,9 @@ public partial class userControls_opening_list : ControlBase
 
             case "Print":
 
-                Session["opening_tr_id"] = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" }).ToString();
+                object print_id = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" });
+                if (print_id == null) return;
+                Session["opening_tr_id"] = print_id.ToString();
                 break;
 
          
