@@ -215,6 +215,32 @@ public class BillsTests
         finally { Setting(10, old); }
     }
 
+    [Fact]
+    public async Task A_wide_logo_is_printed_whole_at_the_top_of_the_receipt()
+    {
+        string a = NewItem(Unique("سكر")), b = NewItem(Unique("هيل")), id = NewBill(1, a, b, Unique("بيع"));
+        string logo = Path.Combine(AppContext.BaseDirectory, "../../../../001_part/src/UploadFiles/logo.jpg");
+        // The company's logo: a PNG twice as wide as it is high.
+        string old_logo = Site.Sql(@"with o as (select logo from companies where id=1), u as (update companies set
+            logo=decode('iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAAC0lEQVR4nGNgAAMAAAcAAbKGrPQAAAAASUVORK5CYII=','base64') where id=1)
+            select coalesce(encode(logo,'hex'),'') from o");
+        string old = Setting(10, "1");
+        try
+        {
+            File.Delete(logo);
+            var site = await Open("pages/report_bills.aspx?t=1");
+            await site.PostBack(List, "toolbar|Print", new() { [List] = await Row(site, id) });
+            // The receipt draws the logo centred in the square it leaves for it: the image it drew (a PNG) is that square.
+            byte[] png = File.ReadAllBytes(logo);
+            Assert.Equal(png[16..20], png[20..24]);
+        }
+        finally
+        {
+            Setting(10, old);
+            Site.Sql($"update companies set logo={(old_logo == "" ? "null" : $"decode('{old_logo}','hex')")} where id=1");
+        }
+    }
+
     static DateTime Newest() =>
         Directory.Exists("/root/PDF") ? Directory.GetFiles("/root/PDF").Select(File.GetLastWriteTimeUtc).DefaultIfEmpty().Max() : default;
 

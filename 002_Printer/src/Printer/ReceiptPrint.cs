@@ -67,9 +67,11 @@ namespace Printer
         public Bitmap ByteArrayToImage(byte[] byteArrayIn)
         {
 
+            // A bitmap read from a stream needs the stream while it lives; this one is closed on return, so a copy is returned.
             using (var ms = new MemoryStream(byteArrayIn))
+            using (var image = new Bitmap(ms))
             {
-                var returnImage = new Bitmap(ms);
+                var returnImage = new Bitmap(image);
                 return returnImage;
             }
         }
@@ -99,13 +101,12 @@ namespace Printer
                     int h2 = (int)(logo_t.Height * ratio);
 
                     SolidBrush sb = new SolidBrush(Color.Transparent);
-                    logo_resized = new Bitmap(w2, h2);
+                    logo_resized = new Bitmap((int)w, (int)h);
                     Graphics gLogo = Graphics.FromImage(logo_resized);
 
                     gLogo.FillRectangle(sb, new RectangleF(0, 0, w, h));
                     
-                    // The offsets centre the image inside the w x h square. The bitmap itself is
-                    // only w2 x h2, though, so a non-square image is drawn partly outside it.
+                    // The offsets centre the image inside the w x h square, the size of the bitmap.
                     gLogo.DrawImage(logo_t, ((int)(w - w2)) / 2, ((int)(h - h2)) / 2, w2, h2);
                     gLogo.Dispose();
                     // The logo is written to disk and reloaded by DrawQR_code from folder_path +
@@ -147,9 +148,8 @@ namespace Printer
 
             DataTable info2 = f.get_bill_info2(tr_id);
             DataTable info = f.get_bill_info(tr_id);
-            // Without bill lines nothing is printed past the header. If info2 is empty, the totals
-            // section below still indexes info2.Rows[0].
-            if (info == null || info.Rows.Count == 0) return;
+            // Without bill lines, or without the bill's totals, nothing is printed past the header.
+            if (info == null || info.Rows.Count == 0 || info2 == null || info2.Rows.Count == 0) return;
 
             if (info2 != null && info2.Rows.Count > 0)
             {
