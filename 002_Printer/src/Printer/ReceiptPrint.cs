@@ -353,7 +353,8 @@ namespace Printer
                 // width) through insert_log on every barcode print.
                 f.insert_log("w="+w+":"+ w2 + ":"+ ratio + ":" + logo_t.Width + ":" + logo_t.Height
                     + ",h=" + h + ":" + h2 + "#" + page_width);
-                Bitmap logo_resized = new Bitmap(w2, h2);
+                // The image is centred in a bitmap the size of the cell.
+                Bitmap logo_resized = new Bitmap((int)w, (int)h);
                 Graphics gLogo = Graphics.FromImage(logo_resized);
 
                 gLogo.FillRectangle(sb, new RectangleF(0, 0, w, h));
@@ -364,14 +365,14 @@ namespace Printer
                 logo_resized.Dispose();
                 logo_t.Dispose();
 
+                // The labels of a row share its top, row_y; y is below the last label drawn.
+                float row_y = y;
                 for (int i = 0; i < thr_cells_cnt; i++)
                 {
-                    y = DrawQR_code_(g, x, y, qr_path.Replace(".png", "_.png"));
+                    y = DrawQR_code_(g, x, row_y, qr_path.Replace(".png", "_.png"));
                     f.insert_log("y=" +y);
-                    // x is set to one cell width plus padding, not advanced from its current
-                    // value. Every label after the first uses this same x, and only y moves on
-                    // with each DrawQR_code_ call.
-                    x = thr_cell_w + thr_cell_padding;
+                    // x moves on one cell width plus padding, to the next label of the row.
+                    x += thr_cell_w + thr_cell_padding;
 
                     // i only runs from 0 to thr_cells_cnt - 1, so i >= thr_cells_cnt is false on
                     // every pass and this branch does not run inside the loop as written.
@@ -380,12 +381,13 @@ namespace Printer
                         x = thr_cell_padding;
                         y += thr_cell_padding;
                     } 
-                    // Wraps back to the left margin once x passes the page width. It adds only the
-                    // padding to y, on top of whatever y DrawQR_code_ returned.
-                    if(x > page_width)
+                    // Wraps back to the left margin once the next label would pass the page width. The
+                    // next row starts the padding below the labels, on y as DrawQR_code_ returned it.
+                    if(x + thr_cell_w > page_width)
                     {
                         x = thr_cell_padding;
                         y += thr_cell_padding;
+                        row_y = y;
                     }
                 }
 
