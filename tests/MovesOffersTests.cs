@@ -19,6 +19,12 @@ public class MovesOffersTests
         return site;
     }
 
+    // A company of its own (1400), with no transfers or offers, and its administrator.
+    const int Other = 1400;
+    static MovesOffersTests() => Site.Sql($@"insert into companies (id,name) values ({Other},'شركة التحويلات') on conflict do nothing;
+        insert into branches (id,comp_id,name) values ({Other},{Other},'فرع التحويلات') on conflict do nothing;
+        insert into users (name,password,comp_id,br_id,role_id,all_br) values ('moves14','moves14',{Other},{Other},0,1) on conflict do nothing");
+
     // A branch of company 1; returns its id.
     static string Branch(string name) =>
         Site.Sql($"insert into branches(id,comp_id,name) values({NewId()},1,'{name}') returning id").Split('\n')[0];
@@ -167,6 +173,20 @@ public class MovesOffersTests
     }
 
     [Fact]
+    public async Task Edit_and_print_on_an_empty_transfer_list_do_nothing()
+    {
+        var site = new Site();
+        await site.SignIn("moves14", "moves14");
+        foreach (string item in new[] { "Edit", "Print" })
+        {
+            await site.Get("pages/report_move.aspx");
+            await site.PostBack(MoveList, "toolbar|" + item);
+            Assert.EndsWith("/pages/report_move.aspx", site.Url);
+            Assert.DoesNotContain("\"callbackError\"", site.Html);
+        }
+    }
+
+    [Fact]
     public async Task The_offer_editor_prices_taxes_and_discounts_its_lines_and_its_save_ends_on_contact_us()
     {
         string a = Unique("عصير"), b = Unique("ماء");
@@ -216,5 +236,19 @@ public class MovesOffersTests
         site = await Open("pages/report_offer.aspx");
         await site.PostBack(OfferList, "delete|" + id);
         Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills2 where id={id})||'|'||(select count(*) from bill_transactions2 where bill_id={id})"));
+    }
+
+    [Fact]
+    public async Task Edit_and_print_on_an_empty_offer_list_do_nothing()
+    {
+        var site = new Site();
+        await site.SignIn("moves14", "moves14");
+        foreach (string item in new[] { "Edit", "Print" })
+        {
+            await site.Get("pages/report_offer.aspx");
+            await site.PostBack(OfferList, "toolbar|" + item);
+            Assert.EndsWith("/pages/report_offer.aspx", site.Url);
+            Assert.DoesNotContain("\"callbackError\"", site.Html);
+        }
     }
 }

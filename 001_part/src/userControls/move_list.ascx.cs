@@ -42,12 +42,16 @@ public partial class userControls_move_list : mohaseb.ControlBase
                 Response.Redirect("add_move.aspx");
                 break;
             case "Edit":
-                Session["move_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["move_tr_id"] = id.ToString();
                 Session["tr_type"] = 3;
                 Response.Redirect("add_move.aspx");
                 break;
             case "Print":
-                Session["move_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["move_tr_id"] = id.ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_move.aspx";
                 break;
@@ -57,7 +61,9 @@ public partial class userControls_move_list : mohaseb.ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["move_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+            if (id == null) return;
+            Session["move_tr_id"] = id.ToString();
             Session["tr_type"] = 3;
             ASPxWebControl.RedirectOnCallback("add_move.aspx");
         }

@@ -58,7 +58,9 @@ public partial class userControls_offer_list : mohaseb.ControlBase
                 }
             case "Edit":
                 {
-                    Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                    object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                    if (id == null) return;
+                    Session["offer_tr_id"] = id.ToString();
                     Session["tr_type"] = 8;
                     Response.Redirect("add_offer.aspx");
 
@@ -66,7 +68,9 @@ public partial class userControls_offer_list : mohaseb.ControlBase
                 }
             case "Print":
                 {
-                    Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                    object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                    if (id == null) return;
+                    Session["offer_tr_id"] = id.ToString();
                     ASPxGridView1.JSProperties["cp_redirect"] = true;
                     ASPxGridView1.JSProperties["cp_redirect_url"] = "print_offer.aspx";
                     break;
@@ -79,7 +83,9 @@ public partial class userControls_offer_list : mohaseb.ControlBase
 
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["offer_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+            if (id == null) return;
+            Session["offer_tr_id"] = id.ToString();
             Session["tr_type"] = 8;
             ASPxWebControl.RedirectOnCallback("add_offer.aspx");
         }
