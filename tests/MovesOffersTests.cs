@@ -113,17 +113,24 @@ public class MovesOffersTests
         Assert.Equal("{\"d\":[\"2027-03-01\"]}", await PageMethod(site, "add_move.aspx", "ProcessRequest_end_date", $"{{\"br_id_\":0,\"item_id_\":{ia}}}"));
         Assert.Equal("{\"d\":[]}", await PageMethod(site, "add_move.aspx", "ProcessRequest_end_date", $"{{\"br_id_\":{br},\"item_id_\":{ia}}}"));
 
-        // the stock (in cartons of 10) of the source branch: 100 - 30 transferred; 100 while that transfer is the one edited
+        // the stock (in cartons of 10) of the source branch, ready once the page is loaded: 100 - 30 transferred; 100 while that transfer is the one edited
         string qty = "{\"item_id_\":\"" + ia + "\",\"unit_name_\":\"" + a + "ك\",\"curr_name_\":\"0\",\"tr_type_\":\"3\",\"is_back_\":false,\"branch_id_\":\"0\",\"item_date_\":\"\",\"end_date_flag\":false}";
-        string balance = "";
-        for (int i = 0; i < 50 && !balance.Contains("\"7\""); i++) { await Task.Delay(100); balance = await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty); }
-        Assert.StartsWith("{\"d\":[\"0\",\"7\",\"7\",", balance);
+        Assert.StartsWith("{\"d\":[\"0\",\"7\",\"7\",", await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty));
 
         site = await Open("pages/report_move.aspx");
         await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, moved.ToString()) });
-        balance = "";
-        for (int i = 0; i < 50 && !balance.Contains("\"10\""); i++) { await Task.Delay(100); balance = await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty); }
-        Assert.StartsWith("{\"d\":[\"0\",\"10\",\"10\",", balance);
+        Assert.StartsWith("{\"d\":[\"0\",\"10\",\"10\",", await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty));
+    }
+
+    [Fact]
+    public async Task Reopening_a_transfer_deleted_meanwhile_may_fail_that_page_but_not_the_site()
+    {
+        int id = Transfer("0", Branch(Unique("فرع")), "", (Item(Unique("بن"), "0", 5), "0", 1, 1));
+        var site = await Open("pages/report_move.aspx");
+        await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, id.ToString()) });
+        Site.Sql($"delete from bill_transactions where bill_id={id}; delete from bills where id={id}");
+        try { await site.Get("pages/add_move.aspx"); } catch (Xunit.Sdk.XunitException) { } // its header is gone, so no branch for the stock: this page may fail
+        await Open("pages/report_move.aspx");
     }
 
     [Fact]

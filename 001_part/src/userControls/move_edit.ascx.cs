@@ -77,11 +77,14 @@ public partial class userControls_move_edit : mohaseb.ControlBase
 
     void item_qty_thread()
     {
-        System.Threading.ThreadStart childref = new System.Threading.ThreadStart(update_item_qty);
+        Exception error = null;
+        System.Threading.ThreadStart childref = new System.Threading.ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
 
         System.Threading.Thread childThread = new System.Threading.Thread(childref);
 
         childThread.Start();
+        childThread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); // fails the request, not the process
     }
 
     void update_item_qty()
