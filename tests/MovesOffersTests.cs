@@ -194,6 +194,23 @@ public class MovesOffersTests
     }
 
     [Fact]
+    public async Task The_lines_of_a_transfer_or_offer_opened_before_signing_in_to_another_company_are_not_loaded_there()
+    {
+        string a = Unique("تمر"), ia = Item(a, "0", 10);
+        int offered = OfferRows(Unique("عميل"), (ia, 1, 5, 0, 0)), moved = Transfer("0", Branch(Unique("فرع")), "", (ia, "0", 2, 1));
+        var site = await Open("pages/report_offer.aspx");
+        await site.PostBack(OfferList, "toolbar|Edit", new() { [OfferList] = Index(site, offered.ToString()) });
+        Assert.Contains(a, site.Html);
+        await site.Get("pages/report_move.aspx");
+        await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, moved.ToString()) });
+        Assert.Contains(a, site.Html);
+
+        await site.SignIn("moves14", "moves14");
+        Assert.DoesNotContain(a, await site.Get("pages/add_move.aspx"));
+        Assert.DoesNotContain(a, await site.Get("pages/add_offer.aspx"));
+    }
+
+    [Fact]
     public async Task The_offer_editor_prices_taxes_and_discounts_its_lines_and_its_save_ends_on_contact_us()
     {
         string a = Unique("عصير"), b = Unique("ماء");

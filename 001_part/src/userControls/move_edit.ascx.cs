@@ -161,9 +161,9 @@ base_unit,tax_id,t_val,discount_id,d_val,e_date,session_id,user_id)
              select item_id,item_type_id,qty,qty_t,qty_pr,cost_price+sls_u_price,curr_id,remark,unit_id,u_val,
 base_unit,tax_id,t_val,discount_id,d_val,e_date,'{2}','{3}'
              from bill_transactions 
-where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
+where bill_id in (select id from bills where id=?::numeric and comp_id=?::int)  ", tr_id_, comp_id_, session_id, user_id_);
 
-        d.ExecuteTransaction(new string[] { del_q, q });
+        d.execute_params(new object[] { del_q }, new object[] { q, tr_id_, comp_id_ });
 
         d.insert_log("query=" + del_q + "\n" + q);
 

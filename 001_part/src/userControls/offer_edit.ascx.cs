@@ -116,9 +116,9 @@ base_unit,tax_id,t_val,discount_id,d_val,session_id,user_id)
              select item_id,item_type_id,qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,
 base_unit,tax_id,t_val,discount_id,d_val,'{2}','{3}'
              from bill_transactions2 
-where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
+where bill_id in (select id from bills2 where id=?::numeric and comp_id=?::int)  ", tr_id_, comp_id_, session_id, user_id_);
 
-            db.ExecuteTransaction(new string[] { sql_str, sql_str2 });
+            db.execute_params(new object[] { sql_str }, new object[] { sql_str2, tr_id_, comp_id_ });
 
             db.insert_log("query=" + sql_str + "\n" + sql_str2);
         }
