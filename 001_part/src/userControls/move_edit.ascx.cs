@@ -639,15 +639,15 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
 
 
-        string del_tran_q = string.Format(@"delete from bill_transactions 
-where bill_id={0}
-",objs);
-        string del_q = string.Format(@"delete from bills 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", objs);
+        string del_tran_q = @"delete from bill_transactions 
+where bill_id in (select id from bills where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int))
+";
+        string del_q = @"delete from bills 
+where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int)
+";
 
         int ret =
-        d.ExecuteTransaction(new string[] { del_tran_q, del_q 
+        d.execute_params(new object[] { del_tran_q, objs[0], objs[10], objs[6], objs[9] }, new object[] { del_q, objs[0], objs[10], objs[6], objs[9]
         });
 
       

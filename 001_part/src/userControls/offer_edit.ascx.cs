@@ -479,17 +479,15 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
             arr[8] = Session["session_id"];
             arr[9] = user_id;
             arr[10] = comp_id;
-            string sql_str2 = string.Format(
+            string sql_str2 =
                 @"delete from bill_transactions2 
-where bill_id={0}
-", arr
-      );
-            string sql_str = string.Format(@"delete from bills2 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-"
-                , arr);
+where bill_id in (select id from bills2 where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int))
+";
+            string sql_str = @"delete from bills2 
+where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int)
+";
 
-            int no = db.ExecuteTransaction(new string[] { sql_str2, sql_str });
+            int no = db.execute_params(new object[] { sql_str2, arr[0], arr[10], arr[6], arr[9] }, new object[] { sql_str, arr[0], arr[10], arr[6], arr[9] });
             if (no > 0) {
                 tr_id.Text = "";
                 reset_fields(true);
