@@ -539,7 +539,7 @@ where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user
                 else if (e.Parameter.ToString().Equals("5"))
                 {
 
-                    Session["offer_tr_id"] = tr_id.Text;
+                    Session["offer_tr_id"] = sql_number(tr_id.Text);
                     Session["tr_type"] = 8;
                     ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
                     ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_offer.aspx";
