@@ -52,6 +52,7 @@ public partial class pages_add_move : PageBase
         double u_val = double.Parse(dbs.excute_query("select a.u_val from unit_item a,units b where a.unit_id=b.id  and a.item_id=" + item_id_sql + " and b.name='" + unit_name_sql + "' "));
 
         DataTable t = HttpContext.Current.Session["item_balance"] as DataTable;
+        if (t == null) return new string[] { "0", "0", "0", "", "", "" };
         DataRow[] foundRows = null;
 
 
