@@ -19,6 +19,12 @@ public class MovesOffersTests
         return site;
     }
 
+    // A company of its own (1400), with no transfers or offers, and its administrator.
+    const int Other = 1400;
+    static MovesOffersTests() => Site.Sql($@"insert into companies (id,name) values ({Other},'شركة التحويلات') on conflict do nothing;
+        insert into branches (id,comp_id,name) values ({Other},{Other},'فرع التحويلات') on conflict do nothing;
+        insert into users (name,password,comp_id,br_id,role_id,all_br) values ('moves14','moves14',{Other},{Other},0,1) on conflict do nothing");
+
     // A branch of company 1; returns its id.
     static string Branch(string name) =>
         Site.Sql($"insert into branches(id,comp_id,name) values({NewId()},1,'{name}') returning id").Split('\n')[0];
@@ -107,17 +113,24 @@ public class MovesOffersTests
         Assert.Equal("{\"d\":[\"2027-03-01\"]}", await PageMethod(site, "add_move.aspx", "ProcessRequest_end_date", $"{{\"br_id_\":0,\"item_id_\":{ia}}}"));
         Assert.Equal("{\"d\":[]}", await PageMethod(site, "add_move.aspx", "ProcessRequest_end_date", $"{{\"br_id_\":{br},\"item_id_\":{ia}}}"));
 
-        // the stock (in cartons of 10) of the source branch: 100 - 30 transferred; 100 while that transfer is the one edited
+        // the stock (in cartons of 10) of the source branch, ready once the page is loaded: 100 - 30 transferred; 100 while that transfer is the one edited
         string qty = "{\"item_id_\":\"" + ia + "\",\"unit_name_\":\"" + a + "ك\",\"curr_name_\":\"0\",\"tr_type_\":\"3\",\"is_back_\":false,\"branch_id_\":\"0\",\"item_date_\":\"\",\"end_date_flag\":false}";
-        string balance = "";
-        for (int i = 0; i < 50 && !balance.Contains("\"7\""); i++) { await Task.Delay(100); balance = await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty); }
-        Assert.StartsWith("{\"d\":[\"0\",\"7\",\"7\",", balance);
+        Assert.StartsWith("{\"d\":[\"0\",\"7\",\"7\",", await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty));
 
         site = await Open("pages/report_move.aspx");
         await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, moved.ToString()) });
-        balance = "";
-        for (int i = 0; i < 50 && !balance.Contains("\"10\""); i++) { await Task.Delay(100); balance = await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty); }
-        Assert.StartsWith("{\"d\":[\"0\",\"10\",\"10\",", balance);
+        Assert.StartsWith("{\"d\":[\"0\",\"10\",\"10\",", await PageMethod(site, "add_move.aspx", "ProcessRequest_qty", qty));
+    }
+
+    [Fact]
+    public async Task Reopening_a_transfer_deleted_meanwhile_may_fail_that_page_but_not_the_site()
+    {
+        int id = Transfer("0", Branch(Unique("فرع")), "", (Item(Unique("بن"), "0", 5), "0", 1, 1));
+        var site = await Open("pages/report_move.aspx");
+        await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, id.ToString()) });
+        Site.Sql($"delete from bill_transactions where bill_id={id}; delete from bills where id={id}");
+        try { await site.Get("pages/add_move.aspx"); } catch (Xunit.Sdk.XunitException) { } // its header is gone, so no branch for the stock: this page may fail
+        await Open("pages/report_move.aspx");
     }
 
     [Fact]
@@ -164,6 +177,37 @@ public class MovesOffersTests
         site = await Open("pages/report_move.aspx");
         await site.PostBack(MoveList, "delete|" + id);
         Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills where id={id})||'|'||(select count(*) from bill_transactions where bill_id={id})"));
+    }
+
+    [Fact]
+    public async Task Edit_and_print_on_an_empty_transfer_list_do_nothing()
+    {
+        var site = new Site();
+        await site.SignIn("moves14", "moves14");
+        foreach (string item in new[] { "Edit", "Print" })
+        {
+            await site.Get("pages/report_move.aspx");
+            await site.PostBack(MoveList, "toolbar|" + item);
+            Assert.EndsWith("/pages/report_move.aspx", site.Url);
+            Assert.DoesNotContain("\"callbackError\"", site.Html);
+        }
+    }
+
+    [Fact]
+    public async Task The_lines_of_a_transfer_or_offer_opened_before_signing_in_to_another_company_are_not_loaded_there()
+    {
+        string a = Unique("تمر"), ia = Item(a, "0", 10);
+        int offered = OfferRows(Unique("عميل"), (ia, 1, 5, 0, 0)), moved = Transfer("0", Branch(Unique("فرع")), "", (ia, "0", 2, 1));
+        var site = await Open("pages/report_offer.aspx");
+        await site.PostBack(OfferList, "toolbar|Edit", new() { [OfferList] = Index(site, offered.ToString()) });
+        Assert.Contains(a, site.Html);
+        await site.Get("pages/report_move.aspx");
+        await site.PostBack(MoveList, "toolbar|Edit", new() { [MoveList] = Index(site, moved.ToString()) });
+        Assert.Contains(a, site.Html);
+
+        await site.SignIn("moves14", "moves14");
+        Assert.DoesNotContain(a, await site.Get("pages/add_move.aspx"));
+        Assert.DoesNotContain(a, await site.Get("pages/add_offer.aspx"));
     }
 
     [Fact]
@@ -216,5 +260,19 @@ public class MovesOffersTests
         site = await Open("pages/report_offer.aspx");
         await site.PostBack(OfferList, "delete|" + id);
         Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills2 where id={id})||'|'||(select count(*) from bill_transactions2 where bill_id={id})"));
+    }
+
+    [Fact]
+    public async Task Edit_and_print_on_an_empty_offer_list_do_nothing()
+    {
+        var site = new Site();
+        await site.SignIn("moves14", "moves14");
+        foreach (string item in new[] { "Edit", "Print" })
+        {
+            await site.Get("pages/report_offer.aspx");
+            await site.PostBack(OfferList, "toolbar|" + item);
+            Assert.EndsWith("/pages/report_offer.aspx", site.Url);
+            Assert.DoesNotContain("\"callbackError\"", site.Html);
+        }
     }
 }

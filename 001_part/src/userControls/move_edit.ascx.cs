@@ -77,11 +77,14 @@ public partial class userControls_move_edit : mohaseb.ControlBase
 
     void item_qty_thread()
     {
-        System.Threading.ThreadStart childref = new System.Threading.ThreadStart(update_item_qty);
+        Exception error = null;
+        System.Threading.ThreadStart childref = new System.Threading.ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
 
         System.Threading.Thread childThread = new System.Threading.Thread(childref);
 
         childThread.Start();
+        childThread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); // fails the request, not the process
     }
 
     void update_item_qty()
@@ -158,9 +161,9 @@ base_unit,tax_id,t_val,discount_id,d_val,e_date,session_id,user_id)
              select item_id,item_type_id,qty,qty_t,qty_pr,cost_price+sls_u_price,curr_id,remark,unit_id,u_val,
 base_unit,tax_id,t_val,discount_id,d_val,e_date,'{2}','{3}'
              from bill_transactions 
-where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
+where bill_id in (select id from bills where id=?::numeric and comp_id=?::int)  ", tr_id_, comp_id_, session_id, user_id_);
 
-        d.ExecuteTransaction(new string[] { del_q, q });
+        d.execute_params(new object[] { del_q }, new object[] { q, tr_id_, comp_id_ });
 
         d.insert_log("query=" + del_q + "\n" + q);
 
@@ -636,15 +639,15 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
 
 
 
-        string del_tran_q = string.Format(@"delete from bill_transactions 
-where bill_id={0}
-",objs);
-        string del_q = string.Format(@"delete from bills 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", objs);
+        string del_tran_q = @"delete from bill_transactions 
+where bill_id in (select id from bills where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int))
+";
+        string del_q = @"delete from bills 
+where id=?::numeric and comp_id=?::int  and tr_type=?::int and check_user(r_user_id,?::int)
+";
 
         int ret =
-        d.ExecuteTransaction(new string[] { del_tran_q, del_q 
+        d.execute_params(new object[] { del_tran_q, objs[0], objs[10], objs[6], objs[9] }, new object[] { del_q, objs[0], objs[10], objs[6], objs[9]
         });
 
       
