@@ -115,6 +115,24 @@ public class AdjustmentsTests
         Assert.StartsWith("PK", site.Html);
     }
 
+    // A storekeeper (every right on adjustments and counts, not an administrator) deletes the admin's document from its list:
+    // the delete is refused and the document keeps its lines.
+    [Theory]
+    [InlineData("bills", 4, "pages/report_adj.aspx", AdjList)]
+    [InlineData("bills2", 7, "pages/report_inv.aspx", InvList)]
+    public async Task A_document_the_user_may_not_delete_keeps_its_lines(string table, int tr_type, string page, string list)
+    {
+        Site.Sql("insert into roles(name) select 'أمين المخزن' where not exists (select 1 from roles where name='أمين المخزن');" +
+            "insert into role_privilege select r.id, p.id from roles r, page_privilege p where r.name='أمين المخزن' and p.page_id in (7,8)" +
+            " and not exists (select 1 from role_privilege x where x.role_id=r.id);" +
+            "insert into users(name,password,comp_id,br_id,role_id) select 'store','store',1,0,id from roles where name='أمين المخزن' on conflict do nothing");
+        string remarks = Unique("مستند المدير"), id = NewDoc(table, tr_type, "2025-05-01", 1, remarks, (NewItem(Unique("تمر")), 2, 3));
+        var site = await Open(page, "store");
+        await site.PostBack(list, "toolbar|Delete", new() { [list] = Row(site, remarks) });
+        Assert.Equal("1", Site.Sql($"select count(*) from {(table == "bills" ? "bill_transactions" : "bill_transactions2")} where bill_id={id}"));
+        Assert.Contains(remarks, site.Html);
+    }
+
     [Fact]
     public async Task A_stock_count_takes_lines_without_prices_refuses_one_without_quantity_and_saves_behind_the_licence()
     {

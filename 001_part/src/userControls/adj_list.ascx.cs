@@ -102,17 +102,17 @@ public partial class userControls_adj_list : mohaseb.ControlBase
         DB.fun db = define_db();
 
  
-        string[] quries = new string[] {
-            string.Format(@"delete from bill_transactions 
-where bill_id={0}
-", e.Keys["id"]),
-            string.Format(@"delete from bills 
+        object[][] quries = new object[][] {
+            new object[] { @"delete from bill_transactions 
+where bill_id in (select id from bills where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", e.Keys["id"], Session["comp_id"], 4, Session["user_id"] },
+            new object[] { string.Format(@"delete from bills 
 where id={0} and comp_id='{1}'  and tr_type={2} and check_user(r_user_id,{3})
-", e.Keys["id"], Session["comp_id"], 4, Session["user_id"])
+", e.Keys["id"], Session["comp_id"], 4, Session["user_id"]) }
         };
-        int res = db.ExecuteTransaction(quries);
+        int res = db.execute_params(quries);
 
-        if (res > 0)
+        if (res >= 0)
             e.Cancel = true;
 
     }

@@ -61,6 +61,7 @@ public partial class userControls_inv_list : mohaseb.ControlBase
             case "Post":
                 if (ASPxGridView1.FocusedRowIndex < 0)
                     return;
+                Session["inv_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id")).ToString();
                 ASPxWebControl.RedirectOnCallback("add_inv_check.aspx");
                 break;
         }
@@ -79,18 +80,18 @@ public partial class userControls_inv_list : mohaseb.ControlBase
     {
         DB.fun conn = define_db();
         long id = Convert.ToInt64(e.Keys["id"]);
-        string sql = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
-", id, null, null, null, null, null, 7, null, null, Session["user_id"], Session["comp_id"]);
+        object[] sql = { @"delete from bill_transactions2 
+where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", id, Session["comp_id"], 7, Session["user_id"] };
 
         string sql2 = string.Format(@"delete from bills2 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 ", id, null, null, null, null, null, 7, null, null, Session["user_id"], Session["comp_id"]);
 
 
-        int affectedRows = conn.ExecuteTransaction(sql,sql2);
+        int affectedRows = conn.execute_params(sql, new object[] { sql2 });
 
-        if (affectedRows > 0) e.Cancel = true;
+        if (affectedRows >= 0) e.Cancel = true;
     }
     protected void ASPxGridView1_CustomColumnDisplayText(object sender, DevExpress.Web.ASPxGridViewColumnDisplayTextEventArgs e)
     {
