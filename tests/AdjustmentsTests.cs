@@ -85,6 +85,18 @@ public class AdjustmentsTests
         Assert.Equal("0", Lines(a));
     }
 
+    // Lines saved with the branch box cleared: the editor's stock balance fails that request alone, the site keeps serving.
+    [Theory]
+    [InlineData("pages/add_adj.aspx?id=new", Adj)]
+    [InlineData("pages/add_inv.aspx?id=new", Inv)]
+    public async Task Lines_saved_without_a_branch_fail_that_request_only(string page, string uc)
+    {
+        var site = await Open(page);
+        await site.PostBack(uc + "ASPxGridView1", "batchupdate", new() { [uc + "br_name"] = "" });
+        Assert.Contains("callbackError", site.Html);
+        await site.Get(page);
+    }
+
     [Fact]
     public async Task The_adjustment_list_opens_a_document_in_the_editor_prints_and_exports_it()
     {

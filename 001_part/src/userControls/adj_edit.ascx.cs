@@ -102,10 +102,12 @@ public partial class userControls_adj_edit : mohaseb.ControlBase
     }
     void item_qty_thread()
     {
-        var threadStart = new ThreadStart(update_item_qty);
+        Exception error = null;
+        var threadStart = new ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
         var thread = new Thread(threadStart);
         thread.Start();
         thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); // fails the request, not the process
 
 
 
@@ -330,7 +332,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", my_info);
 
         my_info[10] = user_id;//user_id
         my_info[11] = Session["session_id"].ToString();//session_id
-        my_info[12] = sql_text(NewValues["id"]);//old_id
+        my_info[12] = sql_text(Keys["id"]);//old_id
 
 
 
@@ -574,14 +576,14 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         vals[9] = user_id;
         vals[10] = comp_id;
 
-        string sql2 = string.Format(@"delete from bill_transactions 
-where bill_id={0}
-", vals);
+        object[] sql2 = { @"delete from bill_transactions 
+where bill_id in (select id from bills where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", vals[0], vals[10], vals[6], vals[9] };
         string sql = string.Format(@"delete from bills 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 ", vals);
 
-        int res = db.ExecuteTransaction(new string[] { sql2, sql });
+        int res = db.execute_params(sql2, new object[] { sql });
 
         if (res > 0)
         {
@@ -928,7 +930,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     }
     protected void amount_Validation(object sender, ValidationEventArgs e)
     {
-        string sum_val = GetTotalSummaryValue().ToString();
+        string sum_val = GetTotalSummaryValue_total().ToString();
         if (sum_val.Length == 0)
         {
             e.IsValid = true; return;

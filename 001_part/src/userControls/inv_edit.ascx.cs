@@ -98,10 +98,12 @@ public partial class userControls_inv_edit : ControlBase
     private void item_qty_thread()
     {
         //Creates and starts a new thread that does NOT share the same stack space as the current thread.
-        System.Threading.ThreadStart job = new System.Threading.ThreadStart(update_item_qty);
+        Exception error = null;
+        System.Threading.ThreadStart job = new System.Threading.ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
         System.Threading.Thread thread = new System.Threading.Thread(job);
         thread.Start();
         thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); // fails the request, not the process
     }
     private void update_item_qty()
     {
@@ -294,7 +296,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", objs);
         DB.fun db = define_db();
         object[] objs = new object[] {
             null,null,null,null,null,null,null,null,null,null,
-            user_id, Session["session_id"],sql_text(NewValues["id"])// 10,11,12
+            user_id, Session["session_id"],sql_text(Keys["id"])// 10,11,12
         };
         string sql = string.Format(@"delete from  items_temp  where no_='{12}' and session_id='{11}'
         and user_id={10};", objs);
@@ -505,14 +507,14 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
             Session["tr_type"],null,Session["session_id"],user_id, //6,7,8,9
             comp_id
         };
-        string sql1 = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
-", objs);
+        object[] sql1 = { @"delete from bill_transactions2 
+where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", objs[0], objs[10], objs[6], objs[9] };
         string sql2 = string.Format(@"delete from bills2 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 ", objs);
 
-        int result = db.ExecuteTransaction(new string[] { sql1, sql2 });
+        int result = db.execute_params(sql1, new object[] { sql2 });
         if (result > 0)
         {
             tr_id.Text  = "";
