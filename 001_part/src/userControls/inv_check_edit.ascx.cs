@@ -65,9 +65,12 @@ public partial class userControls_inv_check_edit : mohaseb.ControlBase
 
     private void item_qty_thread()
     {
-        ThreadStart threadStart = new ThreadStart(update_item_qty);
+        Exception error = null;
+        ThreadStart threadStart = new ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
         Thread thread = new Thread(threadStart);
         thread.Start();
+        thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw(); // fails the request, not the process
     }
 
     private void update_item_qty()
@@ -234,7 +237,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
                                 "","",
                                 "",
                                 user_id,
-                                Session["session_id"],sql_text(NewValues["id"])
+                                Session["session_id"],sql_text(Keys["id"])
             }; string sql = string.Format(@"delete from  items_temp  where no_='{12}' and session_id='{11}'
         and user_id={10};", 
                     invPrm);
@@ -257,7 +260,8 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
 
         DB.fun fn = define_db();
 
-        date_.Text = fn.excute_query("select max(date_)::text from bills2  where tr_type=7 and br_id= " + br_name.Value + " and id between  " + f_bill_no.Value + " and " + t_bill_no.Value);
+        DataTable last_date = fn.get_table("select max(date_)::text from bills2  where tr_type=7 and br_id= ? and id between  ? and ?", br_name.Value, f_bill_no.Value, t_bill_no.Value);
+        date_.Text = last_date == null ? null : last_date.Rows[0][0].ToString();
         date_.Value = Convert.ToDateTime(date_.Text);
         object[] Params = { br_name.Value,
                               date_.Text, f_bill_no.Value==null?-1:f_bill_no.Value, t_bill_no.Value==null?-1:t_bill_no.Value
@@ -358,13 +362,14 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
         {
             int bill_tr_id = fn1.bill_tr_id;
             int acc_id = fn1.get_bill_tr_id(4, 0, br_name.Value.ToString());
-        sql1 = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + bill_tr_id + "," + (int)mohaseb.tran_type.inv_adj + ",'" + date_.Text + "',(select sum(diff_qty*item_cost) from inv_check_v_" + br_name.Value.ToString() + " where  round(diff_qty::numeric, 7) " + cond + " and br_id = '" + br_name.Value.ToString() + "')," + br_name.Value.ToString() + "," + adj_id + " ,"+(int)mohaseb.tran_status.normal+",0,'" + acc_id + "','ترحيل فوارق الجرد:" + f_bill_no.Text.ToString() + ":" + t_bill_no.Text.ToString() +"#"+date_.Text+ "',0,0 ,'" + Session["comp_id"].ToString() + "')";
+        sql1 = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + bill_tr_id + "," + (int)mohaseb.tran_type.inv_adj + ",?,(select sum(diff_qty*item_cost) from inv_check_v_" + int.Parse(br_name.Value.ToString()) + " where  round(diff_qty::numeric, 7) " + cond + " and br_id = ?),?," + adj_id + " ,"+(int)mohaseb.tran_status.normal+",0,'" + acc_id + "',?,0,0 ,'" + Session["comp_id"].ToString() + "')";
 
         sql2 = "insert into bill_transactions(bill_id, item_id, item_type_id, qty, qty_t, cost_price, curr_id, remark,unit_id,u_val,base_unit,qty_pr,e_date) " +
         " select " + bill_tr_id + ",b.item_id ,(select c.item_type_id from items c where c.id = b.item_id) ,round(abs(b.diff_qty)::numeric,7) ,round(abs(b.diff_qty)::numeric,7),b.item_cost " +
         ",0,'',(select c.unit_id from items c where  c.id = b.item_id),(select c.u_val from items c where c.id = b.item_id),(select id from units where name=b.unit_item),round(abs(b.diff_qty)::numeric, 7),(case when e_date='' then null else date(e_date) end) e_date " +
-        " from inv_check_v_" + br_name.Value.ToString() + " b  where round(b.diff_qty::numeric,7) " + cond + " and br_id='" + br_name.Value.ToString() + "'";
-            out_cnt= fn1.ExecuteTransaction(new string[] { sql1, sql2 });
+        " from inv_check_v_" + int.Parse(br_name.Value.ToString()) + " b  where round(b.diff_qty::numeric,7) " + cond + " and br_id=?";
+            out_cnt= Math.Max(fn1.execute_params(new object[] { sql1, date_.Text, br_name.Value, br_name.Value, "ترحيل فوارق الجرد:" + f_bill_no.Text.ToString() + ":" + t_bill_no.Text.ToString() +"#"+date_.Text },
+                new object[] { sql2, br_name.Value }), 0);
         }
         return out_cnt;
     }
@@ -387,16 +392,16 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
 
                     };
 
-        string sql = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
-", invPrm);
+        object[] sql = { @"delete from bill_transactions2 
+where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", invPrm[0], invPrm[10], invPrm[6], invPrm[9] };
 
 
-        string sql0 = string.Format(@"delete from bills2 
-where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", invPrm);
+        object[] sql0 = { @"delete from bills2 
+where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
+", invPrm[0], invPrm[10], invPrm[6], invPrm[9] };
 
-        int cnt = fn.ExecuteTransaction(new string[] { sql, sql0});
+        int cnt = fn.execute_params(sql, sql0);
         if (cnt > 0)
         {
             tr_id.Text = "";
