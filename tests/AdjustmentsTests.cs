@@ -85,6 +85,18 @@ public class AdjustmentsTests
         Assert.Equal("0", Lines(a));
     }
 
+    // Lines saved with the branch box cleared: the editor's stock balance fails that request alone, the site keeps serving.
+    [Theory]
+    [InlineData("pages/add_adj.aspx?id=new", Adj)]
+    [InlineData("pages/add_inv.aspx?id=new", Inv)]
+    public async Task Lines_saved_without_a_branch_fail_that_request_only(string page, string uc)
+    {
+        var site = await Open(page);
+        await site.PostBack(uc + "ASPxGridView1", "batchupdate", new() { [uc + "br_name"] = "" });
+        Assert.Contains("callbackError", site.Html);
+        await site.Get(page);
+    }
+
     [Fact]
     public async Task The_adjustment_list_opens_a_document_in_the_editor_prints_and_exports_it()
     {
@@ -113,6 +125,24 @@ public class AdjustmentsTests
         await site.Get("pages/report_adj.aspx");
         await site.PostBack(AdjList, "toolbar|ExportToXLSX");
         Assert.StartsWith("PK", site.Html);
+    }
+
+    // A storekeeper (every right on adjustments and counts, not an administrator) deletes the admin's document from its list:
+    // the delete is refused and the document keeps its lines.
+    [Theory]
+    [InlineData("bills", 4, "pages/report_adj.aspx", AdjList)]
+    [InlineData("bills2", 7, "pages/report_inv.aspx", InvList)]
+    public async Task A_document_the_user_may_not_delete_keeps_its_lines(string table, int tr_type, string page, string list)
+    {
+        Site.Sql("insert into roles(name) select 'أمين المخزن' where not exists (select 1 from roles where name='أمين المخزن');" +
+            "insert into role_privilege select r.id, p.id from roles r, page_privilege p where r.name='أمين المخزن' and p.page_id in (7,8)" +
+            " and not exists (select 1 from role_privilege x where x.role_id=r.id);" +
+            "insert into users(name,password,comp_id,br_id,role_id) select 'store','store',1,0,id from roles where name='أمين المخزن' on conflict do nothing");
+        string remarks = Unique("مستند المدير"), id = NewDoc(table, tr_type, "2025-05-01", 1, remarks, (NewItem(Unique("تمر")), 2, 3));
+        var site = await Open(page, "store");
+        await site.PostBack(list, "toolbar|Delete", new() { [list] = Row(site, remarks) });
+        Assert.Equal("1", Site.Sql($"select count(*) from {(table == "bills" ? "bill_transactions" : "bill_transactions2")} where bill_id={id}"));
+        Assert.Contains(remarks, site.Html);
     }
 
     [Fact]
