@@ -100,10 +100,10 @@ public class ItemsTests
         Directory.Exists("/root/PDF") ? Directory.GetFiles("/root/PDF").Select(File.GetLastWriteTimeUtc).DefaultIfEmpty().Max() : default;
 
     [Fact]
-    public async Task A_price_for_a_unit_is_kept_per_base_unit_and_an_edit_leaves_one_price()
+    public async Task A_price_for_a_unit_is_kept_per_base_unit_and_an_edit_changes_that_unit_price_only()
     {
         string name = Unique("أرز"), id = NewItem(name), box = Unit("كرتون");
-        Site.Sql($"insert into unit_item(item_id,unit_id,u_val) values({id},{box},12)");
+        Site.Sql($"insert into unit_item(item_id,unit_id,u_val) values({id},{box},12); insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id) values({id},0,4,current_date,0)");
         var site = await Open("pages/item_price.aspx");
         await site.PostBack(Prices, "toolbar|New");
         await site.PostBack(Prices, "insert", new()
@@ -112,10 +112,10 @@ public class ItemsTests
         });
         Assert.Equal("3.5", Site.Sql($"select round(sls_u_price,2)::float from item_price where item_id={id} and unit_id={box}"));
 
-        string key = (await Row(site, Prices, name)).key;
+        string key = id + ";" + box;
         await site.PostBack(Prices, "startedit|" + key);
         await site.PostBack(Prices, "update|" + key, new() { [Prices + "$sls_u_price"] = "5" });
-        Assert.Equal("|5", Site.Sql($"select string_agg(coalesce(unit_id::text,'')||'|'||sls_u_price::float,',') from item_price where item_id={id}"));
+        Assert.Equal($"0|4,{box}|5", Site.Sql($"select string_agg(unit_id||'|'||sls_u_price::float,',' order by unit_id) from item_price where item_id={id}"));
     }
 
     [Fact]

@@ -277,12 +277,12 @@ public partial class userControls_item_price : mohaseb.ControlBase
         objs[2] = sql_number(e.NewValues["curr_id"]);
         objs[3] = DateTime.Parse(e.NewValues["date_"].ToString()).ToString("yyyy-MM-dd");
 
-        // The update removes every price row of the item, all units included, before inserting one
-        // row without a unit.
-        string sql = string.Format("delete from item_price where item_id={0}", objs);
-        string sql2 = string.Format("insert into item_price(item_id,sls_u_price,date_,curr_id\r\n) values({0},abs({1}),date('{3}'),{2})", objs);
+        // The update replaces the edited row's price only (its key's item and unit), so the item's other
+        // unit prices stay; the price is per base unit, as the grid shows it, so it is not divided.
+        object[] sql = { "delete from item_price where item_id=? and unit_id is not distinct from ?::int", e.Keys["item_id"], e.Keys["unit_id"] };
+        object[] sql2 = { "insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id) values(?::int,?::int,abs(?::numeric),date(?),?::int)", objs[0], e.NewValues["unit_id"], objs[1], objs[3], objs[2] };
 
-        int r = f.ExecuteTransaction(new string[] { sql, sql2 });
+        int r = f.execute_params(sql, sql2);
 
         if (r > 0)
         {
