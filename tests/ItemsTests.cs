@@ -77,6 +77,8 @@ public class ItemsTests
     {
         string name = Unique("شاي"), id = NewItem(name);
         var site = await Open("pages/items.aspx");
+        await site.PostBack(Items, "toolbar|barcode_a4", new() { [Items] = "-1" });   // no row focused: nothing to print
+        Assert.DoesNotContain("\"callbackError\":", site.Html);
         await site.PostBack(Items, "toolbar|barcode_a4", new() { [Items] = (await Row(site, Items, name)).index });
         Assert.StartsWith("%PDF", site.Html);
         Assert.Matches("^[0-9]{14}$", Site.Sql($"select barcode from items where id={id}"));

@@ -206,7 +206,7 @@ public partial class userControls_items : mohaseb.ControlBase
     void print_barcode_a4(float cnt_per_row,float cnt_all)
     {
         MemoryStream workStream = new MemoryStream();
-        string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
+        string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }));
         if (id == null || id.Length == 0)
             return;
         DB.fun db = base.define_db();
@@ -275,9 +275,9 @@ public partial class userControls_items : mohaseb.ControlBase
         pdfDoc.Close();
         writer.Close();
 
-        Response.ContentType = "pdf/application";
+        Response.ContentType = "application/pdf";
         Response.AddHeader("content-disposition", "filename=" + data + ".pdf");
-        Response.OutputStream.Write(workStream.GetBuffer(), 0, workStream.GetBuffer().Length);
+        Response.BinaryWrite(workStream.ToArray());
         Response.End();
 
     }
@@ -286,7 +286,7 @@ public partial class userControls_items : mohaseb.ControlBase
         DB.fun db = base.define_db();
         Session["barcode"] = null;
         MemoryStream workStream = new MemoryStream();
-        string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
+        string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }));
         if (id == null || id.Length == 0)
             return;
 
