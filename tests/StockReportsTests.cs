@@ -111,6 +111,15 @@ public class StockReportsTests
         Assert.Contains("pages/add_bill.aspx?t=2", site.Url);
     }
 
+    [Fact]
+    public async Task The_items_movement_button_with_no_row_stays_on_the_balances()
+    {
+        var site = await Open("pages/report_items_balance.aspx");
+        await site.PostBack(B, "toolbar|Edit");
+        Assert.DoesNotContain("\"callbackError\":", site.Html);
+        Assert.EndsWith("pages/report_items_balance.aspx", site.Url);
+    }
+
     // A report of report_other_template.aspx, with the ledger rebuilt, showing text.
     static async Task<Site> OpenReport(string query, string text)
     {

@@ -8,8 +8,8 @@
     else m.textContent = s.cpStatus == 'error' ? s.cpMsg : '';
   }
 </script>
-<p>من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnLoad="f_date__Load" />
-  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnLoad="t_date_Load" /></p>
+<p>من تاريخ <dx:ASPxDateEdit ID="f_date_" runat="server" OnInit="f_date__Load" />
+  إلى تاريخ <dx:ASPxDateEdit ID="t_date" runat="server" OnInit="t_date_Load" /></p>
 <p id="calc_msg" class="error"></p>
 <dx:ASPxCallbackPanel ID="cpCalc" runat="server" ClientInstanceName="cpCalc" OnCallback="cpCalc_Callback">
   <ClientSideEvents EndCallback="function(s,e){ calcEnd(s); }" />

@@ -49,9 +49,12 @@ public partial class userControls_items_balance_list : mohaseb.ControlBase
     private void StartCalcInBackground()
     {
         var state = Jobs.GetOrAdd(JobKey, _ => new JobState());
-        if (state.Running) return;
+        lock (state)
+        {
+            if (state.Running) return;
 
-        state.Running = true;
+            state.Running = true;
+        }
         state.Done = false;
         state.Error = null;
 
@@ -195,7 +198,9 @@ public partial class userControls_items_balance_list : mohaseb.ControlBase
 
                 break;
             case "Edit":
-                Session["item_details_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["item_details_id"] = id.ToString();
                 Session["item_details_br_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "br_id").ToString();
                 Session["item_details_name"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f1").ToString();
                 Session["item_details_br_name"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "_id").ToString();
