@@ -51,9 +51,13 @@ public partial class userControls_report_other_template : mohaseb.ControlBase
     {
         var state = Jobs.GetOrAdd(JobKey, _ => new JobState());
         // A job that is still running is not started again. Repeated "start" callbacks then just
-        // report its status.
-        if (state.Running) return;
-        state.Running = true;
+        // report its status. The check and the set are one step under the lock, so two callbacks
+        // at once start one job.
+        lock (state)
+        {
+            if (state.Running) return;
+            state.Running = true;
+        }
         // Done and Error are reset before the task starts, so a poll never sees the previous run's
         // result as this run's.
         state.Done = false;
@@ -1305,7 +1309,7 @@ public partial class userControls_report_other_template : mohaseb.ControlBase
     private DevExpress.Web.ASPxDateEdit f_date_;
 
     /// <summary>
-    /// Captures the editor when it loads, for create_grid to read.
+    /// Captures the editor at its Init (hooked in the markup), for create_grid to read in Page_Load.
     /// </summary>
     protected void f_date__Load(object sender, EventArgs e)
     {
