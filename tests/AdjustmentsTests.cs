@@ -127,15 +127,16 @@ public class AdjustmentsTests
         Assert.StartsWith("PK", site.Html);
     }
 
-    // A storekeeper (every right on adjustments and counts, not an administrator) deletes the admin's document from its list:
+    // A storekeeper (every right on adjustments, counts and offers, not an administrator) deletes the admin's document from its list:
     // the delete is refused and the document keeps its lines.
     [Theory]
     [InlineData("bills", 4, "pages/report_adj.aspx", AdjList)]
     [InlineData("bills2", 7, "pages/report_inv.aspx", InvList)]
+    [InlineData("bills2", 8, "pages/report_offer.aspx", "ctl00$MainContent$offer_list1$ASPxGridView1")]
     public async Task A_document_the_user_may_not_delete_keeps_its_lines(string table, int tr_type, string page, string list)
     {
         Site.Sql("insert into roles(name) select 'أمين المخزن' where not exists (select 1 from roles where name='أمين المخزن');" +
-            "insert into role_privilege select r.id, p.id from roles r, page_privilege p where r.name='أمين المخزن' and p.page_id in (7,8)" +
+            "insert into role_privilege select r.id, p.id from roles r, page_privilege p where r.name='أمين المخزن' and p.page_id in (7,8,13)" +
             " and not exists (select 1 from role_privilege x where x.role_id=r.id);" +
             "insert into users(name,password,comp_id,br_id,role_id) select 'store','store',1,0,id from roles where name='أمين المخزن' on conflict do nothing");
         string remarks = Unique("مستند المدير"), id = NewDoc(table, tr_type, "2025-05-01", 1, remarks, (NewItem(Unique("تمر")), 2, 3));

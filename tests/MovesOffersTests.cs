@@ -179,16 +179,21 @@ public class MovesOffersTests
         Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills where id={id})||'|'||(select count(*) from bill_transactions where bill_id={id})"));
     }
 
-    [Fact]
-    public async Task Edit_and_print_on_an_empty_transfer_list_do_nothing()
+    // The lists of a company with no documents yet.
+    [Theory]
+    [InlineData("pages/report_move.aspx", MoveList)]
+    [InlineData("pages/report_offer.aspx", OfferList)]
+    [InlineData("pages/report_adj.aspx", "ctl00$MainContent$adj_list1$ASPxGridView1")]
+    [InlineData("pages/report_docs.aspx", "ctl00$MainContent$docs_list1$ASPxGridView1")]
+    public async Task Edit_and_print_on_an_empty_list_do_nothing(string page, string list)
     {
         var site = new Site();
         await site.SignIn("moves14", "moves14");
         foreach (string item in new[] { "Edit", "Print" })
         {
-            await site.Get("pages/report_move.aspx");
-            await site.PostBack(MoveList, "toolbar|" + item);
-            Assert.EndsWith("/pages/report_move.aspx", site.Url);
+            await site.Get(page);
+            await site.PostBack(list, "toolbar|" + item);
+            Assert.EndsWith("/" + page, site.Url);
             Assert.DoesNotContain("\"callbackError\"", site.Html);
         }
     }
@@ -260,19 +265,5 @@ public class MovesOffersTests
         site = await Open("pages/report_offer.aspx");
         await site.PostBack(OfferList, "delete|" + id);
         Assert.Equal("0|0", Site.Sql($"select (select count(*) from bills2 where id={id})||'|'||(select count(*) from bill_transactions2 where bill_id={id})"));
-    }
-
-    [Fact]
-    public async Task Edit_and_print_on_an_empty_offer_list_do_nothing()
-    {
-        var site = new Site();
-        await site.SignIn("moves14", "moves14");
-        foreach (string item in new[] { "Edit", "Print" })
-        {
-            await site.Get("pages/report_offer.aspx");
-            await site.PostBack(OfferList, "toolbar|" + item);
-            Assert.EndsWith("/pages/report_offer.aspx", site.Url);
-            Assert.DoesNotContain("\"callbackError\"", site.Html);
-        }
     }
 }

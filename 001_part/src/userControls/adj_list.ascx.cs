@@ -67,13 +67,17 @@ public partial class userControls_adj_list : mohaseb.ControlBase
                 break;
             case "Edit":
 
-                Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["adj_tr_id"] = id.ToString();
                 Session["tr_type"] = 4;
                 Response.Redirect("add_adj.aspx");
                 break;
             case "Print":
 
-                Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["adj_tr_id"] = id.ToString();
 
 
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
@@ -89,7 +93,9 @@ public partial class userControls_adj_list : mohaseb.ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["adj_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+            if (id == null) return;
+            Session["adj_tr_id"] = id.ToString();
             Session["tr_type"] = 4;
             ASPxWebControl.RedirectOnCallback("add_adj.aspx");
         }

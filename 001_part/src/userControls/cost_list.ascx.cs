@@ -103,7 +103,9 @@ public partial class userControls_cost_list : mohaseb.ControlBase
                 }
             case "Edit":
                 {
-                     Session["cost_details_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                     object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                     if (id == null) return;
+                     Session["cost_details_id"] = id.ToString();
                      Session["cost_details_name"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "name").ToString();
                     Response.Redirect("report_cost_details.aspx");
 

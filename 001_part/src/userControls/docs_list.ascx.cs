@@ -66,13 +66,17 @@ public partial class userControls_docs_list : mohaseb.ControlBase
                 break;
             case "Edit":
 
-                Session["doc_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+                object p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+                if (p_id == null) return;
+                Session["doc_tr_id"] = p_id.ToString();
                 Session["tr_type"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "tr_type")).ToString();
 
                 Response.Redirect("add_doc.aspx?t=" + Session["tr_type"].ToString());
                 break;
             case "Print":
-                Session["doc_p_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+                p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+                if (p_id == null) return;
+                Session["doc_p_tr_id"] = p_id.ToString();
         
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_doc.aspx";
@@ -85,7 +89,9 @@ public partial class userControls_docs_list : mohaseb.ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["doc_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id")).ToString();
+            object p_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id");
+            if (p_id == null) return;
+            Session["doc_tr_id"] = p_id.ToString();
             Session["tr_type"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "tr_type")).ToString();
             ASPxWebControl.RedirectOnCallback("add_doc.aspx?t=" + Session["tr_type"].ToString());
         }

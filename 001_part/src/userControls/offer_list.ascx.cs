@@ -94,16 +94,16 @@ public partial class userControls_offer_list : mohaseb.ControlBase
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
         DB.fun fun = define_db();
-        string delete_query = string.Format(@"delete from bill_transactions2 
-where bill_id={0}
-", Convert.ToInt64(e.Keys["id"]));
+        object[] delete_query = { @"delete from bill_transactions2 
+where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
+", Convert.ToInt64(e.Keys["id"]), Session["comp_id"], "8", Session["user_id"] };
         string delete_query2 = string.Format(@"delete from bills2 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 ", Convert.ToInt64(e.Keys["id"]), 0, 0, 0, "", "", "8", "", 0, Session["user_id"], Session["comp_id"], "");
 
 
-        int result = fun.ExecuteTransaction(new string[2] { delete_query, delete_query2 });
-        if (result > 0)
+        int result = fun.execute_params(delete_query, new object[] { delete_query2 });
+        if (result >= 0)
             e.Cancel = true;
 
     }
