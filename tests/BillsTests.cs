@@ -183,6 +183,41 @@ public class BillsTests
         Assert.StartsWith("%PDF", site.Html);
     }
 
+    // A user (not of the manager's role) whose role has the rights 1 to `rights` on sales, signed in.
+    static async Task<Site> SignIn(string user, int rights)
+    {
+        Site.Sql($"insert into roles(name) select '{user}' where not exists (select 1 from roles where name='{user}');" +
+            $"insert into role_privilege select r.id, p.id from roles r, page_privilege p where r.name='{user}' and p.page_id=15 and p.priv_id<={rights}" +
+            " and not exists (select 1 from role_privilege x where x.role_id=r.id);" +
+            $"insert into users(name,password,comp_id,br_id,role_id) select '{user}','{user}',1,0,(select id from roles where name='{user}') where not exists (select 1 from users where name='{user}')");
+        var site = new Site();
+        await site.SignIn(user, user);
+        return site;
+    }
+
+    static string Kept(string id) => Site.Sql($"select (select count(*) from bills where id={id})||'|'||(select count(*) from bill_transactions where bill_id={id})");
+
+    [Fact]
+    public async Task A_user_without_the_delete_right_deletes_no_bill_from_the_list()
+    {
+        var site = await SignIn("bills_viewer", 3);
+        string id = NewBill(1, NewItem(Unique("لوز")), NewItem(Unique("جوز")), Unique("بيع"));
+        Site.Sql($"update bills set r_user_id=(select id from users where name='bills_viewer') where id={id}");
+        await site.Get("pages/report_bills.aspx?t=1");
+        await site.PostBack(List, "toolbar|Delete", new() { [List] = await Row(site, id) });
+        Assert.Equal("1|2", Kept(id));
+    }
+
+    [Fact]
+    public async Task A_bill_of_another_user_that_the_list_does_not_delete_keeps_its_lines()
+    {
+        var site = await SignIn("bills_clerk", 4);
+        string id = NewBill(1, NewItem(Unique("فستق")), NewItem(Unique("كاجو")), Unique("بيع"));
+        await site.Get("pages/report_bills.aspx?t=1");
+        await site.PostBack(List, "toolbar|Delete", new() { [List] = await Row(site, id) });
+        Assert.Equal("1|2", Kept(id));
+    }
+
     [Fact]
     public async Task Printing_a_bill_gives_the_A4_pdf_the_receipt_or_the_thermal_json_as_set()
     {
@@ -229,8 +264,9 @@ public class BillsTests
         try
         {
             var site = await Open("pages/report_bills.aspx?t=1");
+            string index = await Row(site, id);
             Assert.Contains($"download_.aspx?name={file}", WebUtility.HtmlDecode(site.Html));
-            await site.PostBack(List, "toolbar|Print", new() { [List] = await Row(site, id) });
+            await site.PostBack(List, "toolbar|Print", new() { [List] = index });
             Assert.True(File.Exists(Path.Combine(folder, $"{id}_1_bill.png")), "no QR image");
             await site.Get($"pages/download_.aspx?name={file}&fid={file}&&id={id}");
             Assert.Equal("<Invoice>" + id + "</Invoice>", site.Html);

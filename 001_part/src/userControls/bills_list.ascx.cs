@@ -151,6 +151,7 @@ public partial class userControls_bills_list : mohaseb.ControlBase
                     Session["qr_code"] = MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_bill.png");
                     System.Drawing.Bitmap resizedBitmap = new System.Drawing.Bitmap(qrCodeImage, new System.Drawing.Size(qrCodeImage.Width / 2, qrCodeImage.Height / 2));
                     resizedBitmap.Save(Session["qr_code"].ToString());
+                    resizedBitmap.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
 
                 }
                 else
@@ -336,14 +337,20 @@ public partial class userControls_bills_list : mohaseb.ControlBase
 
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
+        if (!pageDelete)
+        {
+            e.Cancel = true;
+            redirect_login();
+            return;
+        }
         DB.fun db = define_db();
         int tr_type;
         int.TryParse(Request.QueryString["t"], out tr_type);
-        string q1 = "delete from bill_transactions \r\nwhere bill_id=" + e.Keys["id"] + "\r\n";
+        string q1 = "delete from bill_transactions \r\nwhere bill_id in (select id from bills where id=? and comp_id=? and tr_type=? and check_user(r_user_id,?))\r\n";
         string q2 = "delete from bills \r\nwhere id=" + e.Keys["id"] + " and comp_id='" + Session["comp_id"] + "'  and tr_type=" + tr_type + " and check_user(r_user_id," + Session["user_id"] + ")\r\n";
 
-        int res = db.ExecuteTransaction(q1, q2);
-        if (res > 0)
+        int res = db.execute_params(new object[] { q1, e.Keys["id"], Session["comp_id"], tr_type, Session["user_id"] }, new object[] { q2 });
+        if (res >= 0)
             e.Cancel = true;
     }
     protected void ASPxGridView1_CustomColumnDisplayText(object sender, ASPxGridViewColumnDisplayTextEventArgs e)
