@@ -93,12 +93,33 @@ public class BillsTests
     }
 
     [Fact]
+    public async Task A_line_is_edited_while_the_remarks_hold_a_brace()
+    {
+        string a = NewItem(Unique("خل"));
+        var site = await Open("pages/add_bill.aspx?t=2");
+        await site.PostBack(Lines, "batchupdate", Line(a, "حبة", "2", "5"));
+        string key = Site.Sql($"select no_ from items_temp where item_id={a}");
+        await site.PostBack(Lines, "batchupdate", new() { [Lines + $"$batch${key}$qty"] = "3", [Editor + "remarks"] = "خصم {10%}" });
+        Assert.Equal("3", Site.Sql($"select qty::int from items_temp where item_id={a}"));
+    }
+
+    [Fact]
+    public async Task A_line_added_with_the_branch_cleared_fails_that_request_and_the_site_stays_up()
+    {
+        var site = await Open("pages/add_bill.aspx?t=2");
+        var fields = Line(NewItem(Unique("بن")), "حبة", "1", "5");
+        fields[Editor + "br_name"] = "";
+        await site.PostBack(Lines, "batchupdate", fields);
+        await site.Get("pages/add_bill.aspx?t=2");
+        Assert.Contains("فاتورة شراء", site.Html);
+    }
+
+    [Fact]
     public async Task A_sale_line_past_the_stock_below_the_cost_or_without_an_item_is_refused_with_its_message()
     {
         string a = NewItem(Unique("شاي"), "24");
         var site = await Open("pages/add_bill.aspx?t=1");
         Assert.Contains("فاتورة بيع", site.Html);
-        await Task.Delay(1000); // the page reads the stock in the background
         await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "3", "100"));
         Assert.Contains("الكمية المتاحة : 2", site.Html);
         await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "1", "10"));
@@ -109,6 +130,15 @@ public class BillsTests
         // within the stock and above the cost the line is taken
         await site.PostBack(Lines, "batchupdate", Line(a, "علبة12", "2", "40"));
         Assert.Equal("1", Site.Sql($"select count(*) from items_temp where item_id={a} and qty=2"));
+    }
+
+    [Fact]
+    public async Task A_sale_line_naming_no_known_item_is_refused_as_not_found()
+    {
+        string name = Unique("صنف مجهول");
+        var site = await Open("pages/add_bill.aspx?t=1");
+        await site.PostBack(Lines, "batchupdate", Line(name, "حبة", "1", "10"));
+        Assert.Contains(name + ":Not found", site.Html);
     }
 
     static bool Shown(Site site, string popup) => Regex.IsMatch(site.Html, "id=\"ctl00_MainContent_bill_edit1_" + popup + "\" class=\"dxpc\"(?! style=\"display:none)");
@@ -154,6 +184,27 @@ public class BillsTests
         NewBill(2, a, NewItem(Unique("هيل")), Unique("شراء"));
         await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
         Assert.Contains("\"cpPrice\":30", site.Html);
+    }
+
+    [Fact]
+    public async Task A_return_keeps_its_source_bill_when_a_unit_is_picked()
+    {
+        string a = NewItem(Unique("أرز"), "24"), id = NewBill(1, a, NewItem(Unique("ذرة"), "24"), Unique("بيع"));
+        var site = await Open("pages/report_bills.aspx?t=1");
+        await site.PostBack(List, "toolbar|Edit", new() { [List] = await Row(site, id) });
+        var back = new Dictionary<string, string> { [Editor + "chk_is_back"] = "1" };
+        await site.PostBack(Editor + "ASPxCallbackPanel1", "6", back);
+        var fields = Line(a, "علبة12", "", "");
+        fields[Editor + "hf"] = $"{{\"cpVal\":\"-1|{a}|علبة12\"}}";
+        fields[Editor + "h_item_id"] = "{\"cbVal\":\"-1\"}";
+        fields[Editor + "chk_is_back"] = "1";
+        await site.PostBack(Editor + "cmb_unit", "filter|علبة12", fields);
+        // the return's stock check leaves out its source sale (2 boxes), also when the stock is read again after the unit's pick
+        var line = Line(a, "علبة12", "2", "30");
+        line[Editor + "chk_is_back"] = "1";
+        await site.PostBack(Lines, "batchupdate", line);
+        await site.PostBack(Lines, "batchupdate", line);
+        Assert.DoesNotContain("الكمية المتاحة", site.Html);
     }
 
     [Fact]

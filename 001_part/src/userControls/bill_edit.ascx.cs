@@ -274,9 +274,13 @@ public partial class userControls_bill_edit : mohaseb.ControlBase
 
     private void get_params_thread()
     {
-        ThreadStart job = new ThreadStart(get_params);
+        Exception error = null;
+        ThreadStart job = new ThreadStart(() => { try { get_params(); } catch (Exception ex) { error = ex; } });
         Thread thread = new Thread(job);
         thread.Start();
+        thread.Join(); // the thread writes Session, which is gone once the request has ended
+        if (error != null)
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
     }
 
     private void get_params()
@@ -364,10 +368,13 @@ public partial class userControls_bill_edit : mohaseb.ControlBase
 
     private void item_qty_thread()
     {
-        ThreadStart job = new ThreadStart(update_item_qty);
+        Exception error = null;
+        ThreadStart job = new ThreadStart(() => { try { update_item_qty(); } catch (Exception ex) { error = ex; } });
         Thread thread = new Thread(job);
         thread.Start();
-
+        thread.Join(); // the thread reads Session and the controls, which are gone once the request has ended
+        if (error != null)
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
     }
 
     private void update_item_qty()
@@ -448,7 +455,7 @@ public partial class userControls_bill_edit : mohaseb.ControlBase
 
     private string update_p_remarks()
     {
-        return string.Format(@"update tr_p_temps set remarks='" + sql_escape(remarks.Text) + "' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='" + sql_escape(tr_id.Text) + "' ", user_id, Session["session_id"]);
+        return string.Format(@"update tr_p_temps set remarks='{2}' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='{3}' ", user_id, Session["session_id"], sql_escape(remarks.Text), sql_escape(tr_id.Text));
     }
 
     private void get_temp_TRS(string session_id, string comp_id_, string user_id_, string tr_id_)
@@ -1060,11 +1067,11 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 if (edit_xml.get_config(file_lines,"export_xml") == "0")
                     return;
                 string inv_no = get_sys_conf("20");
-                DataTable dt = b.get_bill_info_qr(comp_id, Session["p_tr_id"].ToString(), Session["tr_type"].ToString());
+                DataTable dt = b.get_bill_info_qr(comp_id, ArgObject[21].ToString(), Session["tr_type"].ToString());
                 if (Convert.ToDouble(dt.Rows[0]["tax_amount"].ToString()) == 0) //not taxable
                     return;
 
-                invoice_item[] items_ = b.get_bill_info_items(comp_id, Session["p_tr_id"].ToString(), Session["tr_type"].ToString());
+                invoice_item[] items_ = b.get_bill_info_items(comp_id, ArgObject[21].ToString(), Session["tr_type"].ToString());
 
                 edit_xml.Create_ubl_simple(dt , inv_no, dt.Rows[0]["comp_name"].ToString(),
                     dt.Rows[0]["tax_no"].ToString()
@@ -1124,11 +1131,10 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         ArgObject[10] = comp_id;
 
 
-        string sql = string.Format(
+        string sql =
 @"delete from bill_transactions 
-where bill_id={0}
-"
-     , ArgObject);
+where bill_id in (select id from bills where id=? and comp_id=? and tr_type=? and check_user(r_user_id,?))
+";
 
         string sql2 = string.Format(
    @"delete from bills 
@@ -1136,9 +1142,9 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
 "
         , ArgObject);
 
-        int x = b.ExecuteTransaction(new String[] { sql, sql2 });
+        int x = b.execute_params(new object[] { sql, ArgObject[0], comp_id, ArgObject[6], user_id }, new object[] { sql2 });
 
-        if (x > 0)
+        if (x >= 0)
         {
             tr_id.Text = "";
             reset_fields(true);
@@ -1184,9 +1190,10 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             QRCode qrCode = new QRCode(qrCodeData);
             Bitmap qrCodeImage = qrCode.GetGraphic(20);
             qrCodeImage.Save(this.MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_bill.png"));
-            Session["qr_code"] = this.MapPath("~/UploadFiles/" + tr_id.Text + "_" + Session["tr_type"] + "_bill.png");
+            Session["qr_code"] = this.MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_bill.png");
             Bitmap bmp = new Bitmap(qrCodeImage, new System.Drawing.Size(qrCodeImage.Width / 2, qrCodeImage.Height / 2));
             bmp.Save(Session["qr_code"].ToString());
+            bmp.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
         }
         else
             Session["qr_code"] = null;
@@ -1545,7 +1552,8 @@ values({0},'{1}','{2}',{3}) "
             if (param[0] == "-1" && param.Length > 2)
             {
                 DB.fun b = define_db();
-                Session["b_tr_id"] = "0";
+                if (!chk_is_back.Checked)
+                    Session["b_tr_id"] = "0";
                 double price = b.get_item_price(param[1], curr.Value.ToString(), int.Parse(Session["tr_type"].ToString()), chk_is_back.Checked, Session["b_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), param[2]);
                 double qty = 10;
 
@@ -1632,7 +1640,7 @@ values({0},'{1}','{2}',{3}) "
             ASPxGridView1.JSProperties["cpHasErrors"] = true;
             ASPxGridView1.JSProperties["cpAddAccount"] = true;
             ASPxGridView1.JSProperties["cpCusName"] = e.NewValues["item_id"].ToString();
-
+            return;
         }
 
         if (Session["tr_type"] != null && Session["tr_type"].ToString() == "1" && !chk_is_back.Checked)
