@@ -185,6 +185,7 @@ public class MovesOffersTests
     [InlineData("pages/report_offer.aspx", OfferList)]
     [InlineData("pages/report_adj.aspx", "ctl00$MainContent$adj_list1$ASPxGridView1")]
     [InlineData("pages/report_docs.aspx", "ctl00$MainContent$docs_list1$ASPxGridView1")]
+    [InlineData("pages/report_bills.aspx?t=1", "ctl00$MainContent$bills_list1$ASPxGridView1")]
     public async Task Edit_and_print_on_an_empty_list_do_nothing(string page, string list)
     {
         var site = new Site();

@@ -126,7 +126,9 @@ public partial class userControls_bills_list : mohaseb.ControlBase
                 break;
 
             case "Edit":
-                Session["bill_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["bill_tr_id"] = id.ToString();
                 Session["tr_type"] = Request.QueryString["t"].ToString();
 
                 Response.Redirect("add_bill.aspx?t=" + Request.QueryString["t"].ToString());
@@ -135,7 +137,9 @@ public partial class userControls_bills_list : mohaseb.ControlBase
 
             case "Print":
 
-                Session["p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+                id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+                if (id == null) return;
+                Session["p_tr_id"] = id.ToString();
                 Session["tr_type"] = Request.QueryString["t"].ToString();
 
                 if (get_sys_conf("18") == "1")
@@ -326,7 +330,9 @@ public partial class userControls_bills_list : mohaseb.ControlBase
     {
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
-            Session["bill_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
+            if (id == null) return;
+            Session["bill_tr_id"] = id.ToString();
 
             Session["tr_type"] = Request.QueryString["t"].ToString();
 
