@@ -84,6 +84,12 @@ public class AccountsTests
         Assert.Contains("value=\"" + q + "12\"", site.Html);
         await site.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name)));
         Assert.Equal(q + "12", Site.Sql($"select id from account_tree where name='{name}'"));
+
+        // Accounts added at once under one parent, from several signed-in users, each get a number of their own.
+        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Open("pages/add_account_tree.aspx")));
+        foreach (var user in users) await user.PostBack(grid, "toolbar|New");
+        await Task.WhenAll(users.Select((user, i) => user.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
+        Assert.Equal("8", Site.Sql($"select count(*) from account_tree where parent_id={q}2"));
     }
 
     [Fact]
@@ -179,6 +185,12 @@ public class AccountsTests
         await site.PostBack(grid, "addnew");
         await site.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name)));
         Assert.Equal(q + "12", Site.Sql($"select id from cc_account_tree where name='{name}' and comp_id=1"));
+
+        // Groups added at once under one parent, from several signed-in users, each get a number of their own.
+        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Open("pages/account_tree2_cc.aspx")));
+        foreach (var user in users) await user.PostBack(grid, "addnew");
+        await Task.WhenAll(users.Select((user, i) => user.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
+        Assert.Equal("8", Site.Sql($"select count(*) from cc_account_tree where parent_id={q}2 and comp_id=1"));
     }
 
     [Fact]

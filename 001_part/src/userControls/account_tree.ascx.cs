@@ -90,7 +90,8 @@ id as acc_id, name as acc_name, parent_id::text,
             int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
             string sql = "insert into account_tree(id,name,parent_id,p) values(" + new_account_id(parent_id) + "::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1)";
 
-            db.excute_query_update_del(sql);
+            // counted under a lock, so that accounts added at once take numbers of their own
+            db.ExecuteTransaction("select pg_advisory_xact_lock(hashtext('account_tree'))", sql);
 
             ASPxGridView1.DataBind();
             ASPxGridView1.CancelEdit();

@@ -115,7 +115,8 @@ select a.id::text,  a.id::text order_id
                 DB.fun fu = define_db();
                 int acc_p_id = int.Parse(e.NewValues["parent_id"].ToString());
                 // the group's number: the parent's followed by its children's count + 1, or by the first larger count that no
-                // group of the company has as its number yet (past nine children it can be another parent's child's number)
+                // group of the company has as its number yet (past nine children it can be another parent's child's number),
+                // counted under a lock so that groups added at once take numbers of their own
                 String q1 = @"insert into cc_account_tree(id,name,parent_id,p,comp_id) values((select min(('"
                     +acc_p_id + @"'||k)::bigint) from (select count(*) c from cc_account_tree where comp_id=" +
                     selected_comp_id() + " and parent_id=" + acc_p_id + ") s, generate_series(s.c+1, s.c+1+(select count(*) from cc_account_tree where comp_id="
@@ -123,7 +124,7 @@ select a.id::text,  a.id::text order_id
                     + "))::integer,'" + Convert.ToString(e.NewValues["acc_name"]).Replace("'", "''") + "',"
                      +acc_p_id + ",1,'" + selected_comp_id() + "')";
 
-                fu.excute_query_update_del(q1);
+                fu.ExecuteTransaction("select pg_advisory_xact_lock(hashtext('cc_account_tree'))", q1);
                 Session["cc_parent_id"] = e.NewValues["parent_id"];
                 refresh_gv_datasource();
 

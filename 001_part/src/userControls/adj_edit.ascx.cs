@@ -554,7 +554,8 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         DB.fun db = define_db();
          if (!db.check_lisence()) { DevExpress.Web.ASPxWebControl.RedirectOnCallback("/pages/contact_us.aspx"); return; }
 
-        if (ASPxGridView1.VisibleRowCount == 0) return;
+        // a new document's number box holds the next document number, not a saved one: only an opened document (opt 2) is deleted
+        if (ASPxGridView1.VisibleRowCount == 0 || hf_opt.Get("cbVal").ToString() != "2") return;
 
         if (!pageDelete)
         {

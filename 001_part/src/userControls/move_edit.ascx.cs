@@ -613,7 +613,8 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         }
 
 
-        if (ASPxGridView1.VisibleRowCount == 0)
+        // a new document's number box holds the next document number, not a saved one: only an opened document (opt 2) is deleted
+        if (ASPxGridView1.VisibleRowCount == 0 || hf_opt.Get("cbVal").ToString() != "2")
             return;
         if (!pageDelete)
         {
