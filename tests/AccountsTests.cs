@@ -85,10 +85,18 @@ public class AccountsTests
         await site.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name)));
         Assert.Equal(q + "12", Site.Sql($"select id from account_tree where name='{name}'"));
 
-        // Accounts added at once under one parent, from several signed-in users, each get a number of their own.
-        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Open("pages/add_account_tree.aspx")));
-        foreach (var user in users) await user.PostBack(grid, "toolbar|New");
-        await Task.WhenAll(users.Select((user, i) => user.PostBack(grid, "insert", Form(grid, ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
+        // The accounts tree numbers a main account the same way: under q1, q1 then 2 is taken now.
+        var tree = await Open("pages/account_tree2.aspx");
+        string treeGrid = Tree + "ASPxGridView1";
+        await tree.PostBack(treeGrid, "addnew");
+        await tree.PostBack(treeGrid, "insert", Form(treeGrid, ("acc_type", "0"), ("parent_id", q + "1"), ("acc_name", name + " ٣")));
+        Assert.Equal(q + "13", Site.Sql($"select id from account_tree where name='{name} ٣'"));
+
+        // Accounts added at once under one parent, from several signed-in users on both screens, each get a number of their own.
+        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(i => Open(i % 2 == 0 ? "pages/add_account_tree.aspx" : "pages/account_tree2.aspx")));
+        for (int i = 0; i < 8; i++) await users[i].PostBack(i % 2 == 0 ? grid : treeGrid, i % 2 == 0 ? "toolbar|New" : "addnew");
+        await Task.WhenAll(users.Select((user, i) => user.PostBack(i % 2 == 0 ? grid : treeGrid, "insert",
+            Form(i % 2 == 0 ? grid : treeGrid, ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
         Assert.Equal("8", Site.Sql($"select count(*) from account_tree where parent_id={q}2"));
     }
 

@@ -54,7 +54,7 @@ public partial class userControls_account_tree : mohaseb.ControlBase
 
     // A new main account's number: the parent's number followed by its children's count + 1, or by the first larger
     // count that no account has as its number yet (past nine children it can be another parent's child's number).
-    private static string new_account_id(int parent_id)
+    internal static string new_account_id(int parent_id)
     {
         return "(select min(('" + parent_id + "'||k)::bigint) from (select count(*) c from account_tree where parent_id=" + parent_id + ") s,"
             + " generate_series(s.c+1, s.c+1+(select count(*) from account_tree)) k where ('" + parent_id + "'||k)::bigint not in (select id from account_tree))";

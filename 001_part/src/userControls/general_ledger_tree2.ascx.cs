@@ -131,9 +131,10 @@ select a.id::text,  a.id::text order_id
             DB.fun db1 = define_db();
             int parentid = int.Parse(e.NewValues["parent_id"].ToString());
 
-            string sqlStrInsert1 = @"insert into account_tree(id,name,parent_id,p) values(('" + parentid + @"'||(select count(*)+1 from account_tree where parent_id=" + parentid + @"))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parentid + ",1)";
+            // numbered as the chart of accounts numbers a main account, under the same lock
+            string sqlStrInsert1 = @"insert into account_tree(id,name,parent_id,p) values(" + userControls_account_tree.new_account_id(parentid) + @"::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parentid + ",1)";
 
-            db1.excute_query_update_del(sqlStrInsert1);
+            db1.ExecuteTransaction("select pg_advisory_xact_lock(hashtext('account_tree'))", sqlStrInsert1);
 
 
             Session["parent_id"] = e.NewValues["parent_id"];
