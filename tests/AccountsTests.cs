@@ -93,10 +93,10 @@ public class AccountsTests
         Assert.Equal(q + "13", Site.Sql($"select id from account_tree where name='{name} ٣'"));
 
         // Accounts added at once under one parent, from several signed-in users on both screens, each get a number of their own.
-        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(i => Open(i % 2 == 0 ? "pages/add_account_tree.aspx" : "pages/account_tree2.aspx")));
-        for (int i = 0; i < 8; i++) await users[i].PostBack(i % 2 == 0 ? grid : treeGrid, i % 2 == 0 ? "toolbar|New" : "addnew");
-        await Task.WhenAll(users.Select((user, i) => user.PostBack(i % 2 == 0 ? grid : treeGrid, "insert",
-            Form(i % 2 == 0 ? grid : treeGrid, ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
+        string[] pages = { "pages/add_account_tree.aspx", "pages/account_tree2.aspx" }, grids = { grid, treeGrid }, news = { "toolbar|New", "addnew" };
+        var users = await Task.WhenAll(Enumerable.Range(0, 8).Select(i => Open(pages[i % 2])));
+        for (int i = 0; i < 8; i++) await users[i].PostBack(grids[i % 2], news[i % 2]);
+        await Task.WhenAll(users.Select((user, i) => user.PostBack(grids[i % 2], "insert", Form(grids[i % 2], ("acc_type", "0"), ("parent_id", q + "2"), ("acc_name", name + " " + i)))));
         Assert.Equal("8", Site.Sql($"select count(*) from account_tree where parent_id={q}2"));
     }
 
