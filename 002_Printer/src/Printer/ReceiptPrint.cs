@@ -71,8 +71,7 @@ namespace Printer
             using (var ms = new MemoryStream(byteArrayIn))
             using (var image = new Bitmap(ms))
             {
-                var returnImage = new Bitmap(image);
-                return returnImage;
+                return new Bitmap(image);
             }
         }
         private void Print_BILL(Graphics g)
