@@ -9,7 +9,7 @@ public partial class pages_add_inv : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(8); // the stock counts' page, as report_inv
+            VerifyPermission((int)mohaseb.usersPermission.invoice); // the stock counts' page, as report_inv
             if (!pageView)
                 Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
         }

@@ -9,7 +9,7 @@ public partial class pages_add_inv_check : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(8);
+            VerifyPermission((int)mohaseb.mohaseb_permissions.uc_inv_check_edit_p);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
         }
     }

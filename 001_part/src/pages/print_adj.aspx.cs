@@ -9,7 +9,7 @@ public partial class pages_print_adj : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(7); // the adjustments' page, as report_adj
+            VerifyPermission((int)mohaseb.permissions.Page_Adj); // the adjustments' page, as report_adj
             if (!pageView)
                 Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
         }

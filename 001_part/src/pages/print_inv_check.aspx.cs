@@ -9,7 +9,7 @@ public partial class pages_print_inv_check : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(8); // the stock counts' page, as add_inv_check
+            VerifyPermission((int)mohaseb.mohaseb_permissions.uc_inv_check_edit_p); // the stock counts' page, as add_inv_check
             if (!pageView)
                 Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
         }

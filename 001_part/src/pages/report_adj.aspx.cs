@@ -10,7 +10,7 @@ public partial class pages_report_adj : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(7); // criteria of the page is  pages/report_adj
+            VerifyPermission((int)mohaseb.permissions.Page_Adj); // criteria of the page is  pages/report_adj
             if (!pageView)
                 Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
         }

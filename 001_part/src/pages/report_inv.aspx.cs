@@ -11,7 +11,7 @@ public partial class pages_report_inv : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(8); // criteria of the page is pages/report_inv
+            VerifyPermission((int)mohaseb.usersPermission.invoice); // criteria of the page is pages/report_inv
 
             if (!pageView)
                 Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));

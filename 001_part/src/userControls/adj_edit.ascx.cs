@@ -52,7 +52,7 @@ public partial class userControls_adj_edit : mohaseb.ControlBase
             if (Request.QueryString["id"] != null)
             {
                 Session["adj_tr_id"] = "";
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
             }
             if (Session["adj_tr_id"] != null && Session["adj_tr_id"].ToString().Length > 0)
             {
@@ -69,7 +69,7 @@ public partial class userControls_adj_edit : mohaseb.ControlBase
             }
             else
             {
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
                 reset_table();
                 ASPxFormLayout1.DataBind();
                 reset_fields(true);
@@ -228,9 +228,9 @@ where bill_id={0}  ", sql_int(tr_id_) ?? "null", comp_id_, session_id,user_id_);
             else
             {
                 ASPxRadioButtonList2.Value = 1;
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
             }
-        if (isNew) set_doc_no((bool)isNew);
+        if (isNew) set_doc_no(isNew);
     }
     private void set_doc_no(bool force_update)
     {
@@ -433,7 +433,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", my_info);
         }
         else
         {
-            Session["tr_type"] = 4;
+            Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
             ASPxFormLayout1.FindItemOrGroupByName("form_title").Caption = "فاتورة شراء";
 
             ASPxFormLayout1.FindItemOrGroupByName("l_cus_name").Caption = "المورد";
@@ -678,7 +678,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             else if (e.Parameter.ToString().Equals("5"))
             {
                 Session["adj_tr_id"] = tr_id.Text;
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
                 ASPxCallbackPanel1.JSProperties["cp_redirect"] = true;
                 ASPxCallbackPanel1.JSProperties["cp_redirect_url"] = "print_adj.aspx";
             }

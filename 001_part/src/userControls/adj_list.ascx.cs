@@ -13,7 +13,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
     protected void Page_Load(object sender, EventArgs e)
     {
         reset_sessions_info();
-        VerifyPermission(7);
+        VerifyPermission((int)mohaseb.permissions.Page_Adj);
 
 
         if (!IsPostBack)
@@ -22,7 +22,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
             reset_sessions_info();
 
 
-            VerifyPermission(7);
+            VerifyPermission((int)mohaseb.permissions.Page_Adj);
 
             (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
 
@@ -31,7 +31,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
             (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = pageDelete;
 
 
-            Session["tr_type"] = 4;
+            Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
             
             ASPxGridView1.DataBind();
         }
@@ -61,7 +61,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
             case "New":
 
                 Session["adj_tr_id"] = "";
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
                 Response.Redirect("add_adj.aspx");
 
                 break;
@@ -70,7 +70,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
                 object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
                 if (id == null) return;
                 Session["adj_tr_id"] = id.ToString();
-                Session["tr_type"] = 4;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
                 Response.Redirect("add_adj.aspx");
                 break;
             case "Print":
@@ -96,7 +96,7 @@ public partial class userControls_adj_list : mohaseb.ControlBase
             object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id");
             if (id == null) return;
             Session["adj_tr_id"] = id.ToString();
-            Session["tr_type"] = 4;
+            Session["tr_type"] = (int)mohaseb.tran_type.inv_adj;
             ASPxWebControl.RedirectOnCallback("add_adj.aspx");
         }
 
@@ -111,10 +111,10 @@ public partial class userControls_adj_list : mohaseb.ControlBase
         object[][] quries = new object[][] {
             new object[] { @"delete from bill_transactions 
 where bill_id in (select id from bills where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
-", e.Keys["id"], Session["comp_id"], 4, Session["user_id"] },
+", e.Keys["id"], Session["comp_id"], (int)mohaseb.tran_type.inv_adj, Session["user_id"] },
             new object[] { string.Format(@"delete from bills 
 where id={0} and comp_id='{1}'  and tr_type={2} and check_user(r_user_id,{3})
-", e.Keys["id"], Session["comp_id"], 4, Session["user_id"]) }
+", e.Keys["id"], Session["comp_id"], (int)mohaseb.tran_type.inv_adj, Session["user_id"]) }
         };
         int res = db.execute_params(quries);
 

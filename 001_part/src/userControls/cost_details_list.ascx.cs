@@ -161,7 +161,7 @@ public partial class userControls_cost_details_list : mohaseb.ControlBase
             Session["bill_tr_id"] = bill_id;
             tr_url = "add_bill.aspx?t=" + Session["tr_type"];
         }
-        else if (bill_id > 0 && bill_type == 4)
+        else if (bill_id > 0 && bill_type == (int)mohaseb.tran_type.inv_adj)
         {
             Session["tr_type"] = bill_type;
             Session["adj_tr_id"] = bill_id;

@@ -162,7 +162,7 @@ public partial class userControls_customer_details_cash : mohaseb.ControlBase
                 Session["bill_tr_id"] = bill_id;
                 url = "add_bill.aspx?t=" + Session["tr_type"];
             }
-            else if (bill_id > 0 && tr_type == 4)
+            else if (bill_id > 0 && tr_type == (int)mohaseb.tran_type.inv_adj)
             {
                 Session["tr_type"] = tr_type;
                 Session["adj_tr_id"] = bill_id;

@@ -233,7 +233,7 @@ public partial class userControls_customer_details_list : mohaseb.ControlBase
             add_form_url = "add_bill.aspx?t=" + Session["tr_type"];
 
         }
-        else if (bill_id > 0 && bill_type == 4)
+        else if (bill_id > 0 && bill_type == (int)mohaseb.tran_type.inv_adj)
         {
             Session["tr_type"] = bill_type;
             Session["adj_tr_id"] = bill_id;

@@ -361,8 +361,8 @@ where no_='{16}' and session_id='{11}' and user_id={10};",
         if (fn1.get_inv_check_cnt(cond,br_name.Value.ToString()) != 0)
         {
             int bill_tr_id = fn1.bill_tr_id;
-            int acc_id = fn1.get_bill_tr_id(4, 0, br_name.Value.ToString());
-        sql1 = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + bill_tr_id + "," + (int)mohaseb.tran_type.inv_adj + ",?,(select sum(diff_qty*item_cost) from inv_check_v_" + int.Parse(br_name.Value.ToString()) + " where  round(diff_qty::numeric, 7) " + cond + " and br_id = ?),?," + adj_id + " ,"+(int)mohaseb.tran_status.normal+",0,'" + acc_id + "',?,0,0 ,'" + Session["comp_id"].ToString() + "')";
+            int doc_no = fn1.get_bill_tr_id((int)mohaseb.tran_type.inv_adj, 0, br_name.Value.ToString());
+        sql1 = "insert into bills  (id, tr_type, date_, amount, br_id, adj_id, tran_status, bill_type,bill_no2,remarks,curr_id,bill_no,comp_id) values(" + bill_tr_id + "," + (int)mohaseb.tran_type.inv_adj + ",?,(select sum(diff_qty*item_cost) from inv_check_v_" + int.Parse(br_name.Value.ToString()) + " where  round(diff_qty::numeric, 7) " + cond + " and br_id = ?),?," + adj_id + " ,"+(int)mohaseb.tran_status.normal+",0,'" + doc_no + "',?,0,0 ,'" + Session["comp_id"].ToString() + "')";
 
         sql2 = "insert into bill_transactions(bill_id, item_id, item_type_id, qty, qty_t, cost_price, curr_id, remark,unit_id,u_val,base_unit,qty_pr,e_date) " +
         " select " + bill_tr_id + ",b.item_id ,(select c.item_type_id from items c where c.id = b.item_id) ,round(abs(b.diff_qty)::numeric,7) ,round(abs(b.diff_qty)::numeric,7),b.item_cost " +

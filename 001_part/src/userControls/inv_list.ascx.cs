@@ -15,7 +15,7 @@ public partial class userControls_inv_list : mohaseb.ControlBase
 
 
             reset_sessions_info();
-            Session["tr_type"] = 7;
+            Session["tr_type"] = (int)mohaseb.tran_type.inv_check;
            
             ASPxGridView1.DataBind();
         }
@@ -40,14 +40,14 @@ public partial class userControls_inv_list : mohaseb.ControlBase
 
             case "New":
                 Session["inv_tr_id"] = "";
-                Session["tr_type"] = 7;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_check;
                 Response.Redirect("add_inv.aspx");
                 break;
             case "Edit":
                 if (ASPxGridView1.FocusedRowIndex < 0)
                     return;
                 Session["inv_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id")).ToString();
-                Session["tr_type"] = 7;
+                Session["tr_type"] = (int)mohaseb.tran_type.inv_check;
                 Response.Redirect("add_inv.aspx");
                 break;
             case "Print":
@@ -72,7 +72,7 @@ public partial class userControls_inv_list : mohaseb.ControlBase
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
             Session["inv_tr_id"] = (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id")).ToString();
-            Session["tr_type"] = 7;
+            Session["tr_type"] = (int)mohaseb.tran_type.inv_check;
             ASPxWebControl.RedirectOnCallback("add_inv.aspx");
         }
     }
@@ -82,11 +82,11 @@ public partial class userControls_inv_list : mohaseb.ControlBase
         long id = Convert.ToInt64(e.Keys["id"]);
         object[] sql = { @"delete from bill_transactions2 
 where bill_id in (select id from bills2 where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?))
-", id, Session["comp_id"], 7, Session["user_id"] };
+", id, Session["comp_id"], (int)mohaseb.tran_type.inv_check, Session["user_id"] };
 
         string sql2 = string.Format(@"delete from bills2 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", id, null, null, null, null, null, 7, null, null, Session["user_id"], Session["comp_id"]);
+", id, null, null, null, null, null, (int)mohaseb.tran_type.inv_check, null, null, Session["user_id"], Session["comp_id"]);
 
 
         int affectedRows = conn.execute_params(sql, new object[] { sql2 });

@@ -103,7 +103,7 @@ public partial class userControls_items_balance_details : mohaseb.ControlBase
             Session["move_tr_id"] = bill_id;
             url = "add_move.aspx?t=" + Session["tr_type"];
         }
-        else if (bill_id > 0 && tr_type == 4)
+        else if (bill_id > 0 && tr_type == (int)mohaseb.tran_type.inv_adj)
         {
             Session["tr_type"] = tr_type;
             Session["adj_tr_id"] = bill_id;

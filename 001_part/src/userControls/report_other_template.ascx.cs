@@ -1547,7 +1547,7 @@ public partial class userControls_report_other_template : mohaseb.ControlBase
                 Session["move_tr_id"] = _id;
                 tr_url = "add_move.aspx?t=" + Session["tr_type"];
             }
-            else if (_id > 0 && tr_type == 4)
+            else if (_id > 0 && tr_type == (int)mohaseb.tran_type.inv_adj)
             {
                 Session["tr_type"] = tr_type;
                 Session["adj_tr_id"] = _id;
