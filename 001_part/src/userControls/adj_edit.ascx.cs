@@ -339,9 +339,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", my_info);
         string sql = string.Format(@"delete from  items_temp  where no_='{12}' and session_id='{11}'
         and user_id={10};", my_info);
 
-        int x = db.excute_query_update_del(sql);
-
-        return x;
+        return db.excute_query_update_del(sql);
     }
 
 

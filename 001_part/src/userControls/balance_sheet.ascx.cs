@@ -133,13 +133,13 @@ protected void cpCalc_Callback(object sender, CallbackEventArgsBase e)
            t_date_.Text);
 
 
-            f_date1 = ((((DevExpress.Web.ASPxTextEdit)(f_date_)) == null) ||
-            (((DevExpress.Web.ASPxTextEdit)(f_date_)).Text.Length == 0) )
-            ? "%" : ((DevExpress.Web.ASPxTextEdit)(f_date_)).Text.Replace("'", "''");
+            f_date1 = ((f_date_ == null) ||
+            (f_date_.Text.Length == 0) )
+            ? "%" : f_date_.Text.Replace("'", "''");
 
-            t_date1 = ((((DevExpress.Web.ASPxTextEdit)(t_date_)) == null) ||
-               (((DevExpress.Web.ASPxTextEdit)(t_date_)).Text.Length == 0))
-               ? "%" : ((DevExpress.Web.ASPxTextEdit)(t_date_)).Text.Replace("'", "''");
+            t_date1 = ((t_date_ == null) ||
+               (t_date_.Text.Length == 0))
+               ? "%" : t_date_.Text.Replace("'", "''");
 
 
         }
@@ -319,7 +319,7 @@ get_items_cost_total('" + DB.fun.get_prev_day(f_date_inp, -1) + "'," + comp_id +
     {
         if (e.Parameters.Length > 0 && e.Parameters == "100")
         {
-            ((ASPxGridView)ASPxGridView1).JSProperties["cp_refresh"] = true;
+            ASPxGridView1.JSProperties["cp_refresh"] = true;
         }
     }
     protected void ASPxCallbackPanel1_Callback(object sender, CallbackEventArgsBase e)

@@ -164,8 +164,8 @@ public partial class userControls_bills_list : mohaseb.ControlBase
 
                 if (get_sys_conf("10") == "0")//preview print
                 {
-                    ((Dictionary<string, object>)(ASPxGridView1.JSProperties))["cp_redirect"] = true;
-                    ((Dictionary<string, object>)(ASPxGridView1.JSProperties))["cp_redirect_url"] = "print_bill.aspx";
+                    ASPxGridView1.JSProperties["cp_redirect"] = true;
+                    ASPxGridView1.JSProperties["cp_redirect_url"] = "print_bill.aspx";
                 }
 
                 if (get_sys_conf("10") == "2")//tharmal
@@ -277,8 +277,8 @@ public partial class userControls_bills_list : mohaseb.ControlBase
 
                 db.excute_query_update_del("delete from thr_bills \r\nwhere user_id=" + Session["user_id"].ToString() + " and session_id='" + Session["session_id"].ToString() + "'");
                 db.excute_query_update_del("insert into thr_bills(user_id,session_id,json_,file_name) \r\nvalues(" + Session["user_id"].ToString() + ",'" + Session["session_id"].ToString() + "','" + output.Replace("'", "''") + "'," + fileName + ") ");
-                ((Dictionary<string, object>)(ASPxGridView1.JSProperties))["cp_print_file"] = fileName;
-                ((Dictionary<string, object>)(ASPxGridView1.JSProperties))["cp_print_thr"] = true;
+                ASPxGridView1.JSProperties["cp_print_file"] = fileName;
+                ASPxGridView1.JSProperties["cp_print_thr"] = true;
             }
         }
         catch (Exception ex)

@@ -21,12 +21,12 @@ public partial class userControls_currency : ControlBase
         {
             VerifyPermission(14);
 
-            ((ASPxGridViewDataSecuritySettings)ASPxGridView1.SettingsDataSecurity).AllowInsert = pageAdd;
-            ((ASPxGridViewDataSecuritySettings)ASPxGridView1.SettingsDataSecurity).AllowEdit = pageEdit;
+            ASPxGridView1.SettingsDataSecurity.AllowInsert = pageAdd;
+            ASPxGridView1.SettingsDataSecurity.AllowEdit = pageEdit;
 
-            ((ASPxGridViewDataSecuritySettings)ASPxGridView2.SettingsDataSecurity).AllowInsert = pageAdd;
-            ((ASPxGridViewDataSecuritySettings)ASPxGridView2.SettingsDataSecurity).AllowEdit = pageEdit;
-            ((ASPxGridViewDataSecuritySettings)ASPxGridView2.SettingsDataSecurity).AllowDelete = pageDelete;
+            ASPxGridView2.SettingsDataSecurity.AllowInsert = pageAdd;
+            ASPxGridView2.SettingsDataSecurity.AllowEdit = pageEdit;
+            ASPxGridView2.SettingsDataSecurity.AllowDelete = pageDelete;
 
             ASPxGridView1.DataBind();
         }

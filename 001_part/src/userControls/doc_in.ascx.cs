@@ -229,8 +229,7 @@ public partial class userControls_transactions_doc_in : mohaseb.ControlBase
 
     string update_p_remarks()
     {
-        string qr = string.Format(@"update tr_p_temps set remarks='" + sql_text(remarks.Text) + "' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='" + sql_text(tr_id.Text) + @"' ", user_id, Session["session_id"]);
-        return qr;
+        return string.Format(@"update tr_p_temps set remarks='" + sql_text(remarks.Text) + "' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='" + sql_text(tr_id.Text) + @"' ", user_id, Session["session_id"]);
     }
     void get_temp_TRS(string session_id, string comp_id_, string 
         user_id_, string tr_id_,string tr_type_)

@@ -710,17 +710,17 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
     }
     protected object GetTotalSummaryValue1()
     {
-        ASPxSummaryItem side_a_total = ASPxGridView1.TotalSummary.First(i => (string)i.Tag == "C1_Sum");
+        ASPxSummaryItem side_a_total = ASPxGridView1.TotalSummary.First(i => i.Tag == "C1_Sum");
         return Math.Abs((double.Parse(ASPxGridView1.GetTotalSummaryValue(side_a_total).ToString())));
     }
     protected object GetTotalSummaryValue2()
     {
-        ASPxSummaryItem side_b_total = ASPxGridView1.TotalSummary.First(i => (string)i.Tag == "C2_Sum");
+        ASPxSummaryItem side_b_total = ASPxGridView1.TotalSummary.First(i => i.Tag == "C2_Sum");
         return (double.Parse(ASPxGridView1.GetTotalSummaryValue(side_b_total).ToString()));
     }
     protected object GetTotalSummaryValue3()
     {
-        ASPxSummaryItem side_b_total = ASPxGridView1.TotalSummary.First(i => (string)i.Tag == "C3_Sum");
+        ASPxSummaryItem side_b_total = ASPxGridView1.TotalSummary.First(i => i.Tag == "C3_Sum");
         return Math.Abs((double.Parse(ASPxGridView1.GetTotalSummaryValue(side_b_total).ToString())));
     }
     protected void btnAdd_Load(object sender, EventArgs e)

@@ -802,7 +802,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     }
     protected object GetTotalSummaryValue()
     {
-        object text = (object)Resources.Resource.total ;
+        object text = Resources.Resource.total ;
         string[] vals = new string[3];
         vals[0] = GetTotalSummaryValue1().ToString();
         vals[1] = GetTotalSummaryValue2().ToString();

@@ -121,10 +121,10 @@ public partial class userControls_items : mohaseb.ControlBase
     {
         if (e.Errors.Count>0)
         {
-            ((Dictionary<string, object>)ASPxGridView1.JSProperties)["cpError"] = e.Errors.Count.ToString();
+            ASPxGridView1.JSProperties["cpError"] = e.Errors.Count.ToString();
         }
         else
-            ((Dictionary<string, object>)ASPxGridView1.JSProperties)["cpError"] = null;
+            ASPxGridView1.JSProperties["cpError"] = null;
     }
     private void AddError(Dictionary<GridViewColumn, string> errors, GridViewColumn column, string errorText)
     {
@@ -405,7 +405,7 @@ public partial class userControls_items : mohaseb.ControlBase
         DB.fun db = base.define_db();
         string sql = string.Format("insert into unit_item(item_id,unit_id,u_val,barcode) values({0},{1},abs({2}),'{3}')", parmVls);
         int cnt = db.excute_query_update_del(sql);
-        ((Dictionary<string, object>)ASPxGridView4.JSProperties)["cpUpdate"] = true;
+        ASPxGridView4.JSProperties["cpUpdate"] = true;
         if (cnt > 0)
             e.Cancel = true;
         else
@@ -427,7 +427,7 @@ public partial class userControls_items : mohaseb.ControlBase
 
         string sql = string.Format("update unit_item set item_id={0},unit_id={1},u_val=abs({2}),barcode='{4}' where id={3} ", parmVls);
         int cnt = db.excute_query_update_del(sql);
-        ((Dictionary<string, object>)ASPxGridView4.JSProperties)["cpUpdate"] = true;
+        ASPxGridView4.JSProperties["cpUpdate"] = true;
         if (cnt > 0)
             e.Cancel = true;
         else
@@ -445,7 +445,7 @@ public partial class userControls_items : mohaseb.ControlBase
         db.excute_query_update_del(sql);
 
 
-        ((Dictionary<string, object>)ASPxGridView4.JSProperties)["cpUpdate"] = true;
+        ASPxGridView4.JSProperties["cpUpdate"] = true;
         e.Cancel = true;
     }
     #endregion
@@ -588,7 +588,7 @@ public partial class userControls_items : mohaseb.ControlBase
         int cnt = int.Parse(db.excute_query(string.Format("select count(*) from items where id={0} and comp_id={1}", parmVls)));
 
         if (cnt > 0)
-            ((Dictionary<string, object>)ASPxGridView1.JSProperties)["cpError"] = true;
+            ASPxGridView1.JSProperties["cpError"] = true;
         e.Cancel = true;
 
 

@@ -22,14 +22,14 @@ public partial class userControls_opening_list : ControlBase
 
             VerifyPermission(4);
 
-            ((DevExpress.Web.MenuItem)((ASPxGridView)ASPxGridView1).Toolbars.FindByName("toolbar").Items.FindByName("New"))
+            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New"))
                         .ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)((ASPxGridView)ASPxGridView1).Toolbars.FindByName("toolbar").Items.FindByName("Edit"))
+            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit"))
                         .ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)((ASPxGridView)ASPxGridView1).Toolbars.FindByName("toolbar").Items.FindByName("Delete"))
+            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete"))
                        .ClientVisible = pageDelete;
 
-            ((ASPxGridView)ASPxGridView1).DataBind();
+            ASPxGridView1.DataBind();
 
             this.Page.Title = "رصيد إفتتاحي";
         }
@@ -62,21 +62,21 @@ public partial class userControls_opening_list : ControlBase
             case "Edit":
                 
 
-                object id = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" });
+                object id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" });
                 if (id == null) return;
                 Session["opening_tr_id"] = id.ToString();
 
                 string[] names = new string[] { "id", "b_id", "cus_name", "date_",
                             "cr_amount", "db_amount", "remarks", "curr_name", "fund_name", "cc_name"};
 
-                Session["tr_row"] = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, names) as object[];
+                Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, names) as object[];
 
                 Response.Redirect("add_open_tr.aspx");
                 break;
 
             case "Print":
 
-                object print_id = ((ASPxGridView)ASPxGridView1).GetRowValues(((ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" });
+                object print_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" });
                 if (print_id == null) return;
                 Session["opening_tr_id"] = print_id.ToString();
                 break;
@@ -91,16 +91,16 @@ public partial class userControls_opening_list : ControlBase
         if (e.Parameters.Length > 0 && e.Parameters == "1")
         {
           
-            Session["opening_tr_id"] = ((DevExpress.Web.ASPxGridView)ASPxGridView1).GetRowValues(((DevExpress.Web.ASPxGridView)ASPxGridView1).FocusedRowIndex, new string[] { "id" }).ToString();
+            Session["opening_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "id" }).ToString();
 
             string[] names = new string[] { "id", "b_id", "cus_name", "date_",
                             "cr_amount", "db_amount", "remarks", "curr_name", "fund_name", "cc_name"};
 
-            Session["tr_row"] = ((DevExpress.Web.ASPxGridView)ASPxGridView1).GetRowValues(((DevExpress.Web.ASPxGridView)ASPxGridView1).FocusedRowIndex, names) as object[];
+            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, names) as object[];
 
-            ((DevExpress.Web.ASPxGridView)ASPxGridView1).JSProperties["cp_redirect"] = true;
+            ASPxGridView1.JSProperties["cp_redirect"] = true;
 
-            ((DevExpress.Web.ASPxGridView)ASPxGridView1).JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
+            ASPxGridView1.JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
 
         }
 
