@@ -12,12 +12,7 @@ using DevExpress.Web;
 using DevExpress.Web.Data;
 using DevExpress.Web.Internal;
 using System.Web.Configuration;
-using System;
-using System.Linq;
-using System.Web;
-using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using mohaseb;
 
