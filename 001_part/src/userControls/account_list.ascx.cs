@@ -184,13 +184,13 @@ public partial class userControls_account_list : mohaseb.ControlBase
         Object[] Param ={ e.Keys["id"], e.Keys["id_no"], Session["comp_id"] };
         
         
-        string sqlStrInsert = string.Format(@"delete from customers where id>0 and id={0} and id_no={1}  
+        string sqlStrDelete = string.Format(@"delete from customers where id>0 and id={0} and id_no={1}  
 and comp_id={2} and id not in (select cus_id from transactions)
                 and id not in (select t_cus_id from transactions) 
                 and id not in (select cus_id from bills where cus_id is not null)
 ", Param);
 
-        int done = Db.ExecuteTransaction(sqlStrInsert);
+        int done = Db.ExecuteTransaction(sqlStrDelete);
 
         if (done > 0)
             e.Cancel = true;

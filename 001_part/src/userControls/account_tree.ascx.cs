@@ -279,10 +279,10 @@ id as acc_id, name as acc_name, parent_id::text,
     {
         if (ASPxGridView1.FocusedRowIndex == -1)
             (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = false;
-        var parent_id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "acc_type" });
-        if (parent_id == null) return;
+        var acc_type = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "acc_type" });
+        if (acc_type == null) return;
 
-        if (parent_id.ToString().Equals("0"))
+        if (acc_type.ToString().Equals("0"))
             (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = false;
         else
             (ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = false;

@@ -739,12 +739,12 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
 
-        int interval = GetCurrentCountry();
+        int item_id = GetCurrentCountry();
         string param = GetCurrentParam();
-        if (interval != -1)
+        if (item_id != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = interval.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id.ToString();
             comboBox.DataSource = SqlDataSource_units;
             comboBox.DataBind();
              

@@ -823,9 +823,9 @@ where no_='{16}' and session_id='{11}' and user_id={10};", ArgObject);
         acc_parent.Focus();
     }
 
-    private void add_item_screen(string doc_ref_no_add)
+    private void add_item_screen(string item_name_add)
     {
-        if (doc_ref_no_add.Length == 0)
+        if (item_name_add.Length == 0)
             return;
         ASPxCallbackPanel ASPxCallbackPanel2 = add_item.FindControl("ASPxCallbackPanel2") as ASPxCallbackPanel;
         DevExpress.Web.ASPxPopupControl ASPxPopupControl2
@@ -836,7 +836,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};", ArgObject);
         ASPxHiddenField hf_comp_id = ASPxPanel1.FindControl("hf_comp_id") as ASPxHiddenField;
         hf_comp_id.Set("cpVal", comp_id);
         ASPxPopupControl2.ShowOnPageLoad = true;
-        acc_name.Text = doc_ref_no_add;
+        acc_name.Text = item_name_add;
         acc_parent.Focus();
     }
 

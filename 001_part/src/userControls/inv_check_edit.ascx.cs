@@ -540,13 +540,13 @@ where id=? and comp_id=?  and tr_type=? and check_user(r_user_id,?)
     protected void OnItemsRequestedByFilterCondition(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int item_type_id = GetCurrentCountry();
+        int item_id = GetCurrentCountry();
         string cpparam = GetCurrentParam();
 
-        if (item_type_id != -1)
+        if (item_id != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_type_id.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id.ToString();
 
             comboBox.DataSource = SqlDataSource_units;
             comboBox.DataBind();
