@@ -18,17 +18,17 @@ public partial class userControls_bills_list : mohaseb.ControlBase
 
             check_permissions();
 
-            ((DevExpress.Web.MenuItem)(((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("New")))).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)(((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("Edit")))).ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)(((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("Delete")))).ClientVisible = pageDelete;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = pageDelete;
 
             if (get_sys_conf("18") == "1")
             {
-                ((DevExpress.Web.MenuItem)((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("Edit"))).ClientVisible = false;
-                ((DevExpress.Web.MenuItem)((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("Delete"))).ClientVisible = false;
+                ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = false;
+                ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = false;
             }
 
-            ((DevExpress.Web.MenuItem)(((ASPxGridView1.Toolbars.FindByName("toolbar")).Items.FindByName("New")))).Text = Request.QueryString["t"] == "1" ? "إضافة فاتورة بيع" : "إضافة فاتورة شراء";
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").Text = Request.QueryString["t"] == "1" ? "إضافة فاتورة بيع" : "إضافة فاتورة شراء";
 
             ASPxGridView1.DataBind();
 

@@ -36,19 +36,19 @@ public partial class userControls_items : mohaseb.ControlBase
             hf.Set("cbVal", "0");
             base.VerifyPermission(9);
 
-            ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible =
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible =
               this.pageAdd;
 
-            ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2")).ClientVisible =
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2").ClientVisible =
               this.pageAdd;
 
-            ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import")).ClientVisible =
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible =
               this.pageAdd;
 
-            ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible =
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible =
               this.pageEdit;
 
-            ((MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible =
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible =
              this.pageDelete;
 
 
@@ -170,7 +170,7 @@ public partial class userControls_items : mohaseb.ControlBase
 
     protected void Grid_ToolbarItemClick(object source, DevExpress.Web.ASPxGridToolbarItemClickEventArgs e)
     {
-        switch (((DevExpress.Web.MenuItem)e.Item).Name)
+        switch (e.Item.Name)
         {
             case "ExportToPDF":
                 {

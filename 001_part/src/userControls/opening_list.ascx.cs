@@ -22,11 +22,11 @@ public partial class userControls_opening_list : ControlBase
 
             VerifyPermission(4);
 
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New"))
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")
                         .ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit"))
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")
                         .ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete"))
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")
                        .ClientVisible = pageDelete;
 
             ASPxGridView1.DataBind();
